@@ -1,0 +1,31 @@
+using Dollhouse.Core;
+using Dollhouse.Custom;
+using Dollhouse.Custom.Grandparents;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+
+namespace Dollhouse.Custom
+{
+    public class DHCGrandparentsGhostBodyAngle : MonoBehaviour
+    {
+        private void Start()
+        {
+            this.lastPosition = base.transform.position;
+        }
+
+        private void Update()
+        {
+            this.deltaX = this.lastPosition.x - base.transform.position.x;
+            this.deltaY = this.lastPosition.y - base.transform.position.y;
+            float z = 57.29578f * Mathf.Atan2(this.deltaY, this.deltaX);
+            this.lastPosition = base.transform.position;
+            base.transform.localEulerAngles = new Vector3(0f, 0f, z);
+        }
+
+        private Vector3 lastPosition;
+
+        private float deltaY;
+
+        private float deltaX;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using Dollhouse.Core;
+
+namespace Dollhouse.Custom {
+    public class DHCHotelCart : DHMonoBehaviour { }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Dollhouse.Core;
+using Daikon.Core;
+
+namespace Dollhouse.Custom.Hotel
+{
+    public class DHCAlarm : RComponent 
+	{
+	}
+}

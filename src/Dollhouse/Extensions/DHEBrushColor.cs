@@ -1,0 +1,10 @@
+using Dollhouse.Core;
+using UnityEngine;
+
+namespace Dollhouse.Extensions
+{
+    public class DHEBrushColor : DHMonoBehaviour
+    {
+        public Color brushColor;
+    }
+}

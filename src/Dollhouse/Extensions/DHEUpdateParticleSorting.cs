@@ -1,0 +1,10 @@
+using UnityEngine;
+using Dollhouse.Core;
+
+namespace Dollhouse.Extensions
+{
+	public class DHEUpdateParticleSorting: IRequireOrderAndLayerUpdate
+	{
+	
+	}
+}

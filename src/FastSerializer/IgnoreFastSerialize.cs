@@ -1,0 +1,8 @@
+using System;
+namespace FastSerializer
+{
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Property | AttributeTargets.Field)]
+	public class IgnoreFastSerialize : Attribute
+	{
+	}
+}

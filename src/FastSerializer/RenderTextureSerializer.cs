@@ -1,0 +1,46 @@
+using System;
+using UnityEngine;
+
+namespace FastSerializer
+{
+    public class RenderTextureSerializer : ISerializationHandler
+    {
+
+        public static RenderTextureSerializer Instance= null;
+
+        public RenderTextureSerializer() : base(typeof(UnityEngine.RenderTexture))
+        {
+            Instance = this;
+        }
+
+        public override void Serialize(object obj, SerializationWriter writer)
+        {
+            var resource = obj as UnityEngine.Object;
+            uint hash = 0;
+            if (resource != null)
+                hash = ResourcesContainer.Instance.localReferences.GetHash(resource);
+
+            writer.writer.Write(hash);
+        }
+
+
+        public override object Deserialize(object obj, SerializationReader reader)
+        {
+
+            var hash = reader.reader.ReadUInt32();
+            if (hash != 0)
+            {
+                reader.IgnorePattern();
+                return ResourcesContainer.Instance.localReferences.GetReference(hash);
+            }
+            else
+            {
+                reader.IgnorePattern();
+                return null;
+            }
+
+        }
+
+    }
+
+}
