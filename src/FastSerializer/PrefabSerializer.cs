@@ -435,7 +435,7 @@ namespace FastSerializer
 		}
 		#endregion
 
-		public static void SerializePrefab (UnityEngine.GameObject gameObject, System.IO.Stream stream, bool exportResources)
+		public static void SerializePrefab (UnityEngine.GameObject gameObject, System.IO.Stream stream, bool exportResources = false)
 		{ 
 			AudioClipSerializer.Instance.Export = exportResources;
 			var pref = new Prefab (gameObject.transform, true);

@@ -284,9 +284,9 @@ namespace Zalmera
         void HandleCompleteAllRequests(ParseManager.RequestResult result)
         {
             Debug.Log("### MAIN CANVAS: result - " + result);
-            // The banner shows only on ok and only when the camera is already in the start room.
-            // OnShowInGameBtn and the icon build run whatever the result.
-            if (result == ParseManager.RequestResult.ok)
+            // The banner shows only on NO_EXCEPTION and only when the camera is already in the start
+            // room. OnShowInGameBtn and the icon build run whatever the result.
+            if (result == ParseManager.RequestResult.NO_EXCEPTION)
             {
                 if (ManagerSingleton<DHGeneralGameManager>.Instance.IsStartRoom(ManagerSingleton<DHCameraManager>.Instance.CurrentRoom))
                 {

@@ -143,7 +143,7 @@ namespace Dollhouse.Core
             if (text)
 				text.text = array.Length > 1 ? array[1] : array[0]; 
 			character.gender = (CharacterGender)index;
-			character.GetObject<DHDraggableObject>().Physics.UpdateDragCollider (force:true);
+			character.GetObject<DHDraggableObject>().Physics.UpdateDragCollider (true, true);
 			character.GetObject<DHDraggableObject> ().Physics.UpdateSupportCollider ();
 			character.UpdateVisibilitySize ();
 			if (updateall)
@@ -158,7 +158,7 @@ namespace Dollhouse.Core
 			if(text)
 				text.text = CharacterBodyTypes[index]; 
 			character.bodyType = (CharacterBodyType)index;
-			character.GetObject<DHDraggableObject>().Physics.UpdateDragCollider (force:true);
+			character.GetObject<DHDraggableObject>().Physics.UpdateDragCollider (true, true);
 			character.GetObject<DHDraggableObject> ().Physics.UpdateSupportCollider ();
 			character.UpdateVisibilitySize ();
 			if (updateall)

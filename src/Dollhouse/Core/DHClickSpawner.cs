@@ -151,7 +151,7 @@ namespace Dollhouse.Core
         /// <param name="pos">Position.</param>
         bool IgnoreDraggable(DHDraggableObject draggable, Vector2 pos)
         {
-            int draggableID = DHUtilities.GetIdentifier(draggable).ID;
+            int draggableID = DHUtilities.GetIdentifier((Component)draggable).ID;
             for (int i = prefabsToSpawn.Length, c = 0; c < i; c++)
             {
                 if (prefabsToSpawn[c] == draggableID)
@@ -173,7 +173,7 @@ namespace Dollhouse.Core
         protected override bool GeneratePrefab(Vector2 position)
         {
             List<GameObject> avail = null;
-            int availCount = GetAvailItems(out avail);
+            int availCount = GetAvailItems(ref avail);
             if (availCount == 0 || itemsLeft == 0)
                 return false;
 
@@ -189,7 +189,7 @@ namespace Dollhouse.Core
 
             spawnedDraggable = avail[lastSpawned].GetComponent<DHDraggableObject>();
 
-            lastSpawned = DHUtilities.GetIdentifier(spawnedDraggable).ID;
+            lastSpawned = DHUtilities.GetIdentifier((Component)spawnedDraggable).ID;
             spawnedDraggable.gameObject.SetActive(true);
 
             spawnedDraggable.transform.SetParent(spawnTarget);

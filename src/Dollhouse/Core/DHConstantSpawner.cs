@@ -233,7 +233,7 @@ namespace Dollhouse.Core
             int availCount = availObjects.Count;
             if (availCount == 0)
             {
-                availCount = GetAvailItems(out availObjects);
+                availCount = GetAvailItems(ref availObjects);
             }
 
             if (availCount == 0)
@@ -255,7 +255,7 @@ namespace Dollhouse.Core
 
             spawnedDraggable = availObjects[lastSpawned].GetComponent<DHDraggableObject>();
 
-            lastSpawned = DHUtilities.GetIdentifier(spawnedDraggable).ID;
+            lastSpawned = DHUtilities.GetIdentifier((Component)spawnedDraggable).ID;
             spawnedDraggable.gameObject.SetActive(true);
 
             spawnedDraggable.transform.SetParent(placeTarget);

@@ -9,7 +9,7 @@ namespace Dollhouse.Core
 
 	using Dollhouse;
 	using Dollhouse.Extensions;
-	using FastSerializer = Dollhouse.DHSharing.FastSerializer;
+	using FastSerializer = global::FastSerializer;
 	#endregion
 
 	public class DHDraggableObject : IRequireOrderAndLayerUpdate, IInput

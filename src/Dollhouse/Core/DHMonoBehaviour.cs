@@ -288,7 +288,7 @@ namespace Dollhouse.Core
         /// <param name="en">Simulated or not.</param>
         public void SetCollider(bool en = false)
         {
-            DHUtilities.ComponentSetActive<Collider2D>(this, en);
+            DHUtilities.ComponentSetActive<Collider2D>((Component)this, en);
         }
 
         /// <summary>

@@ -303,6 +303,13 @@ namespace Dollhouse.Core
 							, ManagerSingleton<DHCameraManager>.Instance.interactiveLayer));
 					}
 					break;
+				case SweepType.SocketOnly:
+					{
+						origin = transform.position;
+						hits.AddRange(Physics2D.RaycastAll(origin, Vector2.zero, float.PositiveInfinity
+							, ManagerSingleton<DHCameraManager>.Instance.interactiveLayer));
+					}
+					break;
 			}
 
 			Collider2D[] myColliders = this.gameObject.GetComponentsInChildren<Collider2D>();
@@ -514,7 +521,7 @@ namespace Dollhouse.Core
 			return null;
 		}
 
-		public DHPlacementCollider PlacementHit(float offset, ref float end, List<Collider2D> ignore = null)
+		public DHPlacementCollider PlacementHit(float offset, out float end, List<Collider2D> ignore = null)
 		{
 			var placement = this.PlacementHit(offset, true, ignore);
 			end = lastBottomPoint;
@@ -564,6 +571,7 @@ namespace Dollhouse.Core
 			RaycastFromPivot,
 			RaycastFromMouse,
 			UseCustom,
+			SocketOnly,
 		}
 
 		public Vector3 getLowestPoint(){

@@ -225,7 +225,7 @@ namespace Dollhouse.Core
 
         private void HandleDestroyObject(DHMonoBehaviour obj)
         {
-            DHIdentifier shareItem = DHUtilities.GetIdentifier(obj);
+            DHIdentifier shareItem = DHUtilities.GetIdentifier((Component)obj);
             if (shareItem != null)
             {
                 int max = prefabsToSpawn.Length;

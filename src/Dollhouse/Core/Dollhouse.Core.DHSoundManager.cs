@@ -225,7 +225,7 @@ namespace Dollhouse.Core
         }
 
         #region Public Methods
-        public DHAudioController AllocForCustomUse(AudioClip clip, bool lockController, bool is3D = false, Transform target = null)
+        public DHAudioController AllocForCustomUse(AudioClip clip, bool lockController = false, bool is3D = false, Transform target = null)
         {
             if (null == clip)
             {

@@ -94,5 +94,13 @@ namespace Dollhouse.Core
             this.SortingGroup.sortingOrder = sortingOrder;
             this.SortingGroup.sortingLayerID = sortingID;
         }
+
+        /// <summary>
+        /// Sets the sorting order and keeps the sorting layer.
+        /// </summary>
+        public void UpdateSorting(int sortingOrder)
+        {
+            this.SortingGroup.sortingOrder = sortingOrder;
+        }
     }
 }

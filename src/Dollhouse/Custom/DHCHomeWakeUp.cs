@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Dollhouse.Core;
+using Dollhouse.Extensions;
 
 namespace Dollhouse.Custom
 {

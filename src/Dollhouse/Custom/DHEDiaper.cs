@@ -8,6 +8,7 @@
 using System.Collections;
 using UnityEngine;
 using Dollhouse.Core;
+using Dollhouse.Extensions;
 
 namespace Dollhouse.Custom
 {

@@ -29,7 +29,7 @@ namespace Dollhouse.Custom
         {
             moveBalls.OnPointerDown += HandlePointerDown;
 
-            movingBallSoundAc = ManagerSingleton<DHSoundManager>.Instance.AllocForCustomUse(movingBallSound ,useSafetyLimit:false);
+            movingBallSoundAc = ManagerSingleton<DHSoundManager>.Instance.AllocForCustomUse(movingBallSound);
             movingBallSoundAc.Set3D(1); //1 means its 3d
             movingBallSoundAc.transform.SetParent(transform); // Cuz the sound is 3D, it needs a postion to use.
             movingBallSoundAc.transform.localPosition = Vector3.zero; // Parented to this object with position 0 so the sound comes from the balls

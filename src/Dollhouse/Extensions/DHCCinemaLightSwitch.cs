@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Dollhouse.Core;
 using Dollhouse.Extensions;
 
-namespace Dollhouse.Extensions
+namespace Dollhouse.Custom.Cinema
 {
     public class DHCCinemaLightSwitch : DHInteractive
     {

@@ -46,7 +46,7 @@ namespace Dollhouse.Extensions
 		{
 			base.OnOverSocketHold (sender, socket);
 			if(cassettePlayer.IsAssigned() 
-				&& DHUtilities.GetIdentifier(socket).ID == cassettePlayer.ID 
+				&& DHUtilities.GetIdentifier((Component)socket).ID == cassettePlayer.ID 
 				&& socket.socketTag.name == sock.socketTag.name)
 			{
 				GetComponentInChildren<SpriteRenderer>().sprite = inCassettePlayer;
@@ -62,7 +62,7 @@ namespace Dollhouse.Extensions
 		protected override void OnOverSocketExit(object sender, DHSocket socket)
 		{
 			if(cassettePlayer.IsAssigned() 
-				&& DHUtilities.GetIdentifier(socket).ID == cassettePlayer.ID 
+				&& DHUtilities.GetIdentifier((Component)socket).ID == cassettePlayer.ID 
 				&& socket.socketTag.name == sock.socketTag.name)
 			{
 				GetComponentInChildren<SpriteRenderer>().sprite = defaultSprite;

@@ -43,7 +43,7 @@ namespace Dollhouse.Extensions
 		{
 			foreach (RGameObject r in cassette) {
 				if(r.IsAssigned()) {
-					if(r.ID == DHUtilities.GetIdentifier(obj).ID)
+					if(r.ID == DHUtilities.GetIdentifier((Component)obj).ID)
 						return true;
 				}
 			}

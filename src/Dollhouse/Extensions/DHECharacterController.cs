@@ -11,7 +11,7 @@
  * group.
  */
 using Dollhouse.Core;
-using Dollhouse.Core.BottomMenu;
+using static Dollhouse.Core.BottomMenu;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -467,7 +467,7 @@ namespace Dollhouse.Extensions
             {
                 visibility.transform.SetParent(null);
                 Rectangle bounds =
-                    DHUtilities.CalculateBoundsFromRenderers(this.GetObject<DHDraggableObject>(),
+                    DHUtilities.CalculateBoundsFromRenderers((GameObject)this.GetObject<DHDraggableObject>(),
                         this.GetObject<DHDraggableObject>().Physics.customBounds);
                 visibility.transform.parent = this.GetObject<DHDraggableObject>().Sprites.transform;
 
@@ -502,7 +502,7 @@ namespace Dollhouse.Extensions
                     visibility.gameObject.hideFlags = HideFlags.HideAndDontSave;
 
                     Rectangle bounds =
-                        DHUtilities.CalculateBoundsFromRenderers(this.GetObject<DHDraggableObject>(),
+                        DHUtilities.CalculateBoundsFromRenderers((GameObject)this.GetObject<DHDraggableObject>(),
                             this.GetObject<DHDraggableObject>().Physics.customBounds);
                     visibility.transform.parent = this.GetObject<DHDraggableObject>().Sprites.transform;
                     visibility.transform.position = new Vector3(bounds.x, bounds.y, transform.position.z);
@@ -682,7 +682,7 @@ namespace Dollhouse.Extensions
             if (IsInMenu())
                 return;
             Rectangle bounds =
-                DHUtilities.CalculateBoundsFromRenderers(this.GetObject<DHDraggableObject>(),
+                DHUtilities.CalculateBoundsFromRenderers((GameObject)this.GetObject<DHDraggableObject>(),
                     this.GetObject<DHDraggableObject>().Physics.customBounds);
             Visibility.transform.position = new Vector3(bounds.x, bounds.y, transform.position.z);
             Visibility.width = bounds.width;
@@ -756,7 +756,7 @@ namespace Dollhouse.Extensions
         void SetVisibilityParent()
         {
             Rectangle bounds =
-                DHUtilities.CalculateBoundsFromRenderers(this.GetObject<DHDraggableObject>(),
+                DHUtilities.CalculateBoundsFromRenderers((GameObject)this.GetObject<DHDraggableObject>(),
                     this.GetObject<DHDraggableObject>().Physics.customBounds);
             Visibility.transform.parent = this.GetObject<DHDraggableObject>().Sprites.transform;
             Visibility.transform.position = new Vector3(bounds.x, bounds.y, transform.position.z);
@@ -823,7 +823,7 @@ namespace Dollhouse.Extensions
         public void ForceAddToMenu(bool toClosest = true, bool snap = false, bool putInAnyCategory = false)
         {
             Rectangle bounds =
-                DHUtilities.CalculateBoundsFromRenderers(this.GetObject<DHDraggableObject>(),
+                DHUtilities.CalculateBoundsFromRenderers((GameObject)this.GetObject<DHDraggableObject>(),
                     this.GetObject<DHDraggableObject>().Physics.customBounds);
             Visibility.transform.parent = this.GetObject<DHDraggableObject>().Sprites.transform;
             Visibility.transform.position = new Vector3(bounds.x, bounds.y, transform.position.z);
@@ -1033,7 +1033,7 @@ namespace Dollhouse.Extensions
         protected override void OnPointerDown(object sender, Vector2 position)
         {
             Rectangle bounds =
-                DHUtilities.CalculateBoundsFromRenderers(this.GetObject<DHDraggableObject>(),
+                DHUtilities.CalculateBoundsFromRenderers((GameObject)this.GetObject<DHDraggableObject>(),
                     this.GetObject<DHDraggableObject>().Physics.customBounds);
             visibility.transform.position = new Vector3(bounds.x, bounds.y, transform.position.z);
             visibility.width = bounds.width;

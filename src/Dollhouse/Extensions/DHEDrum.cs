@@ -16,7 +16,7 @@ namespace Dollhouse.Extensions
 		}
         private void Start()
         {
-            ac = DHSoundManager.Instance.AllocForCustomUse(loopSound, isLoop: false, isFadeIn: true, parent: this.transform);
+            ac = DHSoundManager.Instance.AllocForCustomUse(loopSound, is3D: true, target: this.transform);
             ac.Loop = true;
             ac.LockZToCamera = true;
             ac.Volume = 0f;

@@ -87,7 +87,7 @@ namespace Dollhouse.Extensions
             {
                 canDust = true;
                 Timing.RunCoroutine(YDust(), "duster" + name + GetInstanceID());
-                aud = DHSoundManager.Instance.Play(dustSound, isLoop: true);
+                aud = DHSoundManager.Instance.Play(dustSound, loop: true);
             }
             
         }

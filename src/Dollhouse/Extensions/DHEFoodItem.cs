@@ -228,7 +228,7 @@ namespace Dollhouse.Extensions
                     renderers[i].sortingOrder = sortingOrder;
                 }
 
-                Rectangle bounds = DHUtilities.CalculateBoundsFromRenderers (draggableObject, null);
+                Rectangle bounds = DHUtilities.CalculateBoundsFromRenderers ((GameObject)draggableObject, null);
 				
                 ParticleSystem cookingParticleSystem = prefabParticle.GetComponentInChildren<ParticleSystem>();
 				

@@ -80,7 +80,7 @@ namespace Dollhouse.Extensions
         IEnumerator StartingTheFire()
         {
             yield return new WaitForSeconds(1);
-            ManagerSingleton<DHSoundManager>.Instance.Play(startingFireSound, loopOn:true, relativeTo:this.transform);
+            ManagerSingleton<DHSoundManager>.Instance.Play(startingFireSound, loop:true, is3D:true, target:this.transform);
             fire.FireUp();
         }
         bool FireIsOn(DHSocket socket)

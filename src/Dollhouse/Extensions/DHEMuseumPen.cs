@@ -18,7 +18,7 @@ namespace Dollhouse.Extensions
         }
         void Start()
         {
-            ac = ManagerSingleton<DHSoundManager>.Instance.AllocForCustomUse(scriblingSound, pausable: false , relativeTo: transform); 
+            ac = ManagerSingleton<DHSoundManager>.Instance.AllocForCustomUse(scriblingSound, is3D: true, target: transform); 
             if (ac == null) { Debug.Log("Ac is null, please contact me.");  }
                 ac.LockZToCamera = true;
             ac.Loop = true;

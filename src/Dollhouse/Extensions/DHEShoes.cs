@@ -80,7 +80,7 @@ namespace Dollhouse.Extensions
         {
             if (!Character.editSession)
             {
-                var data = ManagerSingleton<DHECharacterDataHolder>.Instance.GetData(this);
+                ManagerSingleton<DHECharacterDataHolder>.Instance.GetData(this);
                 if (Character.charState == CharState.Sleeping)
                 {
                     shoesStates.SleepSetup();

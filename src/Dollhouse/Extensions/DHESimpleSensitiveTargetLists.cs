@@ -12,7 +12,7 @@ namespace Dollhouse.Extensions
 
         public override bool ValidateDraggable(DHDraggableObject draggable, Vector2 pointerPosition)
         {
-            DHIdentifier id = DHUtilities.GetIdentifier(draggable);
+            DHIdentifier id = DHUtilities.GetIdentifier((Component)draggable);
             if (id != null && transform.childCount < maxAcceptedItems)
             {
                 foreach (var identifier in IDList)

@@ -17,8 +17,8 @@ namespace Dollhouse.Extensions
 
         void Start()
         {
-            ac = ManagerSingleton<DHSoundManager>.Instance.Play(spraySound, playInSecs : 1, fadeInSecs : 0, loop : true, mute : false,
-                                                    attachedTransform : null, changePitch : false, changeVolume : false, pitchLevel : 1f);
+            ac = ManagerSingleton<DHSoundManager>.Instance.Play(spraySound, delay : 1, fadeIn : false, loop : true, volume : 1f,
+                                                    target : null);
             if (ac != null)
                 ac.Stop();
 

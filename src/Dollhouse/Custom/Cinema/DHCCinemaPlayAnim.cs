@@ -49,7 +49,7 @@ namespace Dollhouse.Custom.Cinema
                         transform.GetComponent<Animator>().Play("Close");
                         if ((spawner != null) && (spawner.spawnTarget.childCount <= 0))
                         {
-                            DHDraggableObject draggable = spawner.GenerateNewItem();
+                            DHDraggableObject draggable = spawner.GenerateNewItem() ? spawner.spawnTarget.GetChild(0).GetComponent<DHDraggableObject>() : null;
                             if (draggable != null)
                             {
                                 if (spawnCustomAngle)

@@ -29,7 +29,7 @@ namespace Dollhouse.Custom.Hotel
         {
             yield return new WaitForSeconds(delay);
             coffee.Reset(0);
-            DHUtilities.ComponentSetActive<BoxCollider2D>(this, true);
+            DHUtilities.ComponentSetActive<BoxCollider2D>((Component)this, true);
             SetParticle(false);
             if (cupSocket != null && cupSocket.FirstChild != null)
             {
@@ -75,7 +75,7 @@ namespace Dollhouse.Custom.Hotel
                     {
                         cupSocket.FirstChild.Physics.Simulated = false;
                     }
-                    DHUtilities.ComponentSetActive<BoxCollider2D>(this, false);
+                    DHUtilities.ComponentSetActive<BoxCollider2D>((Component)this, false);
                     SetParticle(true);
                     StartCoroutine(YMakeCoffee(time, coffee));
                 }

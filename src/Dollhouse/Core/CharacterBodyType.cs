@@ -1,0 +1,11 @@
+namespace Dollhouse.Core
+{
+    public enum CharacterBodyType
+    {
+        Adult,
+        Baby,
+        Child,
+        Teenager,
+        ChildSocket,
+    }
+}

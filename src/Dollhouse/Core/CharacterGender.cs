@@ -1,0 +1,8 @@
+namespace Dollhouse.Core
+{
+    public enum CharacterGender
+    {
+        Male,
+        Female,
+    }
+}

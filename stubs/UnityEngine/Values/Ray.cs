@@ -1,0 +1,25 @@
+// Stand-in for UnityEngine's Ray (not Unity): an origin and a normalized direction.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Ray
+    {
+        [SerializeField] Vector3 m_Origin;
+        [SerializeField] Vector3 m_Direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            m_Origin = origin;
+            m_Direction = direction.normalized;
+        }
+
+        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+
+        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
+
+        public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
+    }
+}
