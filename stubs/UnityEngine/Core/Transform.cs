@@ -94,16 +94,12 @@ namespace UnityEngine
             return p;
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             if (parentT != null)
                 p = parentT.InverseTransformPoint(p);
             return TMath.InverseScale(ls, TMath.Rotate(TMath.Inverse(lr), TMath.Sub(p, lp)));
         }
-
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 
         public Vector3 TransformDirection(Vector3 d) { return TMath.Rotate(rotation, d); }
 
@@ -195,12 +191,6 @@ namespace UnityEngine
                 t = next;
             }
             return t;
-        }
-
-        public void DetachChildren()
-        {
-            while (children.Count > 0)
-                children[0].SetParent(null, true);
         }
 
         List<Transform> Siblings()

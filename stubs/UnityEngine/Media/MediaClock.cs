@@ -23,6 +23,7 @@ namespace StandIn
         {
             Host.AfterLateUpdate += Tick;
             Host.BeforeUpdate += RunQueued;
+            Host.Resetting += Reset;
         }
 
         internal static void Add(IMediaTickable item)

@@ -323,6 +323,14 @@ namespace UnityEngine
             }
         }
 
+        // Instantiate skips the nested arrays (Unity can't serialize those), so the paths are copied here.
+        internal override void StandInCopyFrom(Component source, Func<object, object> remap)
+        {
+            base.StandInCopyFrom(source, remap);
+            paths = ((PolygonCollider2D)source).paths;
+            StandInShapeChanged();
+        }
+
         // The outline of the sprite's rectangle.
         internal override void StandInFitSprite(Bounds sprite)
         {
@@ -411,7 +419,16 @@ namespace UnityEngine
 
         public Rigidbody2D otherRigidbody { get { return standInOtherRigidbody; } }
 
-        public GameObject gameObject { get { return standInCollider != null ? standInCollider.gameObject : null; } }
+        // The incoming object: its body's when it has one, else its collider's.
+        public GameObject gameObject
+        {
+            get
+            {
+                if (standInRigidbody != null)
+                    return standInRigidbody.gameObject;
+                return standInCollider != null ? standInCollider.gameObject : null;
+            }
+        }
 
         public Transform transform
         {
