@@ -565,7 +565,7 @@ public class GPSMapManager : MonoBehaviour {
     {
         float speed = 300f;
 
-        lastPosition = car.transform.position;
+        lastPosition = car.transform.localPosition;
 
         // The path is in local space and starts from where the car stands, because movetopath is
         // off; SetCarOrientation runs every update and GoToSelectedGame at the end.

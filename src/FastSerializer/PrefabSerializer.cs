@@ -344,6 +344,7 @@ namespace FastSerializer
 					reader.IgnoreField ();
 				}
 			}
+			restoreDatas.Add (data);
 			return comp;
 		}
 	}

@@ -36,5 +36,14 @@ namespace Dollhouse.Start
             }
             return clip;
         }
+
+        // Every sprite and clip made so far (the house's ResourcesContainer lists them).
+        public static IEnumerable<Object> All()
+        {
+            foreach (Sprite sprite in sprites.Values)
+                yield return sprite;
+            foreach (AudioClip clip in clips.Values)
+                yield return clip;
+        }
     }
 }

@@ -21,6 +21,7 @@ namespace Dollhouse.Start
         public static DHGameManager Game;
         public static DHSoundManager Sound;
         public static GameObject Canvas;
+        public static GameObject Character;
 
         // The parts of the house, each in a file of its own (House.*.cs); called before the scene wakes.
         static partial void AddDragAndDrop();
@@ -95,7 +96,7 @@ namespace Dollhouse.Start
             Dollhouse.Start.Build.Wake();
         }
 
-        static Camera BuildCamera()
+        internal static Camera BuildCamera()
         {
             GameObject go = Dollhouse.Start.Build.Root("GameCamera");
             go.tag = "MainCamera";
@@ -118,7 +119,7 @@ namespace Dollhouse.Start
             DHRoom room = root.AddComponent<DHRoom>();
             room.RoomTag = new DHGeneralGameManager.RoomInformations { RoomName = info.RoomName };
             room.PreviousRoom = new DHGeneralGameManager.RoomInformations { RoomName = RoomNames[0] };
-            room.backgroundAudioInterpolation = new DHRoom.BackgroundAudioInterpolation { Volume = 1f, soundData = new List<DHRoom.BackgroundAudioInterpolation.AudioInterpolateData> { new DHRoom.BackgroundAudioInterpolation.AudioInterpolateData { clip = Art.Clip(info.RoomName + "Music", 30f), start = 0f, end = 1f } } };
+            room.backgroundAudioInterpolation = new DHRoom.BackgroundAudioInterpolation { Volume = 1f, soundData = new List<DHRoom.BackgroundAudioInterpolation.AudioInterpolateData> { new DHRoom.BackgroundAudioInterpolation.AudioInterpolateData { clip = Art.Clip(info.RoomName + "Music", 30f), start = 0f, end = 0.45f }, new DHRoom.BackgroundAudioInterpolation.AudioInterpolateData { clip = Art.Clip(info.RoomName + "Music2", 30f), start = 0.55f, end = 1f } } };
             info.room = room;
             room.SaveHierarchy = Dollhouse.Start.Build.Child(root, "SaveHierarchy");
 
@@ -138,16 +139,6 @@ namespace Dollhouse.Start
             return room;
         }
 
-        // The main canvas (DontDestroyOnLoad), with the cross-promo screen that Escape closes first.
-        static void BuildCanvas()
-        {
-            Canvas = Dollhouse.Start.Build.Root("UICanvasMainScene");
-            UnityEngine.Canvas canvas = Canvas.AddComponent<UnityEngine.Canvas>();
-            canvas.renderMode = RenderMode.ScreenSpaceOverlay;
-            Zalmera.UICanvasMainScene main = Canvas.AddComponent<Zalmera.UICanvasMainScene>();
-            GameObject screen = new GameObject("ScreenCrossPromo", typeof(RectTransform));
-            screen.transform.SetParent(Canvas.transform, false);
-            main.screenCrossPromo = screen.AddComponent<Zalmera.UIScreenCrossPromo>();
-        }
+        // The main canvas: built in House.Services.cs.
     }
 }

@@ -19,7 +19,7 @@ namespace Dollhouse.Start
 
     public static class Game
     {
-        public static readonly string[] Scenes = { "Loading", "framework" };
+        public static readonly string[] Scenes = { "Loading", "framework", "CharacterBuilder", "GPSMap", "CarMap" };
 
         // The project's settings (physics and sorting layers, identifier), the scenes and the resources.
         public static void Setup()
@@ -33,6 +33,9 @@ namespace Dollhouse.Start
 
             Host.RegisterScene(0, Scenes[0], LoadingScene.Build);
             Host.RegisterScene(1, Scenes[1], HouseScene.Build);
+            Host.RegisterScene(2, Scenes[2], BuilderScene.Build);
+            Host.RegisterScene(3, Scenes[3], MapScenes.BuildGpsMap);
+            Host.RegisterScene(4, Scenes[4], MapScenes.BuildCarMap);
             LoadingScene.RegisterResources();
         }
 

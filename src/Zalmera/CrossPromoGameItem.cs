@@ -88,6 +88,7 @@ namespace Zalmera
 				gamesIDData.bundleID = Utils.GetString(saveObj, GamesIDKeys.KEY_BUNDLE_ID.ToString(), string.Empty);
 				gamesIDData.interstitialList = Utils.GetString(saveObj, GamesIDKeys.KEY_INTERSTITIAL_LIST.ToString(), string.Empty);
 				gamesIDData.updatedAt = Utils.GetString(saveObj, GamesIDKeys.KEY_GID_UPDATED_AT.ToString(), string.Empty);
+				gamesIDData.isInstalled = Utils.GetBool(saveObj, GamesIDKeys.KEY_IS_INSTALLED.ToString(), false);
 			}
 		}
 
@@ -113,6 +114,7 @@ namespace Zalmera
 			gamesIDData.bundleID = cm.gamesIDData.bundleID;
 			gamesIDData.interstitialList = cm.gamesIDData.interstitialList;
 			gamesIDData.updatedAt = cm.gamesIDData.updatedAt;
+			gamesIDData.isInstalled = cm.gamesIDData.isInstalled;
 		}
 
 		public void SaveData(string uniqueID)

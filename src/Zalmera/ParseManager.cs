@@ -230,8 +230,8 @@ namespace Zalmera
         }
 
         /// <summary>
-        /// Called directly inside the ContinueWith callbacks, not queued through EventProcessor
-        /// like the success paths, so the cache load and the result callback run there.
+        /// Queued through EventProcessor from the ContinueWith callbacks, like the success paths,
+        /// so the cache load and the result callback run on the main thread.
         /// SERVER_ERROR is reported only when the cache is non-empty.
         /// </summary>
         void OnError()
@@ -306,7 +306,7 @@ namespace Zalmera
 					if (te.IsFaulted || te.IsCanceled)
 					{
 						print("### PARSE MANAGER: Error registering user to games table: " + te.Exception.GetBaseException());
-						OnError();
+						EventProcessor.instance.QueueEvent(OnError);
 					}
 					else
 					{
@@ -344,7 +344,7 @@ namespace Zalmera
 					if (te.IsFaulted || te.IsCanceled)
 					{
 						print("### PARSE MANAGER: Error updating user in games table: " + te.Exception.GetBaseException());
-						OnError();
+						EventProcessor.instance.QueueEvent(OnError);
 					}
 					else
 					{
@@ -378,7 +378,7 @@ namespace Zalmera
 					if (tGames.IsFaulted || tGames.IsCanceled)
 					{
 						print("### PARSE MANAGER: Error getting games table: " + tGames.Exception.GetBaseException());
-						OnError();
+						EventProcessor.instance.QueueEvent(OnError);
 					}
 					else
 					{
@@ -448,7 +448,7 @@ namespace Zalmera
 					{
 						// Unlike the other failure paths this one logs nothing itself; OnError
 						// then falls back to the cache.
-						OnError();
+						EventProcessor.instance.QueueEvent(OnError);
 					}
 					else
 					{

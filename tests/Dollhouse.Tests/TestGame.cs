@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using Dollhouse.Core;
 using Dollhouse.Start;
 using StandIn;
@@ -16,10 +18,37 @@ namespace Dollhouse.Tests
         // A fresh engine and data folder; the start's scenes registered.
         public static void Setup(string data = null)
         {
+            // The game keeps the shared folder it found while that folder exists: the last test's goes.
+            if (Data != null && Data != data && Directory.Exists(Data))
+                Directory.Delete(Data, true);
             Data = data ?? Path.Combine(Path.GetTempPath(), "dollhouse-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("STANDIN_DATA", Data);
             Host.Reset();
+            FreshStatics();
+            // As in a new process, the game's statics that outlive its scenes start afresh: the save folder, the sharing
+            // (with the save handlers of the last test's objects), the first load.
+            typeof(DHGameManager).GetField("sharedFolder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            DHSharing.Instance = null;
+            typeof(DHSharing).GetField("firstLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(DHSharing.Instance, false);
             Game.Setup();
+        }
+
+        // Each test is a new start of the program: the game's static registries and tables begin empty.
+        static void FreshStatics()
+        {
+            DHSharing.Instance = null;
+            // The serializers listen to the sharing: made anew with it (SerializationTypes.Startup sets them up when empty).
+            ((IDictionary)typeof(FastSerializer.SerializationTypes).GetField("IDToSerializationHandlers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+            foreach (Type type in typeof(DHGameManager).Assembly.GetTypes())
+                if (type.Namespace != null && type.Namespace.StartsWith("Dollhouse") && !type.ContainsGenericParameters)
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        object value = field.IsLiteral ? null : field.GetValue(null);
+                        if (value is IDictionary)
+                            ((IDictionary)value).Clear();
+                        else if (value is IList && !((IList)value).IsFixedSize)
+                            ((IList)value).Clear();
+                    }
         }
 
         // From scene 0 to the started house: the loading screen, the house, the start delay.

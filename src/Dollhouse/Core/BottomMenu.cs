@@ -239,7 +239,7 @@ namespace Dollhouse.Core
 			{
 			foreach (GameObject g in menuObjects[currentMenuGroup])
 				{
-					if (g.transform.parent != objects)
+					if (g.transform.parent != objects.transform)
 					{
 						AddObjectToCurrentMenu(g, true, false);
 					}

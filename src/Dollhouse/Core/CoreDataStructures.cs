@@ -99,6 +99,7 @@ namespace Dollhouse.Core
             if (identifier != null)
             {
                 rComp.ObjectID = identifier.ID;
+                rComp.typeID = FastSerializer.SerializationTypes.HashType(component.GetType());
                 rComp.target = component;
             }
 
@@ -181,7 +182,7 @@ namespace Dollhouse.Core
         {
             RGameObject rGameObject = new RGameObject();
 
-            rGameObject.target = gameObject;
+            rGameObject.Target = gameObject;
 
             return rGameObject;
         }

@@ -13,37 +13,44 @@ namespace Dollhouse.Core
 		public bool isIn;
 		void Start ()
 		{
+			DHDraggableObject draggable = GetComponent<DHDraggableObject> ();
+			draggable.OnPointerDrag += HandleDrag;
+			draggable.OnOverSocketEnter += HandleSocketEnter;
+			draggable.OnOverSocketExit += HandleSocketExit;
+			draggable.OnOverSocketUp += HandleSocketUp;
+			draggable.OnOverSocketDrag += HandleSocketDrag;
+			draggable.OnGroundPlaced += HandleGround;
 		}
 
-		private void HandleDrag ()
+		private void HandleDrag (object sender, Vector2 position)
 		{
 			print ("drag");
 		}
 
-		private void HandleSocketEnter (DHSocket socket)
+		private void HandleSocketEnter (object sender, DHSocket socket)
 		{
 			print ("socket enter " + socket.name);
 
 		}
 
-		private void HandleSocketExit (DHSocket socket)
+		private void HandleSocketExit (object sender, DHSocket socket)
 		{
 			print ("socket exit " + socket.name);
 
 		}
 
-		private void HandleSocketUp (DHSocket socket)
+		private void HandleSocketUp (object sender, DHSocket socket)
 		{
 			print ("socket up " + socket.name);
 			isIn = true;
 		}
 
-		private void HandleSocketDrag (DHSocket socket)
+		private void HandleSocketDrag (object sender, DHSocket socket)
 		{
 			print ("socket drag " + socket.name);
 		}
 
-		private void HandleGround (Collider2D collider)
+		private void HandleGround (object sender, Collider2D collider)
 		{
 		}
 

@@ -317,6 +317,7 @@ namespace Dollhouse.Core
                 if (text) text.text = string.Empty;
                 return;
             }
+            emotions.mouthSpriteSetID = mouthSpritesList[index].name;
             emotions.datas = new List<DHEEmotions.EmotionData>();
             for (int n = 0; n < mouthSpritesList[index].sprite.Count; n+=2)
             {
@@ -859,12 +860,14 @@ namespace Dollhouse.Core
             character = Instantiate(characters[currentCharacter]);
             character.gameObject.SetActive(false);
             character.editSession = true;
-            emotions = character.GetComponentInChildren<DHEEmotions>();
+            emotions = character.GetComponentInChildren<DHEEmotions>(true);
             updateall = false;
             index = (int)character.gender;
             CharacterGenderEnumeratorChanged(index, characterGenderEnumerator.targetObject);
+            characterGenderEnumerator.SetCurrentIndex(index);
             index = (int)character.bodyType;
             CharacterTypeEnumeratorChanged(index, characterTypeEnumerator.targetObject);
+            characterTypeEnumerator.SetCurrentIndex(index);
             updateall = true;
 			UpdateAll();
             Destroy(character.gameObject);

@@ -137,7 +137,7 @@ public class DHClickableObject : IRequireOrderAndLayerUpdate, IInput
 		if (this.pointerUpSound != null)
 		{
 			DHAudioController dhaudioController = ManagerSingleton<DHSoundManager>.Instance.Get(this.pointerUpSound, this.pointerUpSoundvolume, 0f, false, false, null, 1f);
-			if (!ManagerSingleton<DHSoundManager>.Instance.IsControllerWithIDPlaying(this.pointerDownSound, this.pUpID))
+			if (!ManagerSingleton<DHSoundManager>.Instance.IsControllerWithIDPlaying(this.pointerUpSound, this.pUpID))
 			{
 				dhaudioController.is3D = true;
 				dhaudioController.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, MonoSingleton<DHCameraBounds>.Instance.transform.position.z);

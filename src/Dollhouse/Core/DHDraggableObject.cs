@@ -366,13 +366,13 @@ namespace Dollhouse.Core
 
 		public void ResetToInitialPosition()
 		{
-			transform.position = new Vector3(startXPos, startYPos, transform.position.y);
+			transform.position = new Vector3(startXPos, startYPos, transform.position.z);
 			BeginDrop();
 		}
 
 		public void ResetToInitialPosition(bool drop)
 		{
-			transform.position = new Vector3(startXPos, startYPos, transform.position.y);
+			transform.position = new Vector3(startXPos, startYPos, transform.position.z);
 			if (drop)
 			{
 				BeginDrop();
@@ -463,7 +463,7 @@ namespace Dollhouse.Core
 
 		void OnCollisionEnter2D(Collision2D placementCollision)
 		{
-			if (_currentSocketParent != null && OnGroundDroped != null)
+			if (_currentSocketParent == null && OnGroundDroped != null)
 			{
 				OnGroundDroped(this, placementCollision);
 			}
@@ -1172,7 +1172,7 @@ namespace Dollhouse.Core
 					if (!navigator.ignoreAutomaticRoomChange)
 					{
 						float lastRoomX = MonoSingleton<DHCameraBounds>.Instance.transform.position.x;
-						navigator.ChangeRoom(false);
+						navigator.ChangeRoom(false, true);
 						WorldPosition = new Vector2(x + (MonoSingleton<DHCameraBounds>.Instance.transform.position.x - lastRoomX), y);
 					}
 					timeOverNavigator = 0;

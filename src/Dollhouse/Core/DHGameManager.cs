@@ -365,8 +365,8 @@ namespace Dollhouse.Core
                 {
                     if (lastTime <= Time.time)
                     {
-                        lastTime = Time.time + delayBetwenCalls;
                         Called(this);
+                        lastTime = Time.time + delayBetwenCalls;
                     }
                 }
             }

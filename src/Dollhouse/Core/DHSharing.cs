@@ -83,6 +83,8 @@ namespace Dollhouse.Core
 		}
 
 		private bool firstLoad = false;
+		// The game manager whose scene got the game state: a scene made anew (the house after the character builder) loads it again.
+		private object loadedFor;
 		private bool beforeSave = false;
 
 		public StaticSaves staticSaves = new StaticSaves ();
@@ -344,10 +346,11 @@ namespace Dollhouse.Core
 			} else {
 				try {
 					var t = Time.realtimeSinceStartup;
-					if (!firstLoad) {
+					if (!firstLoad || loadedFor != sender) {
 						LoadStatics ();
 						LoadGameState ();
 						firstLoad = true;
+						loadedFor = sender;
 					}
 
 					if (DHGameManager.Instance.enableSharing) {
@@ -654,6 +657,7 @@ namespace Dollhouse.Core
 				System.Threading.Thread.Sleep (150);
 			}
 
+			try {
 			beforeSave = true;
 			if (onBeforeSave != null) {
 				onBeforeSave ();
@@ -688,12 +692,13 @@ namespace Dollhouse.Core
 				tempFile.Move ();
 			}
 
-			Unlock();
-
 			temp = null;
 			System.GC.Collect ();
 
 			Debug.Log ("Save:" + (Time.realtimeSinceStartup - t));
+			} finally {
+				Unlock();
+			}
 		}
 		
 		public void DeleteAllSavesOfGames ()

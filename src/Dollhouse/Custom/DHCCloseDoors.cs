@@ -31,6 +31,7 @@ namespace Dollhouse.Custom
 
 			currDoor = door.GetTarget<DHEDoor>();
 			currDoor.onClosing += HandleClosing;
+			currDoor.onOpening += HandleOpening;
 
 			curDoors = new DHEDoor[doors.Length];
 			for (int i = 0; i < curDoors.Length; i++) {

@@ -159,6 +159,7 @@ namespace Dollhouse.Custom {
 				character = draggable.GetComponent<DHECharacterController> ();
 				if (null != character) {
 					character.OnBecameVisible += HandleBecomeVisible;
+					character.OnBecameInvisible += HandleBecameInvisible;
 				}
 			}
 		}
@@ -169,6 +170,7 @@ namespace Dollhouse.Custom {
 		private void RemoveCharacter () {
 			if (null != character && GetComponentInChildren<DHECharacterController> () != character) {
 				character.OnBecameVisible -= HandleBecomeVisible;
+				character.OnBecameInvisible -= HandleBecameInvisible;
 				character = null;
 			}
 		}

@@ -195,6 +195,7 @@ namespace Dollhouse.Custom
             if (snap)
             {
                 snap = false;
+                DHSharing.Instance.onBeforeSave += HandleBeforeSave;
             }
         }
 

@@ -16,6 +16,7 @@ namespace Dollhouse.Extensions
             socket = null;
             FillFromCildren<DHSocket>(ref socket);
             this.socket.OnBeforeReceivedObject += this.HandleRecieve; 
+            this.socket.OnRemovedObject += this.HandleRemove;
         }
 
         private void HandleRecieve(object sender, DHDraggableObject dho)
@@ -33,6 +34,7 @@ namespace Dollhouse.Extensions
             if (this.socket != null)
             {
                 this.socket.OnBeforeReceivedObject -= this.HandleRecieve; 
+                this.socket.OnRemovedObject -= this.HandleRemove;
             }
         }
 

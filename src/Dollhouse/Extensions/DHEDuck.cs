@@ -20,6 +20,7 @@ namespace Dollhouse.Extensions
             switcher.OnPointerDown += HandleSwitcher;
             duck.OnOverSocketRecieve += HandleSocketEnter;
             duck.OnRemovedFromSocket += HandleRemovedFromSocket;
+            duck.OnOverSocketExit += HandleSocketExit;
             duck.OnPointerDown += HandleDuckMouseDown;
             duckSoundAc = DHSoundManager.Instance.AllocForCustomUse(duckSound, false, false);
             duckSoundAc.Loop = true;

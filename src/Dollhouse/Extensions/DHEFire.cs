@@ -61,7 +61,7 @@ namespace Dollhouse.Extensions
 
 			if (fireHealth > 0)
 			{
-				YFireUp();
+				StartCoroutine(YFireUp());
 			}
 		}
 		

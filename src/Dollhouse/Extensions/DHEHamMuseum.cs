@@ -1,7 +1,8 @@
 /*
- * Lets a food item go back onto its stand socket only after it has been eaten from. Any state
- * change that leaves the food item's state below 5 sets hasBeenEaten. CanBePlacedBack answers the
- * draggable's socket query, and dropping the item on the trashCan socket clears the flag.
+ * Keeps a food item off its stand socket once it has been eaten from. Any state change that
+ * leaves the food item's state below 5 sets hasBeenEaten. CanBePlacedBack is the draggable's
+ * socket ignore check (true ignores the socket), and dropping the item on the trashCan socket
+ * clears the flag.
  */
 using Dollhouse.Core;
 using UnityEngine;

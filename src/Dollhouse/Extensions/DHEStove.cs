@@ -62,6 +62,7 @@ namespace Dollhouse.Extensions
         void Start()
         {
             stoveCont.OnReceivedObject += HandleStoveReceive;
+            stoveCont.OnRemovedObject += HandleStoveRemoved;
         }
 
         void HandleStoveReceive(object sender, DHDraggableObject dho)
@@ -85,9 +86,9 @@ namespace Dollhouse.Extensions
             {
                 dho.GetComponentInChildren<DHEEgg>().StopAllCoroutines();
             }
-            if (stoveCont.GetComponentInChildren<DHECookingFoodItem>() != null)
+            if (dho.GetComponentInChildren<DHECookingFoodItem>() != null)
             {
-                stoveCont.GetComponentInChildren<DHECookingFoodItem>().CancelInvoke();
+                dho.GetComponentInChildren<DHECookingFoodItem>().CancelInvoke();
             }
         }
     }

@@ -44,6 +44,7 @@ namespace Dollhouse.Extensions
         void Start()
         {
             dho = GetObject<DHDraggableObject>();
+            dho.OnEndResetRotation += HandleResize;
             aud = ManagerSingleton<DHSoundManager>.Instance.AllocForCustomUse(brushSound, true, false, null);
             if (aud != null)
             {

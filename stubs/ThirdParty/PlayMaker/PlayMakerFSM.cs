@@ -74,7 +74,9 @@ public class PlayMakerFSM : MonoBehaviour
 
     internal override string StandInDescribe()
     {
-        return "fsm " + Fsm.Name + ": " + (Fsm.Started ? Fsm.ActiveStateName : "(stopped)");
+        var variables = new System.Collections.Generic.List<string>();
+        foreach (NamedVariable v in Fsm.Variables.All()) variables.Add(v.Name + "=" + v);
+        return "fsm " + Fsm.Name + ": " + (Fsm.Started ? Fsm.ActiveStateName : "(stopped)") + (variables.Count == 0 ? "" : " {" + string.Join(", ", variables) + "}");
     }
 }
 

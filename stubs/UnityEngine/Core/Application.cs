@@ -52,9 +52,10 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
+        // A device without a connection while the environment variable STANDIN_OFFLINE is set.
         public static NetworkReachability internetReachability
         {
-            get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
+            get { return string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("STANDIN_OFFLINE")) ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
         }
 
         public static void Quit() { StandIn.Host.quitRequested = true; }

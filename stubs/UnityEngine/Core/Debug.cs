@@ -43,7 +43,7 @@ namespace UnityEngine
 
         public static void LogWarning(object message, Object context) { LogWarning(message); }
 
-        public static void LogError(object message) { Write(Text(message), "", LogType.Error); }
+        public static void LogError(object message) { Write(Text(message), new System.Diagnostics.StackTrace(1).ToString(), LogType.Error); }
 
         public static void LogError(object message, Object context) { LogError(message); }
 

@@ -101,7 +101,8 @@ namespace StandIn
                     verts.Add(A(p));
                 try
                 {
-                    list.Add(new PolygonShape(verts, 0f) { Radius = radius });
+                    // a density, so that Aether computes the centroid its separating-axis search starts from
+                    list.Add(new PolygonShape(verts, 1f) { Radius = radius });
                 }
                 catch (Exception)
                 {

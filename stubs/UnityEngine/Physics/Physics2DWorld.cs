@@ -327,6 +327,9 @@ namespace StandIn
                 return;
             if (e1.C.isTrigger || e2.C.isTrigger)
             {
+                // as for solids, one side must be dynamic (or a kinematic body with full contacts)
+                if (!e1.Dynamic && !e2.Dynamic && !FullKinematic(e1) && !FullKinematic(e2))
+                    return;
                 if (!Geo2D.Overlap(e1.Geo, e2.Geo))
                     return;
                 bool order = e1.C.GetInstanceID() < e2.C.GetInstanceID();

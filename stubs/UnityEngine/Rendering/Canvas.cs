@@ -378,6 +378,10 @@ namespace UnityEngine
 
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
+            // A rect scaled to nothing covers no screen point.
+            Vector3 s = rect.lossyScale;
+            if (s.x == 0f || s.y == 0f)
+                return false;
             Vector2 p;
             if (!ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out p))
                 return false;

@@ -137,6 +137,7 @@ namespace Dollhouse.Custom.Cinema
 			ps = instPart.ParticleSystem;
 		 	ps.Stop();
 			DHSharing.Instance.onBeforeSave += HandleBeforeSave;
+			InvokeRepeating("HandleMenu", 1f, 1f);
 		}
 
 		void HandleBeforeSave()

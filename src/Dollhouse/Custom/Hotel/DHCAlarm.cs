@@ -14,7 +14,7 @@ namespace Dollhouse.Custom.Hotel
 
         void Start()
         {
-            anim = this.GetObject<Animator>();
+            anim = this.GetComponent<Animator>();
         }
         protected override void OnPointerUp(object sender, Vector2 position)
         {

@@ -31,6 +31,7 @@ namespace Dollhouse.Custom.Hotel
             sprites = GetComponentInChildren<DHSprites>();
             dragPoint.OnPointerHold += this.HandleHold;
             dragPoint.OnPointerUp += this.HandleUp;
+            dragPoint.OnPointerDown += this.HandleDown;
             clickPoint.OnPointerUp += this.HandleClick;
             foreach (Collider2D child in targets.GetComponentsInChildren<Collider2D>())
                 child.usedByEffector = true;
@@ -59,7 +60,7 @@ namespace Dollhouse.Custom.Hotel
             if (aud != null)
                 aud.Stop();
         }
-        void HandleDown(object sender)
+        void HandleDown(object sender, Vector2 position)
         {
             aud = DHSoundManager.Instance.Play(moveSound, 1f, 0, true);
 

@@ -324,7 +324,7 @@ namespace Dollhouse.Custom.Hotel
         void ElevatorClose(string scriptname)
         {
             canHide = false;
-            CancelInvoke("Reset");
+            CancelInvoke("ResetElevator");
             button1.SetCollider(false);
             button2.SetCollider(false);
             canPress = false;
@@ -336,7 +336,7 @@ namespace Dollhouse.Custom.Hotel
             }
 
             Invoke(scriptname, 1.5f);
-            Invoke("Reset", 2f);
+            Invoke("ResetElevator", 2f);
         }
         void Elevator2Opening()
         {
@@ -398,7 +398,7 @@ namespace Dollhouse.Custom.Hotel
                 door.Open(true);
             }
 
-            Invoke("Reset", 5f);
+            Invoke("ResetElevator", 5f);
         }
 
         void ResetElevator()

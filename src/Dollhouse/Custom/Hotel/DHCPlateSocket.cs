@@ -12,6 +12,8 @@ namespace Dollhouse.Custom.Hotel
         {
             socket = GetComponent<DHSocket>();
             socket.draggableIgnoreInterogations += IgnoreDraggable;
+            socket.OnReceivedObject += HandleRecieve;
+            socket.OnRemovedObject += HandleRemove;
         }
 
         private void HandleRecieve(object sender, DHDraggableObject dho)
@@ -54,6 +56,8 @@ namespace Dollhouse.Custom.Hotel
             if (socket != null)
             {
                 socket.draggableIgnoreInterogations -= IgnoreDraggable;
+                socket.OnReceivedObject -= HandleRecieve;
+                socket.OnRemovedObject -= HandleRemove;
             }
         }
 

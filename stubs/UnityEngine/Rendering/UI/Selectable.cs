@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's Selectable, Button, Toggle, Slider, InputField and Dropdown (not Unity): their state and events; taps arrive from the EventSystem.
+// Stand-in for UnityEngine.UI's Selectable, Button, Toggle, Slider, InputField and Dropdown (not Unity): their state and events; taps arrive from the EventSystem, typed keys edit the selected InputField.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -196,6 +196,43 @@ namespace UnityEngine.UI
 
         public void ActivateInputField() { }
         public void DeactivateInputField() { }
+
+        // Selecting the field selects all its text, so the first key typed replaces it.
+        private bool m_StandInAllSelected;
+
+        public override void Select()
+        {
+            base.Select();
+            m_StandInAllSelected = true;
+        }
+
+        // Keys typed while the field is selected edit its text: letters, digits and Space add a character,
+        // Backspace takes the last one away, Return ends the edit (onEndEdit) and deselects it.
+        void Update()
+        {
+            EventSystem es = EventSystem.current;
+            if (m_ReadOnly || !IsInteractable() || es == null || es.currentSelectedGameObject != gameObject)
+                return;
+            foreach (KeyCode key in Enum.GetValues(typeof(KeyCode)))
+            {
+                if (!Input.GetKeyDown(key))
+                    continue;
+                string kept = m_StandInAllSelected ? "" : m_Text;
+                if (key == KeyCode.Return)
+                {
+                    es.SetSelectedGameObject(null);
+                    m_OnEndEdit.Invoke(m_Text);
+                    return;
+                }
+                if (key == KeyCode.Backspace)
+                    text = kept.Length > 0 ? kept.Substring(0, kept.Length - 1) : kept;
+                else if (key == KeyCode.Space || key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9 || key >= KeyCode.A && key <= KeyCode.Z)
+                    text = kept + (char)key;
+                else
+                    continue;
+                m_StandInAllSelected = false;
+            }
+        }
 
         internal override string StandInDescribe()
         {
