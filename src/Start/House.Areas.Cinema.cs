@@ -45,7 +45,6 @@ namespace Dollhouse.Start
             machine.screen = Dollhouse.Start.Build.Sprite(Dollhouse.Start.Build.Child(machine.gameObject, "Screen", 0f, 0.4f), "Film1", 80, 40);
             machine.screens = new[] { Art.Sprite("Film1"), Art.Sprite("Film2") };
             machine.thumbnails = new[] { new Texture2D(4, 4), new Texture2D(4, 4) };
-            machine.urls = new[] { "Film1", "Film2" };
             machine.leftButton = Tappable<DHClickableObject>(machine.gameObject, "Left", -0.9f, -0.3f, 0.4f, 0.4f);
             machine.rightButton = Tappable<DHClickableObject>(machine.gameObject, "Right", 0.9f, -0.3f, 0.4f, 0.4f);
             machine.ticketPlace = machine.spawnPlace = Dollhouse.Start.Build.Child(machine.gameObject, "TicketSlot", 0f, -1f).transform;
@@ -54,6 +53,7 @@ namespace Dollhouse.Start
             printer.spawnTarget = machine.ticketPlace;
             Draggable(Dollhouse.Start.Build.Child(printer.gameObject, "Pool"), "Ticket", 0f, 0f, TicketTag, 11101, 0.4f, 0.2f);
             machine.spawnSound = Art.Clip("TicketPrint", 1f);
+
             // The film shown is the cinema screen's thumbnail: a video player on a mesh, with the video service.
             GameObject screen = Dollhouse.Start.Build.Child(room, "VideoScreen", 9f, 7f);
             screen.transform.localScale = new Vector3(4f, 2.25f, 1f);

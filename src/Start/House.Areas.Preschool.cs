@@ -15,7 +15,9 @@ namespace Dollhouse.Start
         public static void AddPreschool(GameObject room)
         {
             // The clock starts and stops its hands when tapped.
-            Animated(Tappable<DHCPreschoolClocks>(room, "WallClock", 13f, 6f, 0.8f, 0.8f).gameObject, "Default", "Tick").GetComponent<DHCPreschoolClocks>().animationName = "Tick";
+            DHCPreschoolClocks clock = Tappable<DHCPreschoolClocks>(room, "WallClock", 13f, 6f, 0.8f, 0.8f);
+            Animated(clock.gameObject, "Default", "Tick");
+            clock.animationName = "Tick";
 
             // On click: the night lamp steps through its sprites.
             DHCHomeOnClickSprite lamp = Tappable<DHCHomeOnClickSprite>(room, "NightLamp", 13f, 3f, 0.6f, 0.8f);
@@ -34,9 +36,9 @@ namespace Dollhouse.Start
             fruit.TimeBetweenSpawnsStart = fruit.TimeBetweenSpawnsEnd = 1f;
             spawner.AddComponent<DHCHomeOnSpawnSorting>();
 
-            // The wardrobe: its shelf opens with the outer door, and closing that door closes the inner one too.
+            // The wardrobe: its inside (its collider) opens with the outer door, and closing that door closes the inner one.
             GameObject wardrobe = Dollhouse.Start.Build.Child(room, "Wardrobe", 22f, 4f);
-            Dollhouse.Start.Build.Box(wardrobe, 2f, 2f, PhysicsLayer.L_INTERACTIVE(), true).enabled = false;
+            Dollhouse.Start.Build.Box(wardrobe, 2f, 2f, 0, true).enabled = false;
             DHCCloseDoors closer = wardrobe.AddComponent<DHCCloseDoors>();
             closer.door = Door(wardrobe, "OuterDoor", -0.5f, 11302);
             closer.doors = new RComponent[] { Door(wardrobe, "InnerDoor", 0.7f, 11303) };

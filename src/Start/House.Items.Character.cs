@@ -60,8 +60,8 @@ namespace Dollhouse.Start
         // hat in its hat socket, which shows the hat as worn for a standing or a sitting dog.
         static void AddPet(GameObject room)
         {
-            Socket(room, "PetBed", "Default\\CharSleepAreaLeft", 21.9f, 2.3f, 1.2f, 0.5f);
-            DHSocket cushion = Socket(room, "PetCushion", PetSitTag, 23.2f, 2.3f, 0.8f, 0.5f);
+            Socket(room, "PetBed", "Default\\CharSleepAreaLeft", 21.7f, 2.3f, 0.9f, 0.5f);
+            DHSocket cushion = Socket(room, "PetCushion", PetSitTag, 22.9f, 2.3f, 0.6f, 0.5f);
 
             DHDraggableObject draggable = Draggable(cushion.gameObject, "Dog", 0f, 0.3f, 1f, 0.8f, new[] { PetSitTag, "Default\\CharSleepAreaLeft" });
             GameObject dog = draggable.gameObject;

@@ -225,13 +225,13 @@ namespace Dollhouse.Start
         // A door that opens on a tap, a cupboard that toggles its animation, and two blocks that stack.
         static void AddGeneric(GameObject room)
         {
-            DHClickableObject door = Clickable(room, "Door", 21.9f, 7.5f, 1f, 2f);
+            DHClickableObject door = Clickable(room, "Door", 21.8f, 7.5f, 1f, 2f);
             Animate(door.gameObject, "close1", "open1");
             DHEDoor opens = door.gameObject.AddComponent<DHEDoor>();
             opens.openSound = Art.Clip("DoorOpen", 0.5f);
             opens.closeSound = Art.Clip("DoorClose", 0.5f);
 
-            DHClickableObject cupboard = Clickable(room, "Cupboard", 23.2f, 7.5f, 0.8f, 1f);
+            DHClickableObject cupboard = Clickable(room, "Cupboard", 22.9f, 7.5f, 0.6f, 1f);
             Animate(cupboard.gameObject, "Closed", "Open", "Close");
             DHEToggleAnimation toggle = cupboard.gameObject.AddComponent<DHEToggleAnimation>();
             toggle.AnimationName1 = "Open";

@@ -1,6 +1,6 @@
 // The household items (Dollhouse/Extensions): one object of each kind, wired as their code reads them. They stand
-// in the Kitchen (local x 11..23): loose items on its floor and on two shelves at the left, the fixed ones (stove,
-// cassette player, fireplace, pot, pet bed...) at the right; the character gets her emotions from here.
+// in the Kitchen (local x 11..23): loose items on its floor and on three shelves at the left, the fixed ones (stove,
+// cassette player, fireplace, pot, pet bed...) at the right; the character gets her emotions here.
 using Dollhouse.Core;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -19,10 +19,11 @@ namespace Dollhouse.Start
     static partial class HouseItems
     {
         public const string Mouth = "DefaultHover\\CharMouth";
-        static int nextId = 91100;
+        static int nextId;
 
         public static void Add()
         {
+            nextId = 91100;
             GameObject kitchen = HouseScene.Rooms["Kitchen"].SaveHierarchy;
             Shelf(kitchen, "ShelfLow", 15.6f, 4f, 4.4f);
             Shelf(kitchen, "ShelfMiddle", 15.6f, 5.6f, 4.4f);

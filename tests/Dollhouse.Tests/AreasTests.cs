@@ -148,7 +148,7 @@ namespace Dollhouse.Tests
         }
 
         [Fact]
-        public void OpeningTheWardrobeOpensItsShelfAndClosingItClosesTheInnerDoor()
+        public void OpeningTheWardrobeOpensItsInsideAndClosingItClosesTheInnerDoor()
         {
             GoTo("Preschool", 1f);
 

@@ -27,7 +27,7 @@ namespace Dollhouse.Tests
         // the repository, where the game is run from).
         static string DataWithStore()
         {
-            string data = Path.Combine(Path.GetTempPath(), "dollhouse-tests", Guid.NewGuid().ToString("N"));
+            string data = Path.Combine(Path.GetTempPath(), "dh-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(data, "parse"));
             foreach (string file in Directory.GetFiles(Path.Combine(Repo(), "src", "Start", "ParseStore"), "*.json"))
                 File.WriteAllText(Path.Combine(data, "parse", Path.GetFileName(file)), File.ReadAllText(file).Replace("file://src/", "file://" + Repo() + "/src/"));

@@ -18,25 +18,22 @@ namespace Dollhouse.Tests
         // A fresh engine and data folder; the start's scenes registered.
         public static void Setup(string data = null)
         {
-            // The game keeps the shared folder it found while that folder exists: the last test's goes.
             if (Data != null && Data != data && Directory.Exists(Data))
                 Directory.Delete(Data, true);
-            Data = data ?? Path.Combine(Path.GetTempPath(), "dollhouse-tests", Guid.NewGuid().ToString("N"));
+            Data = data ?? Path.Combine(Path.GetTempPath(), "dh-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("STANDIN_DATA", Data);
             Host.Reset();
             FreshStatics();
-            // As in a new process, the game's statics that outlive its scenes start afresh: the save folder, the sharing
-            // (with the save handlers of the last test's objects), the first load.
-            typeof(DHGameManager).GetField("sharedFolder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            DHSharing.Instance = null;
-            typeof(DHSharing).GetField("firstLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(DHSharing.Instance, false);
             Game.Setup();
         }
 
-        // Each test is a new start of the program: the game's static registries and tables begin empty.
+        // Each test is a new start of the program: the game's statics that outlive its scenes start afresh (the save
+        // folder, the sharing with its first load, the registries and tables).
         static void FreshStatics()
         {
+            typeof(DHGameManager).GetField("sharedFolder", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             DHSharing.Instance = null;
+            typeof(DHSharing).GetField("firstLoad", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DHSharing.Instance, false);
             // The serializers listen to the sharing: made anew with it (SerializationTypes.Startup sets them up when empty).
             ((IDictionary)typeof(FastSerializer.SerializationTypes).GetField("IDToSerializationHandlers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
             foreach (Type type in typeof(DHGameManager).Assembly.GetTypes())

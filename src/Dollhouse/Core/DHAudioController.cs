@@ -19,7 +19,7 @@ namespace Dollhouse.Core
 
         private static int lastPlayID;
 
-        public AudioSource source;
+        private AudioSource audioSource;
 
         public bool _canBeUsed = true;
 
@@ -39,13 +39,19 @@ namespace Dollhouse.Core
         {
             get
             {
-                if (null == this.source)
+                if (null == this.audioSource)
                 {
-                    this.source = GetComponent<AudioSource>();
+                    this.audioSource = GetComponent<AudioSource>();
                 }
 
-                return this.source;
+                return this.audioSource;
             }
+        }
+
+        public AudioSource source
+        {
+            get { return this.Source; }
+            set { this.audioSource = value; }
         }
 
         public int PlayID { get; private set; }
