@@ -45,6 +45,19 @@ namespace Dollhouse.Start
             return box;
         }
 
+        // A UI rectangle at (x, y) from its parent's centre, with an image when a sprite is named.
+        public static RectTransform Ui(GameObject parent, string name, float x, float y, float width, float height, string sprite)
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform, false);
+            RectTransform rect = (RectTransform)go.transform;
+            rect.sizeDelta = new Vector2(width, height);
+            rect.anchoredPosition = new Vector2(x, y);
+            if (sprite != null)
+                go.AddComponent<UnityEngine.UI.Image>().sprite = Art.Sprite(sprite, (int)Mathf.Max(width, 1f), (int)Mathf.Max(height, 1f));
+            return rect;
+        }
+
         public static void Wake()
         {
             foreach (GameObject go in asleep.ToArray())

@@ -71,7 +71,7 @@ namespace Dollhouse.Start
         {
             GameObject canvas = Dollhouse.Start.Build.Root("BuilderCanvas");
             canvas.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
-            GameObject go = Ui(canvas, "BuilderUI", 0f, 0f, 1280f, 720f, null).gameObject;
+            GameObject go = Dollhouse.Start.Build.Ui(canvas, "BuilderUI", 0f, 0f, 1280f, 720f, null).gameObject;
             DHBuilderUI ui = go.AddComponent<DHBuilderUI>();
             Set(ui, "currentCharacter", 0);
             Set(ui, "selectedCharacterPosition", selected);
@@ -127,36 +127,36 @@ namespace Dollhouse.Start
             for (int i = 0; i < Buttons.Length; i++)
                 Button(go, Buttons[i], 560f, 220f - i * 50f, actions[i]);
             Set(ui, "butSave", go.transform.Find("Save").GetComponent<Button>());
-            Toggle sit = Ui(go, "Sit", 560f, 220f - Buttons.Length * 50f, 120f, 44f, "Sit").gameObject.AddComponent<Toggle>();
+            Toggle sit = Dollhouse.Start.Build.Ui(go, "Sit", 560f, 220f - Buttons.Length * 50f, 120f, 44f, "Sit").gameObject.AddComponent<Toggle>();
             sit.onValueChanged.AddListener(ui.Sit);
 
             InputField nameInput = Input(go, "Name", 0f, 230f);
             nameInput.onEndEdit.AddListener(text => ui.RenameCharacter());
             Set(ui, "nameInput", nameInput);
-            Dropdown origin = Ui(go, "Origin", 260f, 230f, 200f, 44f, "Dropdown").gameObject.AddComponent<Dropdown>();
+            Dropdown origin = Dollhouse.Start.Build.Ui(go, "Origin", 260f, 230f, 200f, 44f, "Dropdown").gameObject.AddComponent<Dropdown>();
             origin.AddOptions(new List<string>(origins));
             origin.onValueChanged.AddListener(value => ui.ChangeOriginGame());
             Set(ui, "originDropdown", origin);
             Set(ui, "loadedText", Label(go, "Loaded", -200f, 280f));
             Set(ui, "unsavedText", Label(go, "Unsaved", 200f, 280f));
-            Set(ui, "txtConsole", Label(Ui(go, "Console", 0f, -300f, 600f, 80f, "Console").gameObject, "Text", 0f, 0f));
+            Set(ui, "txtConsole", Label(Dollhouse.Start.Build.Ui(go, "Console", 0f, -300f, 600f, 80f, "Console").gameObject, "Text", 0f, 0f));
             Text loading = Label(go, "Loading", 0f, 0f);
             loading.text = "Loading...";
             Set(ui, "goLoading", loading.gameObject);
 
             // The clone panel asks for the new name; the delete panel asks to confirm.
-            GameObject clone = Ui(go, "ClonePanel", 0f, 100f, 400f, 160f, "Panel").gameObject;
+            GameObject clone = Dollhouse.Start.Build.Ui(go, "ClonePanel", 0f, 100f, 400f, 160f, "Panel").gameObject;
             Set(ui, "goCloneChar", clone);
             Set(ui, "saveAsNameInput", Input(clone, "CloneName", 0f, 30f));
             Button(clone, "CloneConfirm", 0f, -40f, ui.CloneCharacter);
-            GameObject delete = Ui(go, "DeletePanel", 0f, 100f, 400f, 160f, "Panel").gameObject;
+            GameObject delete = Dollhouse.Start.Build.Ui(go, "DeletePanel", 0f, 100f, 400f, 160f, "Panel").gameObject;
             Set(ui, "goDeletePanel", delete);
             Button(delete, "DeleteConfirm", -100f, -40f, ui.DeleteCharacter);
             Button(delete, "DeleteCancel", 100f, -40f, ui.ToggleDeletePanel);
             Set(ui, "btnDeletePrefab", Button(delete, "DeletePrefab", 0f, 30f, ui.PrefabCharacter));
 
             // The character list, and the template of its items.
-            GameObject list = Ui(go, "CharacterList", 0f, 0f, 500f, 500f, "Panel").gameObject;
+            GameObject list = Dollhouse.Start.Build.Ui(go, "CharacterList", 0f, 0f, 500f, 500f, "Panel").gameObject;
             Set(ui, "charListPanel", list);
             Set(ui, "charListParent", list.transform);
             Set(ui, "templCharListItem", StandIn.Host.Prefab("CharacterListItem", item =>
@@ -168,12 +168,12 @@ namespace Dollhouse.Start
                 foreach (string text in new[] { "Name", "Gender", "Age", "Origin" })
                     Label(item, text, 0f, 0f);
                 foreach (string image in new[] { "Skin", "Hair", "Lips" })
-                    Ui(item, image, 0f, 0f, 20f, 20f, "Swatch");
+                    Dollhouse.Start.Build.Ui(item, image, 0f, 0f, 20f, 20f, "Swatch");
             }).transform);
 
-            RectTransform joystick = Ui(go, "Joystick", 400f, -250f, 200f, 200f, "JoystickBase");
+            RectTransform joystick = Dollhouse.Start.Build.Ui(go, "Joystick", 400f, -250f, 200f, 200f, "JoystickBase");
             ui.joystick = joystick.gameObject.AddComponent<DHJoystick>();
-            ui.joystick.joystick = Ui(joystick.gameObject, "Knob", 0f, 0f, 80f, 80f, "JoystickKnob");
+            ui.joystick.joystick = Dollhouse.Start.Build.Ui(joystick.gameObject, "Knob", 0f, 0f, 80f, 80f, "JoystickKnob");
         }
 
         // The house's character as the builder's prefab, with her makeup layer; she stands still, and her outfit and
@@ -252,44 +252,31 @@ namespace Dollhouse.Start
         // A row of the left column: the enumerator's background, and its value (a text, or a colour swatch).
         static DHValuesEnumerator Enumerator(GameObject parent, int row, string name, bool color)
         {
-            RectTransform rect = Ui(parent, name, -500f, 220f - row * 38f, 240f, 36f, "EnumeratorBackground");
+            RectTransform rect = Dollhouse.Start.Build.Ui(parent, name, -500f, 220f - row * 38f, 240f, 36f, "EnumeratorBackground");
             DHValuesEnumerator values = rect.gameObject.AddComponent<DHValuesEnumerator>();
-            values.targetObject = color ? (Graphic)Ui(rect.gameObject, "Value", 0f, 0f, 60f, 30f, "ColorSwatch").GetComponent<Image>() : Label(rect.gameObject, "Value", 0f, 0f);
+            values.targetObject = color ? (Graphic)Dollhouse.Start.Build.Ui(rect.gameObject, "Value", 0f, 0f, 60f, 30f, "ColorSwatch").GetComponent<Image>() : Label(rect.gameObject, "Value", 0f, 0f);
             return values;
         }
 
         static Button Button(GameObject parent, string name, float x, float y, UnityAction action)
         {
-            Button button = Ui(parent, name, x, y, 120f, 44f, name + "Button").gameObject.AddComponent<Button>();
+            Button button = Dollhouse.Start.Build.Ui(parent, name, x, y, 120f, 44f, name + "Button").gameObject.AddComponent<Button>();
             button.onClick.AddListener(action);
             return button;
         }
 
         static InputField Input(GameObject parent, string name, float x, float y)
         {
-            InputField input = Ui(parent, name, x, y, 300f, 44f, "InputField").gameObject.AddComponent<InputField>();
+            InputField input = Dollhouse.Start.Build.Ui(parent, name, x, y, 300f, 44f, "InputField").gameObject.AddComponent<InputField>();
             input.textComponent = Label(input.gameObject, "Text", 0f, 0f);
             return input;
         }
 
         static Text Label(GameObject parent, string name, float x, float y)
         {
-            Text text = Ui(parent, name, x, y, 220f, 30f, null).gameObject.AddComponent<Text>();
+            Text text = Dollhouse.Start.Build.Ui(parent, name, x, y, 220f, 30f, null).gameObject.AddComponent<Text>();
             text.raycastTarget = false;
             return text;
-        }
-
-        // A UI rectangle at (x, y) from its parent's centre, with an image when a sprite is named.
-        static RectTransform Ui(GameObject parent, string name, float x, float y, float width, float height, string sprite)
-        {
-            GameObject go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent.transform, false);
-            RectTransform rect = (RectTransform)go.transform;
-            rect.sizeDelta = new Vector2(width, height);
-            rect.anchoredPosition = new Vector2(x, y);
-            if (sprite != null)
-                go.AddComponent<Image>().sprite = Art.Sprite(sprite, (int)width, (int)height);
-            return rect;
         }
 
         // DHBuilderUI keeps most of its scene references in [SerializeField] private fields, as the editor fills them.

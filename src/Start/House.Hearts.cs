@@ -110,14 +110,7 @@ namespace Dollhouse.Start
 
         static RectTransform UI(GameObject parent, string name, float x, float y, float width, float height, bool image)
         {
-            GameObject go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent.transform, false);
-            RectTransform rect = (RectTransform)go.transform;
-            rect.sizeDelta = new Vector2(width, height);
-            rect.anchoredPosition = new Vector2(x, y);
-            if (image)
-                go.AddComponent<Image>().sprite = Art.Sprite(name, (int)width, (int)height);
-            return rect;
+            return Dollhouse.Start.Build.Ui(parent, name, x, y, width, height, image ? name : null);
         }
 
         // The gift screen: its bubbles are made from the UI gift prefab, a button with an image.

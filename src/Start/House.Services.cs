@@ -18,28 +18,28 @@ namespace Dollhouse.Start
             Canvas.AddComponent<UnityEngine.Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
             UICanvasMainScene main = Canvas.AddComponent<UICanvasMainScene>();
 
-            PromoUi(Canvas, "CrossPromoInGameButton", -260f, 310f, 80f, 80f, "CrossPromoButton").gameObject.AddComponent<UIButtonCrossPromoInGame>().type = UIClickable.Type.Button;
-            RectTransform show = PromoUi(Canvas, "ShowCrossPromoButton", 260f, 310f, 80f, 80f, "CrossPromoButton");
+            Dollhouse.Start.Build.Ui(Canvas, "CrossPromoInGameButton", -260f, 310f, 80f, 80f, "CrossPromoButton").gameObject.AddComponent<UIButtonCrossPromoInGame>().type = UIClickable.Type.Button;
+            RectTransform show = Dollhouse.Start.Build.Ui(Canvas, "ShowCrossPromoButton", 260f, 310f, 80f, 80f, "CrossPromoButton");
             show.gameObject.AddComponent<Button>().image = show.GetComponent<Image>();
             show.gameObject.AddComponent<UIShowCrossPromoButton>();
 
-            main.popUpBanner = PromoUi(Canvas, "PopUpBanner", 0f, 310f, 360f, 80f, null).gameObject.AddComponent<UIPopUpBanner>();
+            main.popUpBanner = Dollhouse.Start.Build.Ui(Canvas, "PopUpBanner", 0f, 310f, 360f, 80f, null).gameObject.AddComponent<UIPopUpBanner>();
             main.popUpBanner.bannerBtn = PromoBanner(main.popUpBanner.gameObject, "popup_banner", 0f, 0f, 360f, 80f, UIClickable.Type.SmallBanner);
 
             // The screen's content is laid out at twice the screen's size and shown at half scale, so that the
             // icons (730 below the top) are on the screen.
-            RectTransform screen = Stretch(PromoUi(Canvas, "ScreenCrossPromo", 0f, 0f, 0f, 0f, "CrossPromoBackground"));
+            RectTransform screen = Stretch(Dollhouse.Start.Build.Ui(Canvas, "ScreenCrossPromo", 0f, 0f, 0f, 0f, "CrossPromoBackground"));
             UIScreenCrossPromo crossPromo = main.screenCrossPromo = screen.gameObject.AddComponent<UIScreenCrossPromo>();
-            crossPromo.scrollView = PromoUi(screen.gameObject, "ScrollView", 0f, 0f, 2560f, 1440f, null);
+            crossPromo.scrollView = Dollhouse.Start.Build.Ui(screen.gameObject, "ScrollView", 0f, 0f, 2560f, 1440f, null);
             crossPromo.scrollView.localScale = new Vector3(0.5f, 0.5f, 1f);
-            crossPromo.scrollViewContainer = Top(PromoUi(crossPromo.scrollView.gameObject, "Container", 0f, 0f, 2560f, 1440f, null));
+            crossPromo.scrollViewContainer = Top(Dollhouse.Start.Build.Ui(crossPromo.scrollView.gameObject, "Container", 0f, 0f, 2560f, 1440f, null));
             GameObject container = crossPromo.scrollViewContainer.gameObject;
-            crossPromo.topContent = Top(PromoUi(container, "TopContent", 0f, -60f, 2400f, 600f, null)).gameObject.AddComponent<UIScreenCrossPromoTopContent>();
+            crossPromo.topContent = Top(Dollhouse.Start.Build.Ui(container, "TopContent", 0f, -60f, 2400f, 600f, null)).gameObject.AddComponent<UIScreenCrossPromoTopContent>();
             crossPromo.topContent.banner = PromoBanner(crossPromo.topContent.gameObject, "promo_banner", -300f, 0f, 1600f, 500f, UIClickable.Type.BigBanner);
-            crossPromo.topContent.icon = PromoIcon(PromoUi(crossPromo.topContent.gameObject, "Icon", 850f, 0f, 400f, 400f, null).gameObject, "promo_icon");
-            crossPromo.middleContent = Top(PromoUi(container, "MiddleContent", 0f, -660f, 2400f, 60f, null));
+            crossPromo.topContent.icon = PromoIcon(Dollhouse.Start.Build.Ui(crossPromo.topContent.gameObject, "Icon", 850f, 0f, 400f, 400f, null).gameObject, "promo_icon");
+            crossPromo.middleContent = Top(Dollhouse.Start.Build.Ui(container, "MiddleContent", 0f, -660f, 2400f, 60f, null));
             crossPromo.middleContent.gameObject.AddComponent<Text>().text = "More games";
-            crossPromo.bottomContent = Top(PromoUi(container, "BottomContent", 0f, -730f, 2400f, 400f, null)).gameObject.AddComponent<UIScreenCrossPromoBottomContent>();
+            crossPromo.bottomContent = Top(Dollhouse.Start.Build.Ui(container, "BottomContent", 0f, -730f, 2400f, 400f, null)).gameObject.AddComponent<UIScreenCrossPromoBottomContent>();
             crossPromo.bottomContent.gameObject.AddComponent<CrossPromoIconRow>();
             main.crossPromoIconPrefab = StandIn.Host.Prefab("CrossPromoIcon", go =>
             {
@@ -47,15 +47,15 @@ namespace Dollhouse.Start
                 PromoIcon(go, null);
             }).GetComponent<UIIconCrossPromo>();
 
-            RectTransform parental = Stretch(PromoUi(Canvas, "ScreenParentalControl", 0f, 0f, 0f, 0f, "ParentalBackground"));
+            RectTransform parental = Stretch(Dollhouse.Start.Build.Ui(Canvas, "ScreenParentalControl", 0f, 0f, 0f, 0f, "ParentalBackground"));
             UIScreenParentalControl gate = main.screenParentalControl = parental.gameObject.AddComponent<UIScreenParentalControl>();
-            gate.mathBoard = PromoUi(parental.gameObject, "MathBoard", 0f, 0f, 700f, 420f, "MathBoard").gameObject.AddComponent<UIMathBoard>();
+            gate.mathBoard = Dollhouse.Start.Build.Ui(parental.gameObject, "MathBoard", 0f, 0f, 700f, 420f, "MathBoard").gameObject.AddComponent<UIMathBoard>();
             gate.mathBoard.type = UIPopup.Type.Board;
             gate.mathBoard.txtQuestion = PromoText(gate.mathBoard.gameObject, "Question", 0f, 140f, "");
             gate.mathBoard.txtBtnAnswers = new UITextButton[3];
             for (int i = 0; i < 3; i++)
             {
-                UITextButton answer = PromoUi(gate.mathBoard.gameObject, "Answer" + i, -220f + 220f * i, 0f, 160f, 120f, "AnswerButton").gameObject.AddComponent<UITextButton>();
+                UITextButton answer = Dollhouse.Start.Build.Ui(gate.mathBoard.gameObject, "Answer" + i, -220f + 220f * i, 0f, 160f, 120f, "AnswerButton").gameObject.AddComponent<UITextButton>();
                 answer.type = UIClickable.Type.Answer;
                 answer.uniqueID = "answer_" + i;
                 answer.txt = PromoText(answer.gameObject, "Text", 0f, 0f, "");
@@ -63,13 +63,13 @@ namespace Dollhouse.Start
                 gate.mathBoard.txtBtnAnswers[i] = answer;
             }
             gate.mathBoard.txtTryAgain = PromoText(gate.mathBoard.gameObject, "TryAgain", 0f, -140f, "Try again!");
-            gate.btnClose = PromoUi(parental.gameObject, "Close", 330f, 200f, 60f, 60f, "CloseButton").gameObject.AddComponent<UIClickable>();
+            gate.btnClose = Dollhouse.Start.Build.Ui(parental.gameObject, "Close", 330f, 200f, 60f, 60f, "CloseButton").gameObject.AddComponent<UIClickable>();
             gate.btnClose.type = UIClickable.Type.Button;
 
-            main.popUpMessage = PromoUi(Canvas, "PopUpMessage", 0f, 0f, 600f, 300f, "MessagePopup").gameObject.AddComponent<UIPopUpMessage>();
+            main.popUpMessage = Dollhouse.Start.Build.Ui(Canvas, "PopUpMessage", 0f, 0f, 600f, 300f, "MessagePopup").gameObject.AddComponent<UIPopUpMessage>();
             main.popUpMessage.type = UIPopup.Type.Message;
             PromoText(main.popUpMessage.gameObject, "Text", 0f, 50f, "No internet connection. Please try again later.");
-            main.popUpMessage.btnOk = PromoUi(main.popUpMessage.gameObject, "Ok", 0f, -80f, 160f, 80f, "OkButton").gameObject.AddComponent<UIClickable>();
+            main.popUpMessage.btnOk = Dollhouse.Start.Build.Ui(main.popUpMessage.gameObject, "Ok", 0f, -80f, 160f, 80f, "OkButton").gameObject.AddComponent<UIClickable>();
             main.popUpMessage.btnOk.type = UIClickable.Type.Ok;
         }
 
@@ -96,26 +96,13 @@ namespace Dollhouse.Start
 
             GameObject canvas = Dollhouse.Start.Build.Root("UpdateDialogCanvas");
             canvas.AddComponent<UnityEngine.Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
-            RectTransform dialog = PromoUi(canvas, "UpdateDialog", 0f, 0f, 600f, 400f, "UpdateDialog");
+            RectTransform dialog = Dollhouse.Start.Build.Ui(canvas, "UpdateDialog", 0f, 0f, 600f, 400f, "UpdateDialog");
             dialog.gameObject.AddComponent<Button>().image = dialog.GetComponent<Image>();
             UpdateDialog update = dialog.gameObject.AddComponent<UpdateDialog>();
-            update.YesButton = PromoUi(dialog.gameObject, "Yes", -120f, -120f, 160f, 80f, "YesButton").gameObject;
+            update.YesButton = Dollhouse.Start.Build.Ui(dialog.gameObject, "Yes", -120f, -120f, 160f, 80f, "YesButton").gameObject;
             update.YesButton.AddComponent<Button>().image = update.YesButton.GetComponent<Image>();
-            update.NoButton = PromoUi(dialog.gameObject, "No", 120f, -120f, 160f, 80f, "NoButton").gameObject;
+            update.NoButton = Dollhouse.Start.Build.Ui(dialog.gameObject, "No", 120f, -120f, 160f, 80f, "NoButton").gameObject;
             update.NoButton.AddComponent<Button>().image = update.NoButton.GetComponent<Image>();
-        }
-
-        // A UI rectangle at (x, y) from its parent's centre, with an image when a sprite is named.
-        static RectTransform PromoUi(GameObject parent, string name, float x, float y, float width, float height, string sprite)
-        {
-            GameObject go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent.transform, false);
-            RectTransform rect = (RectTransform)go.transform;
-            rect.sizeDelta = new Vector2(width, height);
-            rect.anchoredPosition = new Vector2(x, y);
-            if (sprite != null)
-                go.AddComponent<Image>().sprite = Art.Sprite(sprite, (int)Mathf.Max(width, 1f), (int)Mathf.Max(height, 1f));
-            return rect;
         }
 
         static RectTransform Stretch(RectTransform rect)
@@ -135,21 +122,21 @@ namespace Dollhouse.Start
 
         static Text PromoText(GameObject parent, string name, float x, float y, string text)
         {
-            Text label = PromoUi(parent, name, x, y, 500f, 60f, null).gameObject.AddComponent<Text>();
+            Text label = Dollhouse.Start.Build.Ui(parent, name, x, y, 500f, 60f, null).gameObject.AddComponent<Text>();
             label.text = text;
             return label;
         }
 
         static UILoading PromoLoader(GameObject parent)
         {
-            RectTransform loader = PromoUi(parent, "Loader", 0f, 0f, 64f, 64f, "LoadingSpinner");
+            RectTransform loader = Dollhouse.Start.Build.Ui(parent, "Loader", 0f, 0f, 64f, 64f, "LoadingSpinner");
             loader.GetComponent<Image>().raycastTarget = false;
             return loader.gameObject.AddComponent<UILoading>();
         }
 
         static UIBannerCrossPromo PromoBanner(GameObject parent, string uniqueID, float x, float y, float width, float height, UIClickable.Type type)
         {
-            RectTransform rect = PromoUi(parent, "Banner", x, y, width, height, "CrossPromoBanner");
+            RectTransform rect = Dollhouse.Start.Build.Ui(parent, "Banner", x, y, width, height, "CrossPromoBanner");
             UIBannerCrossPromo banner = rect.gameObject.AddComponent<UIBannerCrossPromo>();
             banner.type = type;
             banner.uniqueID = uniqueID;
@@ -168,7 +155,7 @@ namespace Dollhouse.Start
             icon.defaultImg = Art.Sprite("CrossPromoIcon", 300, 300);
             icon.imgIcon = go.AddComponent<Image>();
             icon.imgIcon.sprite = icon.defaultImg;
-            icon.imgCheckMark = PromoUi(go, "CheckMark", 100f, -100f, 80f, 80f, "CheckMark").GetComponent<Image>();
+            icon.imgCheckMark = Dollhouse.Start.Build.Ui(go, "CheckMark", 100f, -100f, 80f, 80f, "CheckMark").GetComponent<Image>();
             icon.loader = PromoLoader(go);
             return icon;
         }
