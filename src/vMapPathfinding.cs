@@ -41,8 +41,8 @@ public class vMapPathfinding : MonoBehaviour {
                 //loop trough the nodes to find the node with the lowest cost fCost                
                 if (openSet[i].fCost < node.fCost || openSet[i].fCost == node.fCost)
                 {
-                    //if the hCost is lower
-                    if (openSet[i].hCost < node.hCost)
+                    //if the fCost is lower, or the hCost is lower at an equal fCost
+                    if (openSet[i].fCost < node.fCost || openSet[i].hCost < node.hCost)
                     {
                         node = openSet[i];
                     }

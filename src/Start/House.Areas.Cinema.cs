@@ -1,4 +1,4 @@
-// The cinema: the projector with its film case and speed lever, the ticket machine, the microphone.
+// The cinema: the projector with its film case and speed lever, the ticket machine, the light switch, the microphone.
 using System.Collections.Generic;
 using Dollhouse.Core;
 using Dollhouse.Custom.Cinema;
@@ -37,7 +37,13 @@ namespace Dollhouse.Start
             Animated(speed.gameObject, "Right", "Left", "Middle");
             speed.tp = projector;
             speed.smokes = new ParticleSystem[0];
-            speed.fire = Dollhouse.Start.Build.Child(set, "Fire", 0f, 0.8f).AddComponent<DHEFire>();
+            // The overheat's fire, as the Kitchen fireplace's: a heat box it enables once grown, and its flames.
+            GameObject flames = Dollhouse.Start.Build.Child(set, "Fire", 0f, 0.8f);
+            BoxCollider2D heat = flames.AddComponent<BoxCollider2D>();
+            heat.isTrigger = true;
+            heat.enabled = false;
+            Particles(Dollhouse.Start.Build.Child(flames, "Flames"));
+            speed.fire = flames.AddComponent<DHEFire>();
             speed.fire.fireHealth = 0f;
 
             // The ticket machine: the arrows change the film shown, a tap on the machine prints a ticket.
@@ -66,6 +72,14 @@ namespace Dollhouse.Start
             video.thumbnail = machine.thumbnails[0];
             machine.videoPlayer = video;
             Dollhouse.Start.Build.Root("YoutubeStreamManager").AddComponent<YoutubeVideo>();
+
+            // The light switch: a tap switches the cinema's lights, the first sprite under it (before its plate).
+            GameObject lightSwitch = Dollhouse.Start.Build.Child(room, "LightSwitch", 14f, 4f);
+            Dollhouse.Start.Build.Box(lightSwitch, 0.4f, 0.6f, PhysicsLayer.L_INTERACTIVE(), true);
+            lightSwitch.AddComponent<DHClickableObject>();
+            lightSwitch.AddComponent<DHCCinemaLightSwitch>();
+            Dollhouse.Start.Build.Sprite(Dollhouse.Start.Build.Child(lightSwitch, "Lights", -2f, 5.5f), "CinemaLights", 1600, 100).enabled = false;
+            Dollhouse.Start.Build.Sprite(Dollhouse.Start.Build.Child(lightSwitch, "Plate"), "LightSwitch", 40, 60, SpriteLayer.Interactive);
 
             // The microphone: in a character's hand it sings with her voice.
             DHDraggableObject microphone = Draggable(room, "Microphone", 12f, 2.3f, "Default\\CharRightHand", 0, 0.3f, 0.6f);

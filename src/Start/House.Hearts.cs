@@ -113,10 +113,13 @@ namespace Dollhouse.Start
             return Dollhouse.Start.Build.Ui(parent, name, x, y, width, height, image ? name : null);
         }
 
-        // The gift screen: its bubbles are made from the UI gift prefab, a button with an image.
+        // The gift screen: its bubbles are made from the UI gift prefab, a button with an image, and stand side by side.
         static void BuildGiftSystem(GameObject canvas)
         {
             DHGiftSystem system = UI(canvas, "GiftSystem", 0, 0, 800, 300, false).gameObject.AddComponent<DHGiftSystem>();
+            HorizontalLayoutGroup row = system.gameObject.AddComponent<HorizontalLayoutGroup>();
+            row.spacing = 40;
+            row.childAlignment = TextAnchor.MiddleCenter;
             system.UIGiftPrefab = StandIn.Host.Prefab("UIGift", go =>
             {
                 go.AddComponent<RectTransform>().sizeDelta = new Vector2(200, 200);

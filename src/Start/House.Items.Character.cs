@@ -63,9 +63,11 @@ namespace Dollhouse.Start
             Socket(room, "PetBed", "Default\\CharSleepAreaLeft", 21.7f, 2.3f, 0.9f, 0.5f);
             DHSocket cushion = Socket(room, "PetCushion", PetSitTag, 22.9f, 2.3f, 0.6f, 0.5f);
 
-            DHDraggableObject draggable = Draggable(cushion.gameObject, "Dog", 0f, 0.3f, 1f, 0.8f, new[] { PetSitTag, "Default\\CharSleepAreaLeft" });
+            DHDraggableObject draggable = Draggable(cushion.gameObject, "Dog", 0f, -0.1f, 1f, 0.8f, new[] { PetSitTag, "Default\\CharSleepAreaLeft" });
             GameObject dog = draggable.gameObject;
             GameObject sprites = SpritesOf(draggable);
+            // The pet stands on its pivot (its controller puts the support box there): the body and sockets above it.
+            sprites.transform.localPosition = new Vector3(0f, 0.4f, 0f);
             SpriteRenderer body = sprites.GetComponentInChildren<SpriteRenderer>(true);
             DHEPetController pet = dog.AddComponent<DHEPetController>();
             pet.bodyType = DHEPetController.PetBodyType.Dog;
@@ -96,7 +98,7 @@ namespace Dollhouse.Start
             };
 
             DHEPetDataHolder holder = ScriptableObject.CreateInstance<DHEPetDataHolder>();
-            List<Vector2> outline = new List<Vector2> { new Vector2(-0.5f, -0.4f), new Vector2(0.5f, -0.4f), new Vector2(0.5f, 0.4f), new Vector2(-0.5f, 0.4f) };
+            List<Vector2> outline = new List<Vector2> { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f), new Vector2(0.5f, 0.8f), new Vector2(-0.5f, 0.8f) };
             holder.statesSprites.Add(new DHEPetDataHolder.SpritesSave { charType = pet.bodyType, scale = 1f, standingPoints = outline, standingPointsH = outline, sittingPoints = outline, sittingPointsH = outline });
             HouseScene.Game.managers.Add(holder);
 

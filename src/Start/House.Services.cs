@@ -75,14 +75,17 @@ namespace Dollhouse.Start
 
         static partial void AddServices()
         {
-            Dollhouse.Start.Build.Root("ParseManager").AddComponent<ParseManager>();
-
-            // The services, the Notification and the update prompt live on across scene loads: they are made
-            // at the first load of the house alone, as a scene loaded once would hold them.
+            // The services with the ParseManager, the Notification and the update prompt live on across scene loads:
+            // they are made at the first load of the house alone, as a scene loaded once would hold them. At a later
+            // load the kept main canvas starts again, to follow the new house's camera manager.
             if (FBManager.Instance != null)
+            {
+                UICanvasMainScene.Instance.Initialize();
                 return;
+            }
             GameObject services = Dollhouse.Start.Build.Root("ServicesManager");
             services.AddComponent<ServicesManager>();
+            Dollhouse.Start.Build.Child(services, "ParseManager").AddComponent<ParseManager>();
             GameObject firebase = Dollhouse.Start.Build.Child(services, "FBManager");
             firebase.AddComponent<FBManager>();
             firebase.AddComponent<FBAnalytics>();

@@ -60,7 +60,7 @@ namespace Dollhouse.Start
             general.startRoom = rooms[0];
 
             DHSoundManager sound = Sound = ScriptableObject.CreateInstance<DHSoundManager>();
-            sound.thisIsMyTown = Art.Clip("ThisIsMyTown", 2f);
+            sound.thisIsMyTown = Art.Clip("ThisIsMyTown", 3f);
             List<DHSoundManager.DropData> drops = new List<DHSoundManager.DropData>();
             foreach (DHSoundManager.GeneralDropSoundClipsType type in System.Enum.GetValues(typeof(DHSoundManager.GeneralDropSoundClipsType)))
                 drops.Add(new DHSoundManager.DropData { type = type, clip = Art.Clip("Drop" + type, 0.3f), volume = 1f });
@@ -81,7 +81,12 @@ namespace Dollhouse.Start
             Rooms = new Dictionary<string, DHRoom>();
             for (int i = 0; i < rooms.Length; i++)
                 Rooms[rooms[i].RoomName] = BuildRoom(rooms[i], rooms[(i + 1) % rooms.Length]);
-            BuildCanvas();
+            // The main canvas keeps itself across loads: made at the first load alone. The house's own buttons lie
+            // on a canvas of the house.
+            if (Zalmera.UICanvasMainScene.Instance == null)
+                BuildCanvas();
+            Canvas = Dollhouse.Start.Build.Root("HouseCanvas");
+            Canvas.AddComponent<UnityEngine.Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
 
             AddDragAndDrop();
             AddClickables();
@@ -118,7 +123,7 @@ namespace Dollhouse.Start
             Dollhouse.Start.Build.Sprite(Dollhouse.Start.Build.Child(root, "Background", RoomWidth / 2, 5f), info.RoomName + "Background", (int)(RoomWidth * 100), 1000, SpriteLayer.Background);
             DHRoom room = root.AddComponent<DHRoom>();
             room.RoomTag = new DHGeneralGameManager.RoomInformations { RoomName = info.RoomName };
-            room.PreviousRoom = new DHGeneralGameManager.RoomInformations { RoomName = RoomNames[0] };
+            room.PreviousRoom = new DHGeneralGameManager.RoomInformations { RoomName = RoomNames[(System.Array.IndexOf(RoomNames, info.RoomName) + RoomNames.Length - 1) % RoomNames.Length] };
             room.backgroundAudioInterpolation = new DHRoom.BackgroundAudioInterpolation { Volume = 1f, soundData = new List<DHRoom.BackgroundAudioInterpolation.AudioInterpolateData> { new DHRoom.BackgroundAudioInterpolation.AudioInterpolateData { clip = Art.Clip(info.RoomName + "Music", 30f), start = 0f, end = 0.45f }, new DHRoom.BackgroundAudioInterpolation.AudioInterpolateData { clip = Art.Clip(info.RoomName + "Music2", 30f), start = 0.55f, end = 1f } } };
             info.room = room;
             room.SaveHierarchy = Dollhouse.Start.Build.Child(root, "SaveHierarchy");

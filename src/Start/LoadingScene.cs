@@ -15,7 +15,7 @@ namespace Dollhouse.Start
             data.name = LoadGameData.assetName;
             data.loadingScreenMainSprite = Art.Sprite("LoadingScreen", 1280, 720);
             data.iOSAppID = "1000000001";
-            data.AndroidAppID = "com.dollhouse.mytown.house";
+            data.AndroidAppID = "com.dollhouse.house";
             data.parseGameID = 1;
             data.parseGameVersion = 1f;
             data.parseSelectedStore = General.Store.PlayStore;

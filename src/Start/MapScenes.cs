@@ -12,8 +12,8 @@ namespace Dollhouse.Start
     public static class MapScenes
     {
         // The travel map: GPSMapManager on a screen canvas, its map (the scrolled content with the roads and the
-        // buildings) under a ScrollRectEnsureVisible, the sliding menu and the finish button. Its map data, set
-        // in the inspector in the game, is Start/mapData.json beside the program.
+        // buildings) under a ScrollRectEnsureVisible, the sliding menu (its destination buttons in a row) and the
+        // finish button. Its map data, set in the inspector in the game, is Start/mapData.json beside the program.
         public static void BuildGpsMap()
         {
             Dollhouse.Start.Build.Root("EventSystem").AddComponent<EventSystem>();
@@ -32,6 +32,9 @@ namespace Dollhouse.Start
 
             manager.menu = Rect(root, "Menu", 0, -498, 1280, 276).gameObject;
             manager.menuButtonsParent = Rect(manager.menu, "Buttons", 0, 0, 1280, 200);
+            HorizontalLayoutGroup row = manager.menuButtonsParent.gameObject.AddComponent<HorizontalLayoutGroup>();
+            row.spacing = 60;
+            row.childAlignment = TextAnchor.MiddleCenter;
             Rect(manager.menu, "MenuButton", 0, 168, 120, 60).gameObject.AddComponent<Image>().gameObject.AddComponent<Button>();
             manager.finishButton = Rect(root, "FinishButton", 0, 300, 160, 80).gameObject.AddComponent<Image>().gameObject.AddComponent<Button>();
 

@@ -29,7 +29,7 @@ namespace Dollhouse.Start
             for (int i = 0; i < layers.Length; i++)
                 Settings.LayerNames[8 + i] = layers[i];
             Settings.SortingLayerNames = new System.Collections.Generic.List<string>(Enum.GetNames(typeof(SpriteLayer)));
-            Settings.Identifier = "com.dollhouse.mytown.house";
+            Settings.Identifier = "com.dollhouse.house";
 
             Host.RegisterScene(0, Scenes[0], LoadingScene.Build);
             Host.RegisterScene(1, Scenes[1], HouseScene.Build);

@@ -229,6 +229,7 @@ namespace Zalmera
             // Waits for the camera manager, whose current room the banner logic reads.
             yield return new WaitUntil(() => ManagerSingleton<DHCameraManager>.Instance != null);
             ManagerSingleton<DHCameraManager>.Instance.onRoomChanged += HandleRoomChange;
+            ParseManager.instance.OnCompleteAllRequests -= HandleCompleteAllRequests;
             ParseManager.instance.OnCompleteAllRequests += HandleCompleteAllRequests;
 
             // Only when saving is enabled does it also wait for GameStarted before resetting.

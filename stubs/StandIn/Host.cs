@@ -361,7 +361,7 @@ namespace StandIn
         public static void RunLoop(TextReader input)
         {
             string line;
-            while ((line = input.ReadLine()) != null)
+            while (!quitRequested && (line = input.ReadLine()) != null)
                 if (!Execute(line))
                     break;
             PlayerPrefs.Save();

@@ -15,14 +15,14 @@ namespace StandIn
 
         public static string Identifier = "com.standin.dollhouse";
 
-        // STANDIN_DATA or ./standin-data
+        // STANDIN_DATA or ./standin-files (a name without "data/": the game cuts its data path at the first)
         public static string DataRoot
         {
             get
             {
                 string d = Environment.GetEnvironmentVariable("STANDIN_DATA");
                 if (string.IsNullOrEmpty(d))
-                    d = Path.Combine(Directory.GetCurrentDirectory(), "standin-data");
+                    d = Path.Combine(Directory.GetCurrentDirectory(), "standin-files");
                 return Path.GetFullPath(d);
             }
         }

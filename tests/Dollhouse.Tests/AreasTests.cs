@@ -41,7 +41,7 @@ namespace Dollhouse.Tests
         }
 
         [Fact]
-        public void TheHotelElevatorGoesUpAndDownAgainTheAlarmRingsAndTheCannonFires()
+        public void TheHotelElevatorGoesUpAndDownAgainTheAlarmRingsAndTheCannonAimedByItsHandleHitsTheTarget()
         {
             GoTo("Hotel");
             Transform cabin = Named("Hotel", "Cabin").transform;
@@ -57,8 +57,11 @@ namespace Dollhouse.Tests
             Tap("Hotel", "AlarmClock");
             Assert.True(Playing("Hotel", "AlarmClock", "ring"));
 
-            Tap("Hotel", "Fuse", 0.1f);
-            Assert.Contains(Host.AllGameObjects(), go => go.name == "CannonBall(Clone)");
+            Vector3 handle = Named("Hotel", "Handle").transform.position;
+            TestGame.Run("drag " + TestGame.At(handle) + " " + TestGame.At(handle + new Vector3(-0.7f, 0f, 0f)) + " 1");
+            Assert.InRange(Named("Hotel", "Barrel").transform.localEulerAngles.z, 20f, 26f);
+            Tap("Hotel", "Fuse", 1.5f);
+            Assert.Contains(Host.AllGameObjects(), go => go.name == "Explosion(Clone)");
         }
 
         [Fact]
@@ -77,7 +80,7 @@ namespace Dollhouse.Tests
         }
 
         [Fact]
-        public void TheCinemaProjectorRunsOnTheFilmAndTheTicketMachineChangesFilmAndPrintsATicket()
+        public void TheCinemaProjectorRunsOnTheFilmAndOverheatsIntoFireTheLightSwitchSwitchesAndTheTicketMachineChangesFilmAndPrintsATicket()
         {
             GoTo("Cinema");
 
@@ -85,6 +88,12 @@ namespace Dollhouse.Tests
             Tap("Cinema", "Projector");
             Assert.True(Named("Cinema", "Light").GetComponent<SpriteRenderer>().enabled);
             Assert.Equal("ProjectorOn", Named("Cinema", "Projector").GetComponent<SpriteRenderer>().sprite.name);
+            Tap("Cinema", "SpeedLever");
+            Tap("Cinema", "SpeedLever", 4f);
+            Assert.True(Named("Cinema", "Flames").GetComponent<ParticleSystem>().isPlaying && Named("Cinema", "Fire").GetComponent<BoxCollider2D>().enabled);
+
+            Tap("Cinema", "LightSwitch");
+            Assert.True(Named("Cinema", "Lights").GetComponent<SpriteRenderer>().enabled);
 
             Tap("Cinema", "Right");
             Assert.Equal("Film2", Named("Cinema", "Screen").GetComponent<SpriteRenderer>().sprite.name);
@@ -92,6 +101,22 @@ namespace Dollhouse.Tests
             Tap("Cinema", "TicketMachine", 1.5f);
             Assert.Equal("Cinema/TicketMachine/TicketSlot/Ticket", Host.PathOf(Named("Cinema", "Ticket")));
             Assert.True(Named("Cinema", "Ticket").GetComponent<BoxCollider2D>().enabled);
+        }
+
+        // The film taken out and put back: the case closes on it (the socket's first child), and a drag after moves no camera.
+        [Fact]
+        public void TheFilmPutBackShowsInTheClosedCaseAndALaterDragLeavesTheCamera()
+        {
+            GoTo("Cinema");
+
+            Drag("Cinema", "Film", "Microphone");
+            Drag("Cinema", "Film", "CaseContainer");
+            Tap("Cinema", "FilmCase");
+            Assert.True(Named("Cinema", "FullFilm").GetComponent<SpriteRenderer>().enabled);
+
+            Vector3 camera = Camera.main.transform.position;
+            Drag("Cinema", "Microphone", "TicketMachine");
+            Assert.Equal(camera, Camera.main.transform.position);
         }
 
         [Fact]

@@ -88,12 +88,13 @@ namespace Dollhouse.Tests
             Assert.Equal(Vector3.one, screen.localScale);
             Assert.Equal(3, screen.childCount);
 
-            TestGame.Run("tap 640 360", "wait 0.5");
+            // The bubbles stand side by side: the left one is chosen.
+            TestGame.Run("tap 400 360", "wait 0.5");
             GameObject gift = Array.Find(UnityEngine.Object.FindObjectsOfType<DHGiftItem>(), g => g.gameObject.activeInHierarchy).gameObject;
             DHGiftItem.GiftType type = gift.GetComponent<DHGiftItem>().type;
             Assert.Equal(7, Save.commonData.Hearts);
 
-            TestGame.Run("down 640 360", "wait 0.5", "move 500 300", "wait 2");
+            TestGame.Run("down 400 360", "wait 0.5", "move 500 300", "wait 2");
             Assert.Null(gift.GetComponent<DHGiftItem>());
             Assert.Equal(Vector3.zero, screen.localScale);
             Assert.Equal(0, Save.commonData.Hearts);

@@ -124,6 +124,13 @@ namespace Dollhouse.Tests
             Assert.NotSame(hob.transform, sausage.transform.parent);
             Assert.False(sausage.isCooked);
             Assert.Equal("SausageBrowning", look.sprite.name);
+            Assert.False(sausage.transform.Find("sound_Frying").GetComponent<AudioSource>().isPlaying);
+
+            TestGame.Run("pause");
+            TestGame.StartHouse(TestGame.Data); // and silent after a load
+            foreach (DHECookingFoodItem food in Object.FindObjectsOfType<DHECookingFoodItem>())
+                foreach (AudioSource sound in food.GetComponentsInChildren<AudioSource>())
+                    Assert.False(sound.isPlaying, food.name);
         }
 
         [Fact]
@@ -313,10 +320,10 @@ namespace Dollhouse.Tests
             DHEPetWearable hat = Find(Kitchen + "Floor/DogHat").GetComponent<DHEPetWearable>();
             Assert.Equal(CharState.Sitting, dog.charState);
 
-            Drag(At(dog), At(Kitchen + "PetBed"));
+            Drag(At(dog, 0f, 0.4f), At(Kitchen + "PetBed"));
             Assert.Equal(CharState.Sleeping, dog.charState);
 
-            Drag(At(dog), TestGame.At(new Vector3(43f, 2.6f)));
+            Drag(At(dog, 0f, 0.4f), TestGame.At(new Vector3(43f, 2.6f)));
             Assert.Equal(CharState.Standing, dog.charState);
             Assert.Equal("Dog", dog.visualData.bodyRenderers[0].sprite.name);
 
@@ -325,11 +332,30 @@ namespace Dollhouse.Tests
             Assert.False(hat.folded.activeSelf);
             Assert.True(hat.worn[0].wearableStand.activeSelf);
 
-            Drag(At(dog), At(Kitchen + "PetCushion"));
+            Drag(At(dog, 0f, 0.4f), At(Kitchen + "PetCushion"));
             Assert.Equal(CharState.Sitting, dog.charState);
             Assert.Equal("DogSit", dog.visualData.bodyRenderers[0].sprite.name);
             Assert.True(hat.worn[0].wearableSit.activeSelf);
             Assert.False(hat.worn[0].wearableStand.activeSelf);
+        }
+
+        [Fact]
+        public void ADogStandsAboveTheFloorAndAHatItsShoesRefuseRestsOnTheFloorQuietly()
+        {
+            StartInKitchen(true);
+            DHEPetController dog = Find(Kitchen + "PetCushion/Dog").GetComponent<DHEPetController>();
+            DHDraggableObject hat = Find(Kitchen + "Floor/DogHat").GetComponent<DHDraggableObject>();
+            Drag(At(dog, 0f, 0.2f), TestGame.At(new Vector3(50.5f, 2.8f)));
+            Assert.True(dog.socketData.shoes.transform.position.y > 2f); // the floor's top
+
+            Drag(At(hat), At(dog.socketData.shoes));
+            System.IO.TextWriter console = System.Console.Out;
+            System.IO.StringWriter speaker = new System.IO.StringWriter();
+            System.Console.SetOut(speaker);
+            TestGame.Run("wait 1");
+            System.Console.SetOut(console);
+            Assert.DoesNotContain("[audio] Drop", speaker.ToString());
+            Assert.InRange(hat.Physics.SupportCollider.bounds.min.y, 1.99f, 2.05f);
         }
 
         [Fact]

@@ -29,6 +29,32 @@ namespace Dollhouse.Tests
             Assert.Equal("framework", SceneManager.GetActiveScene().name);
             Assert.Equal(1, PlayerPrefs.GetInt("ASKED"));
             Assert.True(FrameworkAndroidPluginInterface.IsPermitted(FrameworkAndroidPluginInterface.AndroidPermission.WRITE_EXTERNAL_STORAGE));
+
+            // The device keeps the grant: the next start asks nothing (an answer would set ASKED).
+            PlayerPrefs.DeleteKey("ASKED");
+            PlayerPrefs.Save();
+            TestGame.StartHouse(TestGame.Data);
+            Assert.Equal("framework", SceneManager.GetActiveScene().name);
+            Assert.False(PlayerPrefs.HasKey("ASKED"));
+        }
+
+        [Fact]
+        public void WithoutStandInDataTheSavesGoUnderTheDefaultFoldersAndroidData()
+        {
+            string cwd = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dh-tests", Guid.NewGuid().ToString("N"))).FullName);
+            try
+            {
+                TestGame.Setup();
+                Environment.SetEnvironmentVariable("STANDIN_DATA", null);
+                Host.Boot(0, typeof(DHGameManager).Assembly);
+                Host.Wait(4f);
+                Assert.Equal(Path.Combine(Settings.DataRoot, "Android", "data", "group.mytown"), DHGameManager.Instance.SharedFolder);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+            }
         }
 
         [Fact]
@@ -42,12 +68,14 @@ namespace Dollhouse.Tests
             check.month = 2;
             check.day = 30;
             go.SetActive(true);
-            Host.RunLoop(new StringReader("wait 1"));
             Assert.Equal(29, check.day);
 
+            // The first start interrupted before its loop ran; the next one quits without waiting for a line.
             TestGame.StartHouse(TestGame.Data);
+            StringReader input = new StringReader("wait 0.1");
+            Host.RunLoop(input);
 
-            Assert.False(Host.Execute("wait 0.1"));
+            Assert.Equal("wait 0.1", input.ReadLine());
             Assert.Equal("Loading", SceneManager.GetActiveScene().name);
             Assert.Equal(1, PlayerPrefs.GetInt("Game_quit"));
         }

@@ -64,6 +64,18 @@ namespace Dollhouse.Tests
         }
 
         [Fact]
+        public void EachDestinationButtonOfTheMenuChoosesItsBuilding()
+        {
+            StartScene("GPSMap");
+            TestGame.Run("tap 640 30", "wait 1");
+            foreach (string building in new[] { "school_1", "shop_2", "farm_3" })
+            {
+                TestGame.Run(Tap("GPSMap/Menu/Buttons/" + building), "wait 5");
+                Assert.True(TestGame.Find("GPSMap/Map/Content/Houses/" + building + "/Highlight").activeSelf);
+            }
+        }
+
+        [Fact]
         public void AnOlderMapOnDiskIsReplacedAndANewerOneIsKeptAndShown()
         {
             TestGame.Setup();
@@ -103,6 +115,20 @@ namespace Dollhouse.Tests
             TestGame.Run("wait 2");
             Assert.False(car.followPath);
             Assert.InRange(Vector3.Distance(new Vector3(3f, 0.2f, -3.5f), car.transform.position), 0f, 0.3f);
+        }
+
+        [Fact]
+        public void TheCarTakesTheShortestRoad()
+        {
+            StartScene("CarMap");
+            vMapGrid grid = Object.FindObjectOfType<MapCar>().map.pathfinding.grid;
+
+            TestGame.Run("tap " + TestGame.At(new Vector3(3f, 0f, -8.5f)), "wait 0.1");
+            Assert.All(grid.path, node => Assert.InRange(node.worldPosition.z, -9f, 4f)); // not down by z = -10.5
+            TestGame.Run("wait 2");
+            TestGame.Run("tap " + TestGame.At(new Vector3(6f, 0f, 10.5f)), "wait 3");
+            TestGame.Run("tap " + TestGame.At(TestGame.Find("Map/Building").transform.position), "wait 0.1");
+            Assert.All(grid.path, node => Assert.InRange(node.worldPosition.x, 0f, 7f)); // by x = 3, not round by x = -4
         }
 
         [Fact]

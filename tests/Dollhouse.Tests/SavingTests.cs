@@ -117,6 +117,11 @@ namespace Dollhouse.Tests
             Assert.True(File.Exists(Path.Combine(town.SharedFolder, "house", "Restore", "house_1231.prefab")));
             TestGame.Run("pause");
 
+            Restart(data, "town"); // its next start keeps her in its room, without the bear ("town" stands in "group.mytown")
+            DHShareItem girl = DHShareItem.shareItems.Find(i => i.IsCharacter && i.shareInformations.originGame == "house");
+            Assert.Equal("Floor", girl.transform.parent.name);
+            Assert.Null(girl.transform.Find("Sprites/RightHand/Bear"));
+
             Restart(data);
             Assert.Equal(new Vector3(5.5f, 2.3f, 0f), TestGame.Find(Living + "Floor/Bear").transform.position);
         }

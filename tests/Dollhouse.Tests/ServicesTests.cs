@@ -86,7 +86,7 @@ namespace Dollhouse.Tests
 
             JObject row = JArray.Parse(File.ReadAllText(Path.Combine(TestGame.Data, "parse", "games.json")))
                 .OfType<JObject>().Single(r => (int)r["game_id"] == 1);
-            Assert.Equal(SystemInfo.deviceUniqueIdentifier, (string)row["user_id"]);
+            Assert.Equal("standin-com.dollhouse.house", (string)row["user_id"]);
             Assert.Equal("not_recognized", (string)row["cracked"]);
             Assert.Equal(2, ParseManager.instance.PromoGame.gamesIDData.gameID);
             Assert.Equal(new[] { 4, 2, 3 }, ParseManager.instance.GetGamesList.Select(g => g.gamesIDData.gameID));
@@ -151,16 +151,18 @@ namespace Dollhouse.Tests
             UICanvasMainScene canvas = UICanvasMainScene.Instance;
             Assert.Equal(2, ParseManager.instance.PromoGame.gamesIDData.gameID);
             TestGame.Run(Tap(TestGame.Find("UICanvasMainScene/CrossPromoInGameButton").transform), "wait 0.5");
-            Assert.Contains("[android] startActivity com.dollhouse.mytown.house", Output(Tap(Icon(4)), "wait 0.5"));
 
+            Environment.SetEnvironmentVariable("STANDIN_PACKAGES", "com.dollhouse.family");
             Environment.SetEnvironmentVariable("STANDIN_OFFLINE", "1");
             try
             {
+                Assert.Contains("[android] startActivity com.dollhouse.family", Output(Tap(Icon(4)), "wait 0.5"));
                 TestGame.Run(Tap(Icon(3)), "wait 0.5");
             }
             finally
             {
                 Environment.SetEnvironmentVariable("STANDIN_OFFLINE", null);
+                Environment.SetEnvironmentVariable("STANDIN_PACKAGES", null);
             }
             Assert.True(canvas.popUpMessage.Active);
             Assert.False(canvas.screenParentalControl.Active);
@@ -179,6 +181,25 @@ namespace Dollhouse.Tests
 
             TestGame.Run("key Escape", "wait 1");
             Assert.True(canvas.popUpBanner.Active);
+        }
+
+        [Fact]
+        public void AfterTwoBuilderRoundTripsTheOneMainCanvasListsTheGamesAndHidesTheBannerOutsideTheStartRoom()
+        {
+            StartWithStore();
+            for (int trip = 0; trip < 2; trip++)
+            {
+                TestGame.Run("tap 1080 660", "wait 2", "tap 1200 180", "wait 4");
+                WaitFor(() => UICanvasMainScene.Instance.popUpBanner.Active);
+            }
+
+            Assert.Single(Host.AllGameObjects(), go => go.name == "UICanvasMainScene");
+            Assert.Single(Host.AllGameObjects(), go => go.name == "CharacterBuilderButton");
+            TestGame.Run(Tap(TestGame.Find("UICanvasMainScene/CrossPromoInGameButton").transform), "wait 0.5");
+            Assert.Equal(3, TestGame.Find(Screen + "/ScrollView/Container/BottomContent").GetComponentsInChildren<UIIconCrossPromo>(true).Length);
+            Assert.Equal(3, Enumerable.Range(2, 3).Count(id => Icon(id).imgIcon.sprite.texture.width == 16));
+            TestGame.Run("key Escape", "wait 0.1", "tap " + TestGame.At(TestGame.Find("LivingRoom/NavigatorToKitchen").transform.position), "wait 1");
+            Assert.False(UICanvasMainScene.Instance.popUpBanner.Active);
         }
 
         [Fact]

@@ -34,6 +34,21 @@ namespace Dollhouse.Tests
             TestGame.Run("key Escape", "wait 0.5");
             Assert.Equal("LivingRoom", DHCameraManager.Instance.CurrentRoom.RoomName);
             Assert.InRange(camera.position.x, 0f, 24f);
+
+            // Escape steps back one room: from the Hotel to the Kitchen
+            DHCameraManager.Instance.GoToRoom("Hotel");
+            TestGame.Run("wait 0.5", "key Escape", "wait 0.5");
+            Assert.Equal("Kitchen", DHCameraManager.Instance.CurrentRoom.RoomName);
+        }
+
+        [Fact]
+        public void FromTheStartTheSelectButtonOpensTheBottomMenuInTheStartRoom()
+        {
+            TestGame.StartHouse();
+
+            TestGame.Run("tap 80 660", "wait 1");
+
+            Assert.True(BottomMenu.Instance.IsVisible);
         }
 
         [Fact]

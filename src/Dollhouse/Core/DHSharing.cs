@@ -407,7 +407,7 @@ namespace Dollhouse.Core
 			List<string> dirs = new List<string>(Directory.GetDirectories(DHGameManager.Instance.SharedFolder));				
 			if (!includeOwn) {
 				for (int i = 0; i < dirs.Count; i++) {
-					if (dirs [i].Contains (DHGameManager.Instance.GameName)) {
+					if (Path.GetFileName (dirs [i]) == DHGameManager.Instance.GameName) {
 						dirs.RemoveAt (i);
 						break;
 					}
@@ -865,7 +865,7 @@ namespace Dollhouse.Core
 			} else {
 				List<string> files = new List<string> (Directory.GetFiles (path, "*.objects.meta"));
 				for (int i = 0; i < files.Count; ++i) {
-					if (files [i].Contains (DHGameManager.Instance.GameName)) {
+					if (Path.GetFileName (files [i]) == DHGameManager.Instance.GameName + ".objects.meta") {
 						files.RemoveAt (i);
 						break;
 					}

@@ -330,7 +330,8 @@ namespace Dollhouse.Core {
                         OnReceivedObject(this, draggable);
                     }
                     UpdateSorting();
-                    PlayReceiveSound(draggable);
+                    if (playSound)
+                        PlayReceiveSound(draggable);
                 }
             } else {
                 if (sensitiveTarget.animate) {

@@ -89,6 +89,7 @@ namespace Dollhouse.Extensions
             if (dho.GetComponentInChildren<DHECookingFoodItem>() != null)
             {
                 dho.GetComponentInChildren<DHECookingFoodItem>().CancelInvoke();
+                dho.GetComponentInChildren<DHECookingFoodItem>().CancelCooking();
             }
         }
     }

@@ -58,7 +58,8 @@ namespace UnityEngine
             get { return string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("STANDIN_OFFLINE")) ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
         }
 
-        public static void Quit() { StandIn.Host.quitRequested = true; }
+        // Ends the host's loop and writes PlayerPrefs, as Unity does on quit.
+        public static void Quit() { StandIn.Host.quitRequested = true; PlayerPrefs.Save(); }
 
         public static void OpenURL(string url) { System.Console.Out.WriteLine("[url] " + url); }
 

@@ -129,7 +129,17 @@ namespace UnityEngine
 
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key) || key == KeyCode.Mouse0 && GetMouseButtonUp(0); }
 
-        public static float GetAxis(string axisName) { return 0f; }
+        // The mouse axes: the pointer's movement in the frame (a touch moves the mouse) times the Input Manager's sensitivity, 0.1.
+        public static float GetAxis(string axisName)
+        {
+            if (!hasTouch)
+                return 0f;
+            if (axisName == "Mouse X")
+                return current.deltaPosition.x * 0.1f;
+            if (axisName == "Mouse Y")
+                return current.deltaPosition.y * 0.1f;
+            return 0f;
+        }
 
         public static Vector3 acceleration { get { return new Vector3(0f, 0f, 0f); } }
     }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's AndroidJavaObject and AndroidJavaClass (not Unity): a small model of the device's Java side.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -69,8 +70,9 @@ namespace UnityEngine
 
 namespace StandIn
 {
-    // The "device": the Unity player activity, its package manager with this game alone installed,
-    // and the permission plugin, which grants what is asked and answers on the next frame.
+    // The "device": the Unity player activity, its package manager with this game and the packages that
+    // STANDIN_PACKAGES names (comma-separated) installed, and the permission plugin, which grants what is
+    // asked, keeps it in the data folder and answers on the next frame.
     internal static class AndroidDevice
     {
         const string UnityPlayer = "com.unity3d.player.UnityPlayer";
@@ -84,11 +86,34 @@ namespace StandIn
         const string PackageInfo = "android.content.pm.PackageInfo";
         const string Intent = "android.content.Intent";
 
-        static readonly HashSet<string> granted = new HashSet<string>();
+        static HashSet<string> granted;
+
+        static string GrantedFile { get { return Path.Combine(Settings.DataRoot, "permissions.txt"); } }
+
+        // the granted permissions, one a line in DATA/permissions.txt
+        static HashSet<string> Granted
+        {
+            get
+            {
+                if (granted == null)
+                    granted = new HashSet<string>(File.Exists(GrantedFile) ? File.ReadAllLines(GrantedFile) : new string[0]);
+                return granted;
+            }
+        }
+
+        // this game and the packages that STANDIN_PACKAGES names
+        static List<string> Installed()
+        {
+            List<string> packages = new List<string> { Settings.Identifier };
+            string others = Environment.GetEnvironmentVariable("STANDIN_PACKAGES");
+            if (!string.IsNullOrEmpty(others))
+                packages.AddRange(others.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+            return packages;
+        }
 
         internal static void Reset()
         {
-            granted.Clear();
+            granted = null;
         }
 
         internal static void FindClass(string className)
@@ -119,7 +144,7 @@ namespace StandIn
                 switch (method)
                 {
                     case "hasPermission":
-                        return granted.Contains(permission);
+                        return Granted.Contains(permission);
                     case "isBlocked":
                         return false;
                     case "requestPermission":
@@ -145,12 +170,12 @@ namespace StandIn
                     Console.WriteLine("[android] startActivity " + intent.payload);
                     return null;
                 case PackageManager + ".getInstalledPackages":
-                    return new AndroidJavaObject(JavaList, new List<object> { new AndroidJavaObject(PackageInfo, Settings.Identifier) });
+                    return new AndroidJavaObject(JavaList, Installed().Select(p => (object)new AndroidJavaObject(PackageInfo, p)).ToList());
                 case PackageManager + ".getInstallerPackageName":
                     return null;   // not installed from a store
                 case PackageManager + ".getLaunchIntentForPackage":
                     string package = Arg<string>(args, 0);
-                    return package == Settings.Identifier ? new AndroidJavaObject(Intent, package) : null;
+                    return Installed().Contains(package) ? new AndroidJavaObject(Intent, package) : null;
                 case JavaList + ".size":
                     return ((List<object>)obj.payload).Count;
                 case JavaList + ".get":
@@ -165,7 +190,9 @@ namespace StandIn
 
         static void Grant(string permission)
         {
-            granted.Add(permission);
+            Granted.Add(permission);
+            Directory.CreateDirectory(Settings.DataRoot);
+            File.WriteAllLines(GrantedFile, Granted);
             var target = Host.AllGameObjects().FirstOrDefault(g => g != null && g.name == PermissionCallbackObject);
             if (target != null)
                 target.SendMessage("PermissionRequestResult", "1");

@@ -13,8 +13,6 @@ namespace Dollhouse.Custom.Hotel
         void Start()
         {
             dho = this.GetComponent<DHDraggableObject>();
-            dho.OnOverSocketRecieve += HandleAccept;
-            dho.OnRemovedFromSocket += HandleRemove;
         }
         protected override void OnPointerUp(object sender, Vector2 position)
         {

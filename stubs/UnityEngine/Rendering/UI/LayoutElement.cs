@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's LayoutElement (not Unity): the layout sizes as state; no layout groups run.
+// Stand-in for UnityEngine.UI's LayoutElement (not Unity): the layout sizes as state, which the layout groups read.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
