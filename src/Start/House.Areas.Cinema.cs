@@ -37,14 +37,7 @@ namespace Dollhouse.Start
             Animated(speed.gameObject, "Right", "Left", "Middle");
             speed.tp = projector;
             speed.smokes = new ParticleSystem[0];
-            // The overheat's fire, as the Kitchen fireplace's: a heat box it enables once grown, and its flames.
-            GameObject flames = Dollhouse.Start.Build.Child(set, "Fire", 0f, 0.8f);
-            BoxCollider2D heat = flames.AddComponent<BoxCollider2D>();
-            heat.isTrigger = true;
-            heat.enabled = false;
-            Particles(Dollhouse.Start.Build.Child(flames, "Flames"));
-            speed.fire = flames.AddComponent<DHEFire>();
-            speed.fire.fireHealth = 0f;
+            speed.fire = HouseItems.Fire(set, 0f, 0.8f);
 
             // The ticket machine: the arrows change the film shown, a tap on the machine prints a ticket.
             DHCCinemaTicketMachine machine = Tappable<DHCCinemaTicketMachine>(room, "TicketMachine", 9f, 3f, 1.2f, 1.5f);

@@ -158,18 +158,25 @@ namespace Dollhouse.Start
             car.gameObject.AddComponent<DHEToyCar>().movingSound = Art.Clip("CarMoving", 1f);
         }
 
-        // Wood that burns in the fireplace, and seeds that grow into a sprout in the pot when watered.
-        static void AddFireAndPlants(GameObject room)
+        // A fire not yet lit: a heat box it enables once grown, and its flames.
+        internal static DHEFire Fire(GameObject parent, float x, float y)
         {
-            GameObject fireplace = Build.Child(room, "Fireplace", 20.6f, 2.6f);
-            Build.Sprite(fireplace, "Fireplace", 120, 120, SpriteLayer.Background, 2);
-            GameObject flames = Build.Child(fireplace, "Fire", 0f, 0.2f);
+            GameObject flames = Build.Child(parent, "Fire", x, y);
             BoxCollider2D heat = flames.AddComponent<BoxCollider2D>();
             heat.isTrigger = true;
             heat.enabled = false;
             Particles(flames, "Flames");
             DHEFire fire = flames.AddComponent<DHEFire>();
             fire.fireHealth = 0f;
+            return fire;
+        }
+
+        // Wood that burns in the fireplace, and seeds that grow into a sprout in the pot when watered.
+        static void AddFireAndPlants(GameObject room)
+        {
+            GameObject fireplace = Build.Child(room, "Fireplace", 20.6f, 2.6f);
+            Build.Sprite(fireplace, "Fireplace", 120, 120, SpriteLayer.Background, 2);
+            DHEFire fire = Fire(fireplace, 0f, 0.2f);
             fire.sound = Art.Clip("FireCrackle", 2f);
             DHSocket hearth = Socket(fireplace, "Hearth", FireplaceTag, 0f, -0.2f, 1f, 0.4f);
             hearth.maxAcceptedItems = -1;
