@@ -63,22 +63,6 @@ namespace Dollhouse.Tests
                 .First(icon => ParseManager.instance.GetGamesList[icon.transform.GetSiblingIndex()].gamesIDData.gameID == gameID);
         }
 
-        static string Output(params string[] commands)
-        {
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                TestGame.Run(commands);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
-        }
-
         [Fact]
         public void TheStartUpChainRegistersThisDeviceAndFetchesTheCrossPromotion()
         {
@@ -133,7 +117,7 @@ namespace Dollhouse.Tests
             UITextButton right = board.txtBtnAnswers.Single(b => b.isCorrect);
             Assert.Equal(int.Parse(sum[0]) + int.Parse(sum[1]), int.Parse(right.txt.text));
             Assert.Equal(3, board.txtBtnAnswers.Select(b => b.txt.text).Distinct().Count());
-            string output = Output(Tap(right), "wait 0.5");
+            string output = TestGame.Output(Tap(right), "wait 0.5");
 
             Assert.Contains("[url] https://app.appsflyer.com/com.dollhouse.farm?pid=com.dollhouse.farm&c=icon&af_sub1=", output);
             Assert.False(canvas.screenParentalControl.Active);
@@ -156,7 +140,7 @@ namespace Dollhouse.Tests
             Environment.SetEnvironmentVariable("STANDIN_OFFLINE", "1");
             try
             {
-                Assert.Contains("[android] startActivity com.dollhouse.family", Output(Tap(Icon(4)), "wait 0.5"));
+                Assert.Contains("[android] startActivity com.dollhouse.family", TestGame.Output(Tap(Icon(4)), "wait 0.5"));
                 TestGame.Run(Tap(Icon(3)), "wait 0.5");
             }
             finally

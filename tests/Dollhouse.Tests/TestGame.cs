@@ -63,6 +63,23 @@ namespace Dollhouse.Tests
                 Host.Execute(command);
         }
 
+        // What the game printed while the commands ran.
+        public static string Output(params string[] commands)
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Run(commands);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
         public static GameObject Find(string path)
         {
             foreach (GameObject go in Host.AllGameObjects())

@@ -133,6 +133,16 @@ namespace StandIn
                 if (Steps(body) && body.bodyType == RigidbodyType2D.Dynamic)
                     MoveBody(body, dt, live, moved);
 
+            // a body that stays still (under Unity's sleep tolerances) falls asleep
+            foreach (Rigidbody2D body in bodies)
+                if (Steps(body))
+                {
+                    bool still = dt > 0f && Geo2D.Len(body.position - body.standInLastPosition) <= 0.01f * dt
+                        && Geo2D.Len(body.velocity) <= 0.01f && MathF.Abs(body.angularVelocity) <= 2f;
+                    body.standInStill = still ? body.standInStill + dt : 0f;
+                    body.standInLastPosition = body.position;
+                }
+
             // contacts where everything ended up (sweep over the boxes sorted by left edge)
             foreach (Entry e in live)
                 e.Geo = e.C.StandInWorldGeo();
@@ -393,16 +403,25 @@ namespace StandIn
             var lastT = lastTriggers;
             lastCollisions = collisions;
             lastTriggers = triggers;
+            // no stay messages between bodies asleep (or static), as in Unity
             foreach (KeyValuePair<(Collider2D, Collider2D), Touch> kv in collisions)
-                SendCollision(lastC.ContainsKey(kv.Key) ? "OnCollisionStay2D" : "OnCollisionEnter2D", kv.Value, true);
+                if (!lastC.ContainsKey(kv.Key) || Awake(kv.Value))
+                    SendCollision(lastC.ContainsKey(kv.Key) ? "OnCollisionStay2D" : "OnCollisionEnter2D", kv.Value, true);
             foreach (KeyValuePair<(Collider2D, Collider2D), Touch> kv in lastC)
                 if (!collisions.ContainsKey(kv.Key))
                     SendCollision("OnCollisionExit2D", kv.Value, false);
             foreach (KeyValuePair<(Collider2D, Collider2D), Touch> kv in triggers)
-                SendTrigger(lastT.ContainsKey(kv.Key) ? "OnTriggerStay2D" : "OnTriggerEnter2D", kv.Value);
+                if (!lastT.ContainsKey(kv.Key) || Awake(kv.Value))
+                    SendTrigger(lastT.ContainsKey(kv.Key) ? "OnTriggerStay2D" : "OnTriggerEnter2D", kv.Value);
             foreach (KeyValuePair<(Collider2D, Collider2D), Touch> kv in lastT)
                 if (!triggers.ContainsKey(kv.Key))
                     SendTrigger("OnTriggerExit2D", kv.Value);
+        }
+
+        static bool Awake(Touch t)
+        {
+            return (t.BodyA != null && t.BodyA.bodyType != RigidbodyType2D.Static && !t.BodyA.StandInAsleep)
+                || (t.BodyB != null && t.BodyB.bodyType != RigidbodyType2D.Static && !t.BodyB.StandInAsleep);
         }
 
         static void SendCollision(string message, Touch t, bool withContacts)

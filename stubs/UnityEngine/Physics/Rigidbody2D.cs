@@ -61,6 +61,8 @@ namespace UnityEngine
         [NonSerialized] internal Vector2 standInMoveTo;
         [NonSerialized] internal float standInTurnTo;
         [NonSerialized] internal Vector2 standInImpactVelocity;   // velocity before this step's contacts
+        [NonSerialized] internal float standInStill;              // seconds without moving: asleep from 0.5 s on, as in Unity
+        [NonSerialized] internal Vector2 standInLastPosition;
 
         public RigidbodyType2D bodyType
         {
@@ -185,6 +187,8 @@ namespace UnityEngine
             else
                 standInTorque += torque;
         }
+
+        internal bool StandInAsleep { get { return sleepMode != RigidbodySleepMode2D.NeverSleep && standInStill >= 0.5f; } }
 
         internal float Mass { get { return mass > 1e-6f ? mass : 1e-6f; } }
 
