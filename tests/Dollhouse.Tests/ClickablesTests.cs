@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Dollhouse.Core;
 using Dollhouse.Extensions;
 using UnityEngine;
@@ -10,23 +9,6 @@ namespace Dollhouse.Tests
 {
     public class ClickablesTests
     {
-        // The `[audio]` lines printed while the action runs.
-        static string Audio(Action action)
-        {
-            TextWriter console = Console.Out;
-            StringWriter printed = new StringWriter();
-            Console.SetOut(printed);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return printed.ToString();
-        }
-
         static string Tap(string path)
         {
             return "tap " + TestGame.At(TestGame.Find(path).transform.position);
@@ -42,7 +24,7 @@ namespace Dollhouse.Tests
             clickable.OnPointerDown += (sender, position) => events.Add("down");
             clickable.OnPointerUp += (sender, position) => events.Add("up");
 
-            string audio = Audio(() => TestGame.Run(Tap("LivingRoom/Lamp"), "wait 0.5"));
+            string audio = TestGame.Output(Tap("LivingRoom/Lamp"), "wait 0.5");
 
             Assert.Equal(new[] { "down", "up" }, events);
             Assert.Equal("Released", lamp.GetComponent<PlayMakerFSM>().ActiveStateName);
@@ -50,7 +32,7 @@ namespace Dollhouse.Tests
             Assert.Contains("[audio] LampSwitch", audio);
             Assert.Contains("[audio] LampOn", audio);
 
-            audio = Audio(() => TestGame.Run(Tap("LivingRoom/Lamp"), "wait 0.5"));
+            audio = TestGame.Output(Tap("LivingRoom/Lamp"), "wait 0.5");
 
             Assert.True(lamp.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Default"));
             Assert.Contains("[audio] LampOff", audio);
@@ -62,11 +44,11 @@ namespace Dollhouse.Tests
             TestGame.StartHouse();
             string radio = TestGame.At(TestGame.Find("LivingRoom/Radio").transform.position);
 
-            string audio = Audio(() => TestGame.Run("down " + radio, "wait 0.5"));
+            string audio = TestGame.Output("down " + radio, "wait 0.5");
             Assert.Contains("[audio] RadioDown", audio);
             Assert.True(TestGame.Find("LivingRoom/Radio/sound_RadioHold").GetComponent<AudioSource>().isPlaying);
 
-            audio = Audio(() => TestGame.Run("up " + radio, "wait 0.1"));
+            audio = TestGame.Output("up " + radio, "wait 0.1");
             Assert.Contains("[audio] RadioUp", audio);
             Assert.False(TestGame.Find("LivingRoom/Radio/sound_RadioHold").GetComponent<AudioSource>().isPlaying);
 
@@ -91,7 +73,7 @@ namespace Dollhouse.Tests
             Assert.Equal(new[] { "Apple", "Cheese", "Milk" }, spawned);
             Assert.Equal(1, ranOut);
 
-            string audio = Audio(() => TestGame.Run("drag " + TestGame.At(TestGame.Find("LivingRoom/Fridge/Counter").transform.position) + " " + TestGame.At(fridge.transform.position) + " 1", "wait 0.5"));
+            string audio = TestGame.Output("drag " + TestGame.At(TestGame.Find("LivingRoom/Fridge/Counter").transform.position) + " " + TestGame.At(fridge.transform.position) + " 1", "wait 0.5");
             GameObject back = TestGame.Find("LivingRoom/Fridge/Pool/" + spawned[2]);
             Assert.False(back.activeSelf);
             Assert.Equal(1, again);
@@ -110,7 +92,7 @@ namespace Dollhouse.Tests
             GameObject pear = TestGame.Find("LivingRoom/FruitBowl/Place0/Pear");
             Assert.NotNull(TestGame.Find("LivingRoom/FruitBowl/Place1/Plum"));
 
-            string audio = Audio(() => TestGame.Run("drag " + TestGame.At(place.position) + " " + TestGame.At(place.position + new Vector3(2.6f, -2.5f)) + " 0.5", "wait 0.5"));
+            string audio = TestGame.Output("drag " + TestGame.At(place.position) + " " + TestGame.At(place.position + new Vector3(2.6f, -2.5f)) + " 0.5", "wait 0.5");
             Assert.Contains("[audio] DropFoods on GameManager/", audio);
             Assert.NotEqual(place, pear.transform.parent);
             Assert.Null(TestGame.Find("LivingRoom/FruitBowl/Place0/Banana"));
@@ -123,7 +105,7 @@ namespace Dollhouse.Tests
         [Fact]
         public void TheIntroPlaysInTheStartRoomAndTheRoomMusicCrossfadesAsTheCameraSlides()
         {
-            string audio = Audio(() => TestGame.StartHouse());
+            string audio = TestGame.Output(() => TestGame.StartHouse());
             Assert.Contains("[audio] ThisIsMyTown on GameManager/sound_ThisIsMyTown", audio);
             AudioSource[] music = TestGame.Find("LivingRoom").GetComponents<AudioSource>();
             Assert.Equal("LivingRoomMusic", music[0].clip.name);

@@ -63,21 +63,27 @@ namespace Dollhouse.Tests
                 Host.Execute(command);
         }
 
-        // What the game printed while the commands ran.
-        public static string Output(params string[] commands)
+        // What the game printed while the action ran.
+        public static string Output(Action action)
         {
             TextWriter console = Console.Out;
             StringWriter output = new StringWriter();
             Console.SetOut(output);
             try
             {
-                Run(commands);
+                action();
             }
             finally
             {
                 Console.SetOut(console);
             }
             return output.ToString();
+        }
+
+        // What the game printed while the commands ran.
+        public static string Output(params string[] commands)
+        {
+            return Output(() => Run(commands));
         }
 
         public static GameObject Find(string path)
