@@ -119,8 +119,8 @@ namespace Dollhouse.Start
         static DHRoom BuildRoom(DHGeneralGameManager.RoomInformations info, DHGeneralGameManager.RoomInformations next)
         {
             GameObject root = Dollhouse.Start.Build.Root(info.RoomName);
-            root.transform.position = new Vector3(info.leftLimit, -2f, 0);
-            Dollhouse.Start.Build.Sprite(Dollhouse.Start.Build.Child(root, "Background", RoomWidth / 2, 7f), info.RoomName + "Background", (int)(RoomWidth * 100), 1000, SpriteLayer.Background);
+            root.transform.position = new Vector3(info.leftLimit, 0, 0);
+            Dollhouse.Start.Build.Sprite(Dollhouse.Start.Build.Child(root, "Background", RoomWidth / 2, 5f), info.RoomName + "Background", (int)(RoomWidth * 100), 1000, SpriteLayer.Background);
             DHRoom room = root.AddComponent<DHRoom>();
             room.RoomTag = new DHGeneralGameManager.RoomInformations { RoomName = info.RoomName };
             room.PreviousRoom = new DHGeneralGameManager.RoomInformations { RoomName = RoomNames[(System.Array.IndexOf(RoomNames, info.RoomName) + RoomNames.Length - 1) % RoomNames.Length] };
@@ -128,12 +128,12 @@ namespace Dollhouse.Start
             info.room = room;
             room.SaveHierarchy = Dollhouse.Start.Build.Child(root, "SaveHierarchy");
 
-            GameObject floor = Dollhouse.Start.Build.Child(room.SaveHierarchy, "Floor", RoomWidth / 2, 1.95f);
+            GameObject floor = Dollhouse.Start.Build.Child(room.SaveHierarchy, "Floor", RoomWidth / 2, 1f);
             floor.AddComponent<UnityEngine.Rendering.SortingGroup>();
-            Dollhouse.Start.Build.Box(floor, RoomWidth, 0.1f, PhysicsLayer.L_FLOOR(), false);
+            Dollhouse.Start.Build.Box(floor, RoomWidth, 2f, PhysicsLayer.L_FLOOR(), false);
             floor.AddComponent<DHPlacementCollider>();
 
-            GameObject arrow = Dollhouse.Start.Build.Child(root, "NavigatorTo" + next.RoomName, RoomWidth / 2 + 8f, 10f);
+            GameObject arrow = Dollhouse.Start.Build.Child(root, "NavigatorTo" + next.RoomName, RoomWidth / 2 + 8f, 8f);
             Dollhouse.Start.Build.Sprite(arrow, "Arrow1", 100, 100, SpriteLayer.Interactive);
             Dollhouse.Start.Build.Box(arrow, 1f, 1f, PhysicsLayer.L_INTERACTIVE(), true);
             arrow.AddComponent<UnityEngine.Rendering.SortingGroup>();

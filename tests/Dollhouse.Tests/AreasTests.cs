@@ -190,7 +190,7 @@ namespace Dollhouse.Tests
         static GameObject CharacterAt(float x)
         {
             GameObject character = Dollhouse.Start.HouseScene.Character;
-            character.transform.position = new Vector3(x, 0.01f, 0f);
+            character.transform.position = new Vector3(x, 2.01f, 0f);
             TestGame.Run("wait 0.5");
             return character;
         }

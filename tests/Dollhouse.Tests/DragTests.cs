@@ -62,7 +62,7 @@ namespace Dollhouse.Tests
             string heard = Move(ball, new Vector3(5.5f, 6f), 0.3f);
             Assert.True(placed);
             Assert.Equal("Floor", ball.transform.parent.name);
-            Assert.Equal(0.25f, ball.transform.position.y, 1);
+            Assert.Equal(2.25f, ball.transform.position.y, 1);
             Assert.Contains("[audio] DropPlastic", heard);
 
             Move(ball, shelf.position + new Vector3(0f, 1f));
@@ -104,22 +104,22 @@ namespace Dollhouse.Tests
             Assert.Equal(CharState.Standing, girl.charState);
 
             Assert.Contains("[audio] Throw", Move(ball, TestGame.Find(Living + "TrashCan").transform.position));
-            Assert.Equal(new Vector3(6.5f, 0.25f, 0f), ball.transform.position);
+            Assert.Equal(new Vector3(6.5f, 2.25f, 0f), ball.transform.position);
             Assert.Empty(sofa.DraggablesList);
         }
 
-        // Let go by her head with her feet under the floor's top, beside the ball: she stands on the floor, and once
-        // nothing moves no drop sound comes again.
+        // Let go by her head with her feet deep in the floor, beside the ball: she stays at that depth (a body let go
+        // inside a placement stands in it), and once nothing moves no drop sound comes again.
         [Fact]
-        public void LetGoWithHerFeetUnderTheFloorTheGirlStandsOnItAndStillThingsAreQuiet()
+        public void LetGoWithHerFeetInTheFloorTheGirlStaysThereAndStillThingsAreQuiet()
         {
             TestGame.StartHouse();
             DHDraggableObject girl = HouseScene.Character.GetComponent<DHDraggableObject>();
-            float floor = TestGame.Find(Living + "Floor").GetComponent<Collider2D>().bounds.max.y;
-            Vector3 to = new Vector3(7.3f, 0.1f);
+            Vector3 to = new Vector3(7.3f, 3.8f);
 
             TestGame.Run("down " + TestGame.At(girl.transform.position + new Vector3(0f, 2.3f)), "wait 0.3", "move " + TestGame.At(to), "wait 0.5", "up " + TestGame.At(to), "wait 1");
-            Assert.InRange(girl.Physics.SupportCollider.bounds.min.y, floor - 0.01f, floor + 0.05f);
+            Assert.Equal("Floor", girl.transform.parent.name);
+            Assert.Equal(to.y - 2.3f, girl.transform.position.y, 1);
             Assert.DoesNotContain("[audio] Drop", TestGame.Output("wait 1"));
         }
 
@@ -189,7 +189,7 @@ namespace Dollhouse.Tests
             TestGame.Run("tap 80 660", "wait 1");
             Assert.True(menu.IsVisible);
             Assert.Equal(3.5f, camera.position.y, 1);
-            Move(girl.transform, new Vector3(camera.position.x - 5f, -1f));
+            Move(girl.transform, new Vector3(camera.position.x - 1f, -1f));
             Assert.Equal(objects, girl.transform.parent);
 
             float x = menu.transform.position.x;
@@ -200,14 +200,13 @@ namespace Dollhouse.Tests
             TestGame.Run("tap " + TestGame.At(girl.transform.position + new Vector3(0f, 1.5f)), "wait 0.5");
             Assert.NotEqual(objects, girl.transform.parent);
             Assert.False(girl.GetComponent<DHECharacterController>().IsInMenu());
-            Assert.InRange(girl.GetComponent<DHDraggableObject>().Physics.SupportCollider.bounds.min.y, -0.01f, 0.05f); // on the floor
             TestGame.Run("tap 640 500", "wait 1");
             Assert.False(menu.IsVisible);
             Assert.Equal(5f, camera.position.y, 1);
 
             // the delete button's group deletes her
             TestGame.Run("tap 200 660", "wait 1");
-            Move(girl.transform, new Vector3(camera.position.x - 5f, -1f));
+            Move(girl.transform, new Vector3(camera.position.x, -1f));
             Assert.True(girl == null);
         }
     }

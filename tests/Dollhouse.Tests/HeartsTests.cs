@@ -100,7 +100,7 @@ namespace Dollhouse.Tests
             Assert.Equal(0, Save.commonData.Hearts);
             Assert.Contains("\"_hearts\":0", LightSave());
             // A draggable gift is under the touch, the other kind has flown home (DHAnimate stops within 0.15 of it).
-            Vector2 place = type == DHGiftItem.GiftType.Draggable ? new Vector2(36.95f, 4.17f) : new Vector2(32.5f, 0.5f);
+            Vector2 place = type == DHGiftItem.GiftType.Draggable ? new Vector2(36.95f, 4.17f) : new Vector2(32.5f, 2.5f);
             Assert.InRange(Vector2.Distance(place, gift.transform.position), 0f, 0.15f);
             TestGame.Run("up 500 300");
         }
@@ -169,7 +169,7 @@ namespace Dollhouse.Tests
             {
                 string names = "";
                 foreach (Transform item in list)
-                    if (Mathf.Abs(item.position.y - 4.5f) < 0.1f)
+                    if (Mathf.Abs(item.position.y - 6.5f) < 0.1f)
                         names += item.name + " ";
                 return names.Trim();
             };

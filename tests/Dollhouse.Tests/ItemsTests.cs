@@ -323,7 +323,7 @@ namespace Dollhouse.Tests
             Drag(At(dog, 0f, 0.4f), At(Kitchen + "PetBed"));
             Assert.Equal(CharState.Sleeping, dog.charState);
 
-            Drag(At(dog, 0f, 0.4f), TestGame.At(new Vector3(43f, 0.6f)));
+            Drag(At(dog, 0f, 0.4f), TestGame.At(new Vector3(43f, 2.6f)));
             Assert.Equal(CharState.Standing, dog.charState);
             Assert.Equal("Dog", dog.visualData.bodyRenderers[0].sprite.name);
 
@@ -345,12 +345,12 @@ namespace Dollhouse.Tests
             StartInKitchen(true);
             DHEPetController dog = Find(Kitchen + "PetCushion/Dog").GetComponent<DHEPetController>();
             DHDraggableObject hat = Find(Kitchen + "Floor/DogHat").GetComponent<DHDraggableObject>();
-            Drag(At(dog, 0f, 0.2f), TestGame.At(new Vector3(50.5f, 0.8f)));
-            Assert.True(dog.socketData.shoes.transform.position.y > 0f); // the floor's top
+            Drag(At(dog, 0f, 0.2f), TestGame.At(new Vector3(50.5f, 2.8f)));
+            Assert.True(dog.socketData.shoes.transform.position.y > 2f); // the floor's top
 
             Drag(At(hat), At(dog.socketData.shoes));
             Assert.DoesNotContain("[audio] Drop", TestGame.Output("wait 1"));
-            Assert.InRange(hat.Physics.SupportCollider.bounds.min.y, -0.01f, 0.05f);
+            Assert.InRange(hat.Physics.SupportCollider.bounds.min.y, 1.99f, 2.05f);
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace Dollhouse.Tests
             Assert.Equal(0.33f, fsm.Variables.Get<FsmFloat>("hue").Value);
             Assert.Equal(Color.HSVToRGB(0.33f, 0.6f, 1f), fsm.Variables.Get<FsmColor>("color").Value);
             Assert.Equal(0.25f, Named("DancerA").transform.localPosition.x, 3);
-            Assert.Equal(new Vector3(132.8f, 0.5f, -1f), fsm.Variables.Get<FsmVector3>("spot").Value);
+            Assert.Equal(new Vector3(132.8f, 2.5f, -1f), fsm.Variables.Get<FsmVector3>("spot").Value);
             Assert.Equal(new Vector2(1.8f, 3.5f).magnitude, fsm.Variables.Get<FsmFloat>("span").Value, 3);
             Assert.Equal(1, fsm.Variables.Get<FsmInt>("solo").Value);
 

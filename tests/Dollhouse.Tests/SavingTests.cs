@@ -58,7 +58,7 @@ namespace Dollhouse.Tests
             DHECharacterController girl = TestGame.Find(Living + "Sofa/SitArea/Girl").GetComponent<DHECharacterController>();
             Assert.Equal(CharState.Sitting, girl.charState);
             Assert.NotNull(TestGame.Find(Living + "Sofa/SitArea/Girl/Sprites/Head").GetComponent<SpriteRenderer>().sprite);
-            Assert.Equal(3.85f, TestGame.Find(Living + "Shelf/Ball").transform.position.y, 1);
+            Assert.Equal(5.85f, TestGame.Find(Living + "Shelf/Ball").transform.position.y, 1);
             Assert.True(TestGame.Find(Living + "WallLamp/Light").GetComponent<SpriteRenderer>().enabled);
         }
 
@@ -123,7 +123,7 @@ namespace Dollhouse.Tests
             Assert.Null(girl.transform.Find("Sprites/RightHand/Bear"));
 
             Restart(data);
-            Assert.True(new Vector3(5.5f, 0.3f, 0f) == TestGame.Find(Living + "Floor/Bear").transform.position);
+            Assert.Equal(new Vector3(5.5f, 2.3f, 0f), TestGame.Find(Living + "Floor/Bear").transform.position);
         }
 
         [Fact]
