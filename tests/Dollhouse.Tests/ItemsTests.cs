@@ -76,18 +76,35 @@ namespace Dollhouse.Tests
             Assert.True(cupboard.GetCurrentAnimatorStateInfo(0).IsName("Close"));
         }
 
+        // Still at the start; let go on the rug or at the floor's middle height it drives to the end of that and
+        // falls silent there; let go on a shelf it stays.
         [Fact]
-        public void AToyCarDroppedOnTheRugDrivesToItsEnd()
+        public void AToyCarDroppedOnTheRugOrTheFloorDrivesToItsEndAndOnAShelfStays()
         {
             StartInKitchen();
             DHEToyCar car = Find(Kitchen + "Floor/ToyCar").GetComponent<DHEToyCar>();
+            AudioSource sound = car.GetComponentInChildren<AudioSource>();
             Collider2D rug = Find(Kitchen + "Rug").GetComponent<Collider2D>();
+            Collider2D floor = Find(Kitchen + "Floor").GetComponent<Collider2D>();
+            Assert.False(sound.isPlaying);
 
             Drag(At(car), At(car, -0.3f, 0.25f));
             TestGame.Run("wait 2");
 
             Assert.Same(rug.transform, car.transform.parent);
             Assert.Equal(rug.bounds.max.x - 0.3f, car.transform.position.x, 2);
+
+            Drag(At(car), TestGame.At(Find(Kitchen + "ShelfLow").transform.position + new Vector3(0f, 0.3f)));
+            float x = car.transform.position.x;
+            TestGame.Run("wait 1");
+            Assert.Equal("ShelfLow", car.transform.parent.name);
+            Assert.Equal(x, car.transform.position.x);
+
+            Drag(At(car), TestGame.At(new Vector3(46f, floor.bounds.center.y)));
+            Assert.True(sound.isPlaying);
+            TestGame.Run("wait 4");
+            Assert.Equal(floor.bounds.max.x - 0.3f, car.transform.position.x, 2);
+            Assert.False(sound.isPlaying);
         }
 
         [Fact]
@@ -185,14 +202,20 @@ namespace Dollhouse.Tests
             TestGame.Run("up 640 600");
         }
 
+        // Let go off-centre over the other, a block falls beside it with one drop sound; let go over it, it stacks.
         [Fact]
-        public void ABlockDroppedOnAnotherStacksOnIt()
+        public void ABlockDroppedOnAnotherStacksOnItAndOffCentreFallsBesideIt()
         {
-            StartInKitchen();
+            StartInKitchen(true);
             DHEStackable lower = Find(Kitchen + "Floor/Block1").GetComponent<DHEStackable>();
             DHEStackable upper = Find(Kitchen + "Floor/Block0").GetComponent<DHEStackable>();
 
-            Drag(At(upper), At(lower, 0f, 0.5f));
+            string heard = TestGame.Output("drag " + At(upper) + " " + At(lower, 0.4f, 0.5f) + " 1", "wait 1.5");
+            Assert.Equal("Floor", upper.transform.parent.name);
+            Assert.Equal(lower.transform.position.y, upper.transform.position.y, 2);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(heard, @"\[audio\] Drop"));
+
+            Drag(At(upper, 0f, 0.2f), At(lower, 0f, 0.7f));
             TestGame.Run("wait 0.5");
 
             Assert.Contains(upper, lower.stack);

@@ -81,6 +81,33 @@ namespace Dollhouse.Tests
             Assert.True(TestGame.Find("LivingRoom/BlindsRight/Blinds0").activeSelf);
         }
 
+        // The names of the clips that play now among the given ones.
+        static string Playing(params string[] clips)
+        {
+            string playing = "";
+            foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+                if (source.isPlaying && Array.IndexOf(clips, source.clip.name) >= 0)
+                    playing += source.clip.name + " ";
+            return playing.Trim();
+        }
+
+        // The sound controllers saved under the car, the cassette and the fire wake up silent; the car still plays
+        // its sound when it drives.
+        [Fact]
+        public void AfterARestartTheSoundsSavedWithTheirThingsWaitUntilTheyArePlayed()
+        {
+            string data = NewData();
+            TestGame.StartHouse(data);
+            TestGame.Run("pause");
+
+            Restart(data);
+            TestGame.Run("tap " + TestGame.At(TestGame.Find("LivingRoom/NavigatorToKitchen").transform.position), "wait 1");
+            Assert.Equal("", Playing("CarMoving", "CassetteMusic", "FireCrackle"));
+
+            Move(TestGame.Find("Kitchen/SaveHierarchy/Floor/ToyCar").transform, new Vector3(40f, 1f));
+            Assert.Equal("CarMoving", Playing("CarMoving"));
+        }
+
         [Fact]
         public void TheResetButtonDeletesTheSavesAndTheNextStartPlaysTheResetSound()
         {

@@ -90,6 +90,7 @@ namespace Dollhouse.Core
             var audioSource = go.AddComponent<AudioSource>();
             audioSource.clip = clip;
             audioSource.dopplerLevel = 0;
+            audioSource.playOnAwake = false;
 
             go.transform.parent = DHGameManager.Instance.transform;
             go.transform.localPosition = Vector3.zero;
