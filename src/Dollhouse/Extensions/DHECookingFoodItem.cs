@@ -16,7 +16,6 @@ namespace Dollhouse.Extensions
 		{
 			fryingSoundAc = ManagerSingleton<DHSoundManager>.Instance.AllocForCustomUse (fryingSound);
 			fryingSoundAc.Loop = true;
-			fryingSoundAc.source.playOnAwake = false;
 			fryingSoundAc.Set3D(1F);
 			fryingSoundAc.transform.SetParent(transform);
 			fryingSoundAc.transform.localPosition = Vector3.zero;
