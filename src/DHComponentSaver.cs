@@ -71,6 +71,7 @@ public class DHComponentSaver : StaticSaverBase
                 {
                     properties.RemoveAt(i);
                     i--;
+                    continue;
                 }
                 if (properties[i].PropertyType.IsArray)
                 {
