@@ -854,7 +854,10 @@ namespace Dollhouse.Core
                 return;
             }
 			if (currentCharacter < 0 || currentCharacter >= characters.Count || characters[currentCharacter] == null)
-				SelectNextAvailableCharacter (1);
+			{
+				int tryout = 0;
+				while (!SelectNextCharacter(1) && ++tryout < 99) { }
+			}
             int index = 0;
             isCharacterLoading = true;
             character = Instantiate(characters[currentCharacter]);
