@@ -38,6 +38,17 @@ namespace Dollhouse.Core
         {
             if (ManagerSingleton<DHGeneralGameManager>.Instance.IsStartRoom(Info))
             {
+                if (null != show)
+                {
+                    StopCoroutine(show);
+                    show = null;
+                }
+                if (null != hide)
+                {
+                    StopCoroutine(hide);
+                    hide = null;
+                }
+                animating = false;
                 isVisible = false;
 
                 for (int i = 0; i < elements.Count; i++)
@@ -61,11 +72,11 @@ namespace Dollhouse.Core
             {
                 if (isVisible)
                 {
-                    StartCoroutine(YShowButtons());
+                    show = StartCoroutine(YShowButtons());
                 }
                 else
                 {
-                    StartCoroutine(YHideButtons());
+                    hide = StartCoroutine(YHideButtons());
                 }
             }
         }
