@@ -31,6 +31,11 @@ namespace Dollhouse.Core
 				this.tempTexture.Release();
 				this.tempTexture = null;
 			}
+			if (this.material != null)
+			{
+				Destroy(this.material);
+				this.material = null;
+			}
 		}
 
 		public static void BeginTransition()
@@ -45,6 +50,11 @@ namespace Dollhouse.Core
 		{
 			if (this.transition)
 			{
+				if (this.tempTexture != null)
+				{
+					this.tempTexture.Release();
+				}
+				this.opacity = 1;
 
 				this.tempTexture = new RenderTexture(Screen.width, Screen.height, 16);
 				Graphics.Blit(source, this.tempTexture);
