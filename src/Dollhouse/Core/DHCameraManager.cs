@@ -126,7 +126,7 @@ namespace Dollhouse.Core
                         break;
 
                     case TouchPhase.Moved:
-                        HandlePointerHold(worldPos, Camera.main.ScreenToWorldPoint(touch.deltaPosition), touch.deltaPosition, touch.fingerId, true, x);
+                        HandlePointerHold(worldPos, Camera.main.ScreenToWorldPoint(touch.position - touch.deltaPosition) - worldPos, touch.deltaPosition, touch.fingerId, true, x);
                         break;
                     case TouchPhase.Stationary:
                         HandlePointerHold(worldPos, default(Vector2), default(Vector2), touch.fingerId, touch.phase == TouchPhase.Moved, x);
@@ -315,7 +315,10 @@ namespace Dollhouse.Core
                         {
                             if (touch.fingerId == pair.Key)
                             {
-                                Scroll(touch.position);
+                                if (pair.Value is DHDraggableObject)
+                                {
+                                    Scroll(touch.position);
+                                }
 
                                 if (onPointerStay != null)
                                 {
