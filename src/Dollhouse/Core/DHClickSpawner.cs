@@ -278,6 +278,7 @@ namespace Dollhouse.Core
 
         public void Refill(short bonus)
         {
+            if (itemsLeft == -1) return;
             itemsLeft += bonus;
             if (itemsLeft < -1) itemsLeft = -1;
         }
