@@ -101,6 +101,12 @@ namespace Dollhouse.Core
             DHSharing.Instance.onBeforeSave += OnBeforeSave;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            DHSharing.Instance.onBeforeSave -= OnBeforeSave;
+        }
+
 
 
         IEnumerator Start()
@@ -313,6 +319,7 @@ namespace Dollhouse.Core
                 draggable.Scale = Vector2.MoveTowards(draggable.Scale, initialScale, speed += Time.deltaTime);
                 yield return null;
             }
+            draggable.Scale = initialScale;
             popupAnimations.Remove(draggable);
         }
 
