@@ -423,8 +423,7 @@ namespace Dollhouse.Core
 				return;
 			}
 
-			currentPage = itemindex / fullpage;
-			ShowPage( currentPage );
+			ShowPage( itemindex / fullpage );
 		}
 
 		/// <summary>
@@ -566,7 +565,7 @@ namespace Dollhouse.Core
 					case enumSlideType.Vertical:
 					case enumSlideType.VerticalLerp:						
 						item.linear = slideOut == enumSlideType.Vertical ? true : false;
-						item.SetPosition( pos + ( Vector3.up * slideOffset * ( !monoDirection ? scrollDir : 1 ) ) );
+						item.SetPosition( pos - ( Vector3.up * slideOffset * ( !monoDirection ? scrollDir : 1 ) ) );
 						break;
 				}
 
