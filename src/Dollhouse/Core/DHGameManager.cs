@@ -158,6 +158,7 @@ namespace Dollhouse.Core
         {
             for (int i = 0; i < managers.Count; ++i)
             {
+                if (managers[i] == null) continue;
                 (managers[i] as IManager).HandleStart();
             }
 
@@ -180,6 +181,7 @@ namespace Dollhouse.Core
         {
             for (int i = 0; i < managers.Count; ++i)
             {
+                if (managers[i] == null) continue;
                 (managers[i] as IManager).HandleUpdate();
             }
             eventsDispatcher.Update();
@@ -189,6 +191,7 @@ namespace Dollhouse.Core
         {
             for (int i = 0; i < managers.Count; ++i)
             {
+                if (managers[i] == null) continue;
                 (managers[i] as IManager).HandleLateUpdate();
             }
         }
@@ -197,6 +200,7 @@ namespace Dollhouse.Core
         {
             for (int i = 0; i < managers.Count; ++i)
             {
+                if (managers[i] == null) continue;
                 (managers[i] as IManager).HandleDisable();
             }
         }
@@ -312,7 +316,7 @@ namespace Dollhouse.Core
 
         public void DeleteSharing()
         {
-            string sharingFolder = Path.Combine(SharedFolder, FrameworkPaths.GetSharingFolder(gameType));
+            string sharingFolder = SharedFolder;
             if(Directory.Exists(sharingFolder))
             {
                 Debug.Log("DeleteSharing");
