@@ -40,6 +40,7 @@ namespace Dollhouse.Core
             /// </summary>
             public void SetFields(string RoomName = "", string RoomMusicName="", bool RoomMusicLoop = true, float RoomMusicVolume = 1, bool DisableSliderInThisRoom = false)
             {
+                this.RoomName = RoomName;
                 this.RoomMusicName = RoomMusicName;
                 this.RoomMusicLoop = RoomMusicLoop;
                 this.RoomMusicVolume = RoomMusicVolume;
