@@ -49,6 +49,7 @@ namespace Dollhouse.Core
 
             transform.localScale = Vector3.zero;
             spawnedObjects.Clear();
+            isVisible = false;
         }
 
         /// <summary>
@@ -60,6 +61,12 @@ namespace Dollhouse.Core
         {
             // Drop all the held objects
             ManagerSingleton<DHCameraManager>.Instance.DropAllObjects();
+
+            List<GameObject> list = new List<GameObject>(ManagerSingleton<DHGiftsManager>.Instance.GetRandomGifts(itemsCount, seed));
+            if (list.Count == 0)
+            {
+                return false;
+            }
 
             foreach (DHUserInterface ui in DHUserInterface.interfaces)
             {
@@ -74,11 +81,6 @@ namespace Dollhouse.Core
             }
 
             MonoSingleton<BottomMenu>.Instance.HideMenu(true);
-            List<GameObject> list = new List<GameObject>(ManagerSingleton<DHGiftsManager>.Instance.GetRandomGifts(itemsCount, seed));
-            if (list.Count == 0)
-            {
-                return false;
-            }
 
             transform.localScale = Vector3.one;
 
@@ -119,6 +121,7 @@ namespace Dollhouse.Core
                 component2.AllocateGift(button.PointerId, spawnedObjects[buttonIndex].Value.Value);
                 transform.localScale = Vector3.zero;
                 spawnedObjects.Clear();
+                isVisible = false;
                 ManagerSingleton<DHSaveManager>.Instance.commonData.Hearts -= 7;
                 ManagerSingleton<DHSaveManager>.Instance.Save();
                 foreach (DHUserInterface userInterface in DHUserInterface.interfaces)
