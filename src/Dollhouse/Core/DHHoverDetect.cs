@@ -60,13 +60,13 @@ namespace Dollhouse.Core
 
                 if (sensitive != null)
                 {
-                    if (OnOverHoverExit != null)
+                    if (OnOverHoverExit != null && currentHovering != null)
                     {
                         OnOverHoverExit(this, currentHovering);
                     }
 
                     currentHovering = hovering as DHHovering;
-                    if (OnOverHoverEnter != null)
+                    if (OnOverHoverEnter != null && currentHovering != null)
                     {
                         OnOverHoverEnter(this, currentHovering);
                     }
