@@ -151,26 +151,37 @@ namespace Dollhouse.Core
 
         static void SceneLoaded(Scene arg0, LoadSceneMode arg1)
         {
-            foreach (DHIdentifierHolder holder in holders)
+            lock (holders)
             {
-                if (holder.GameID == 0)
+                holders.RemoveAll(r => !r.IsAlive);
+                foreach (WeakReference reference in holders)
                 {
-                    holder.GameID = DHGameManager.Instance.gameHash;
+                    DHIdentifierHolder holder = reference.Target as DHIdentifierHolder;
+                    if (holder != null && holder.GameID == 0)
+                    {
+                        holder.GameID = DHGameManager.Instance.gameHash;
+                    }
                 }
             }
         }
 
-        static List<DHIdentifierHolder> holders = new List<DHIdentifierHolder>();
+        static List<WeakReference> holders = new List<WeakReference>();
 
 
         public DHIdentifierHolder()
         {
-            holders.Add(this);
+            lock (holders)
+            {
+                holders.Add(new WeakReference(this));
+            }
         }
 
         ~DHIdentifierHolder()
         {
-            holders.Remove(this);
+            lock (holders)
+            {
+                holders.RemoveAll(r => !r.IsAlive);
+            }
         }
 
         public int ID
