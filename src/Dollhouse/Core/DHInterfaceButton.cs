@@ -134,6 +134,10 @@ namespace Dollhouse.Core
 			if (clickEvents.ContainsKey(type))
 			{
 				clickEvents[type] -= callback;
+				if (clickEvents[type] == null)
+				{
+					clickEvents.Remove(type);
+				}
 			}
 		}
 
