@@ -59,6 +59,7 @@ namespace Dollhouse.Core
 					}
 				}
 				Vector2 pos;
+				if (inputpos == Vector2.zero) inputpos = Input.mousePosition;
 				RectTransformUtility.ScreenPointToLocalPointInRectangle(this.canvas.transform as RectTransform, inputpos, this.canvas.worldCamera, out pos);
 				{
 					Vector3 dir = this.canvas.transform.TransformPoint(pos) - this.rectTransform.position;
