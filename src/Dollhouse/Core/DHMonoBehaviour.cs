@@ -134,12 +134,12 @@ namespace Dollhouse.Core
         /// <summary>
         /// Get the world position value at the X axis in the local space.
         /// </summary>
-        public float WorldToLocalX { get { return transform.InverseTransformPoint(transform.position).x; } }
+        public float WorldToLocalX { get { return transform.parent != null ? transform.parent.InverseTransformPoint(transform.position).x : transform.position.x; } }
 
         /// <summary>
         /// Get the world position value at the Y axis in the local space.
         /// </summary>
-        public float WorldToLocalY { get { return transform.InverseTransformPoint(transform.position).y; } }
+        public float WorldToLocalY { get { return transform.parent != null ? transform.parent.InverseTransformPoint(transform.position).y : transform.position.y; } }
 
         /// <summary>
         /// Get or Set the world position on the Y axis.
@@ -190,7 +190,7 @@ namespace Dollhouse.Core
         public float WorldRotation
         {
             get { return transform.eulerAngles.z; }
-            set { transform.eulerAngles = new Vector3(0, 0, value); }
+            set { transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, value); }
         }
 
         /// <summary>
