@@ -492,15 +492,18 @@ namespace Dollhouse.Core
 
 			if (coll != null)
 			{
-				var placement = coll.GetComponent<DHPlacementCollider>();
+				var hitPlacement = coll.GetComponent<DHPlacementCollider>();
 
-				this.IgnoreRecursive(placement);
+				var placement = this.IgnoreRecursive(hitPlacement);
 
 				if (placement != null)
 				{
-					placement.RayOriginPoint = pickPoint;
-					placement.RayHitPoint = pickHitPoint;
-					placement.RayColliderHit = coll;
+					if (placement == hitPlacement)
+					{
+						placement.RayOriginPoint = pickPoint;
+						placement.RayHitPoint = pickHitPoint;
+						placement.RayColliderHit = coll;
+					}
 					if (ignore != null)
 					{
 						for (int i = 0; i < ignoreCount; i++)
@@ -576,7 +579,8 @@ namespace Dollhouse.Core
 
 		public Vector3 getLowestPoint(){
 			Vector3 lowest = supportCollider2D.transform.position + (Vector3)supportCollider2D.offset;
-			lowest -= Vector3.down*0.05f;
+			lowest.y = supportCollider2D.bounds.min.y;
+			lowest += Vector3.down*0.05f;
 			return lowest;
 		}
 	}
