@@ -94,13 +94,13 @@ namespace Dollhouse.Core
 			{
 				var drag = collision.gameObject.GetComponent<DHDraggableObject>();
 
-				var socketTag = drag.ContainsSocketTag(onCollisionGo.socketTag);
+				var socketTag = drag != null ? drag.ContainsSocketTag(onCollisionGo.socketTag) : null;
 				if (forceAddToSocket && socketTag == null)
 				{
 					socketTag = new DHSocketTag(onCollisionGo.socketTag, Vector3.zero);
 				}
 
-				if (socketTag != null)
+				if (socketTag != null && drag != null)
 				{
 					if (onCollisionGo.IsFitting(drag.Physics) && onCollisionGo.Receive(drag, socketTag))
 					{
