@@ -313,8 +313,9 @@ namespace Dollhouse.Core
                             DHShareItem childItem = sockets[i].DraggablesList[j].GetComponent<DHShareItem>();
                             if (childItem != null && childItem.shareInformations.originGame != shareItem.shareInformations.originGame)
                             {
-                                sockets[i].Remove(sockets[i].DraggablesList[j]);
-                                sockets[i].DraggablesList[j].DestroyMe();
+                                var childDraggable = sockets[i].DraggablesList[j];
+                                sockets[i].Remove(childDraggable);
+                                childDraggable.DestroyMe();
                                 sockets = mono.GetComponentsInChildren<DHSocket>();
                                 i = -1;
                                 break;
