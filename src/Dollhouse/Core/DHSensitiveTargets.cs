@@ -22,6 +22,10 @@ public class DHObjectsSocket: DHMonoBehaviour
     bool ShouldIgnore(DHDraggableObject draggable, UnityEngine.Vector2 position)
     {
         var item = draggable.GetIdentifier();
+        if (item == null)
+        {
+            return true;
+        }
         foreach (var idHolder in IDList)
         {
             if (idHolder.ID == item.ID)
