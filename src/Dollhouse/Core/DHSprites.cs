@@ -104,7 +104,7 @@ namespace Dollhouse.Core
 
             if (direction == DHSocketTag.FlipDirection.FlipX || direction == DHSocketTag.FlipDirection.Both)
             {
-                this.transform.parent.localScale = new Vector3(-Mathf.Abs(scale.x), scale.y, 1f);
+                this.transform.parent.localScale = new Vector3(-Mathf.Abs(scale.x), Mathf.Abs(scale.y), 1f);
             }
 
             if (direction == DHSocketTag.FlipDirection.FlipY || direction == DHSocketTag.FlipDirection.Both)
@@ -146,7 +146,7 @@ namespace Dollhouse.Core
         /// </summary>
         public void ResetColors()
         {
-            if (this.mainSprite.color == this.colors[0])
+            if (this.mainSprite.color == this.colors[0] && AllColorsOriginal())
             {
                 return;
             }
@@ -162,6 +162,19 @@ namespace Dollhouse.Core
                     }
                 }
             }
+        }
+
+        private bool AllColorsOriginal()
+        {
+            SpriteRenderer[] R = GetComponentsInChildren<SpriteRenderer>();
+            for (int a = 0; a < R.Length && a < this.colors.Length; a++)
+            {
+                if (R[a].color != this.colors[a])
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         /// <summary>
