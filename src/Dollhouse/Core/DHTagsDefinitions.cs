@@ -65,7 +65,7 @@ namespace Dollhouse.Core
 
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return name != null ? name.GetHashCode() : 0;
             }
 
             public override string ToString()
@@ -179,9 +179,9 @@ namespace Dollhouse.Core
                 if (categories[i].name == defaultSocketName)
                 {
                     found = true;
-                    return;
+                    break;
                 }
-            if (!found)
+            if (!found || !categories.Exists(c => c.name == defaultHoverName))
                 categories.AddRange(GetDefault());
         }
     }
