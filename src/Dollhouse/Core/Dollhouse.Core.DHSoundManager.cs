@@ -326,11 +326,11 @@ namespace Dollhouse.Core
             controller.transform.parent = DHGameManager.Instance.transform;
             controller.transform.localPosition = Vector3.zero;
 
+            controller.is3D = is3D;
             if (is3D)
             {
                 if (null != target)
                 {
-                    controller.is3D = is3D;
                     controller.MaxDistance = 25f;
                     controller.Rolloff = DHAudioController.RolloffMode.linear;
                     controller.transform.parent = target;
@@ -349,6 +349,11 @@ namespace Dollhouse.Core
         public DHAudioController Play(GeneralConsumingSound type, float volume = -1f, float delay = 0f, bool loop = false, bool is3D = false, Transform target = null, bool fadeIn = false, bool fadeOut = false, float distance = 1f)
         {
             var data = this.GetFoodSoundData(this.consumingSounds, type.ToString());
+            if (null == data)
+            {
+                return null;
+            }
+
             return this.Play(
                 data.audio,
                 volume < 0f ? data.volume : volume,
@@ -365,6 +370,11 @@ namespace Dollhouse.Core
         public DHAudioController Play(GeneralDropSoundClipsType type, float volume = -1f, float delay = 0f, bool loop = false, bool is3D = false, Transform target = null, bool fadeIn = false, bool fadeOut = false, float distance = 1f)
         {
             DropData data = this.GetDropData(type);
+            if (null == data)
+            {
+                return null;
+            }
+
             return this.Play(
                 data.clip,
                 volume < 0f ? data.volume : volume,
