@@ -69,6 +69,8 @@ namespace Dollhouse.Core
         /// </summary>
         protected override void Awake()
         {
+            base.Awake();
+
             // Grab
             GetComponentsInChildren(sensitiveTargets);
 
