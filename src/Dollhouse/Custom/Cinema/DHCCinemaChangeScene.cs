@@ -86,6 +86,8 @@ namespace Dollhouse.Custom.Cinema
 
         void HandleBeforeSave()
         {
+            if (IsInvoking("yellowEnable")) yellowEnable();
+            else if (IsInvoking("darkEnable")) darkEnable();
             CancelInvoke();
             canChange = true;
         }
