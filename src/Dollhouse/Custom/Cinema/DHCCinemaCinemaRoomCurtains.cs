@@ -28,7 +28,7 @@ namespace Dollhouse.Custom.Cinema {
             if (canChange && isOpen) {
                 canChange = false;
                 animator.Play ("Open");
-                ac.Play ();
+                if (ac != null) ac.Play ();
                 edge1.enabled = false;
                 edge2.enabled = false;
                 // Invoke calls the method by name, so renaming Closed or Opened stops the state
@@ -38,7 +38,7 @@ namespace Dollhouse.Custom.Cinema {
 
             if (canChange && !isOpen) {
                 canChange = false;
-                ac.Play ();
+                if (ac != null) ac.Play ();
                 animator.Play ("Close");
                 edge1.enabled = true;
                 edge2.enabled = true;
@@ -61,13 +61,13 @@ namespace Dollhouse.Custom.Cinema {
         void Opened () {
             canChange = true;
             isOpen = true;
-            ac.Stop ();
+            if (ac != null) ac.Stop ();
         }
 
         void Closed () {
             isOpen = false;
             canChange = true;
-            ac.Stop ();
+            if (ac != null) ac.Stop ();
         }
     }
 }
