@@ -26,7 +26,9 @@ namespace Dollhouse.Custom.Cinema
 		/// </summary>
 		protected override void OnPointerUp (object sender, Vector2 position)
 		{
-			ac.Stop ();
+			if (ac != null) {
+				ac.Stop ();
+			}
 			soundWasStarted = false;
 			if (ps1 != null) {
 				ps1.Stop ();
