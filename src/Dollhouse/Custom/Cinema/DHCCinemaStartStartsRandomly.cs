@@ -50,7 +50,7 @@ namespace Dollhouse.Custom.Cinema
 		{
 			yield return new WaitForSeconds(1);
 			psList = new List<ParticleSystem>(psInstList.Count);
-			for (int i = 0; i < psInstList.Count - 1; i++)
+			for (int i = 0; i < psInstList.Count; i++)
 			{
 				psList.Add(psInstList[i].ParticleSystem);
 			}
@@ -65,7 +65,8 @@ namespace Dollhouse.Custom.Cinema
 
 		void RandomFix()
 		{
-			StartCoroutine(Aniamtion(psList[UnityEngine.Random.Range(0, 11)]));
+			if (psList.Count > 0)
+				StartCoroutine(Aniamtion(psList[UnityEngine.Random.Range(0, psList.Count)]));
 
 			Invoke("RandomFix", 2);
 		}
