@@ -34,11 +34,11 @@ namespace Dollhouse.Custom.Cinema
 		{
 			if (isOn) {
 				isOn = false;
-				ac.Stop ();
+				if (ac != null) ac.Stop ();
 				ps.Stop ();
 			} else {
 				isOn = true;
-				ac.Play ();
+				if (ac != null) ac.Play ();
 				ps.Play ();
 			}
 		}
@@ -70,10 +70,10 @@ namespace Dollhouse.Custom.Cinema
 
 			if (isOn) {
 				ps.Play ();
-				ac.Play ();
+				if (ac != null) ac.Play ();
 			} else {
 				ps.Stop ();
-				ac.Stop ();
+				if (ac != null) ac.Stop ();
 			}
 		}
 	}
