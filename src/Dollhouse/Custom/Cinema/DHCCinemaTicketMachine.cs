@@ -80,8 +80,11 @@ namespace Dollhouse.Custom.Cinema
 
             screen.sprite = screens[currentScreen];
 
-            vidiplayer.CurrentVideo = currentScreen;
-            vidiplayer.SetThumbnail(thumbnails[currentScreen]);
+            if (vidiplayer != null)
+            {
+                vidiplayer.CurrentVideo = currentScreen;
+                vidiplayer.SetThumbnail(thumbnails[currentScreen]);
+            }
         }
 
         void HandleRightMouseDown(object sender, Vector2 position)
@@ -95,8 +98,11 @@ namespace Dollhouse.Custom.Cinema
 
             screen.sprite = screens[currentScreen];
 
-            vidiplayer.CurrentVideo = currentScreen;
-            vidiplayer.SetThumbnail(thumbnails[currentScreen]);
+            if (vidiplayer != null)
+            {
+                vidiplayer.CurrentVideo = currentScreen;
+                vidiplayer.SetThumbnail(thumbnails[currentScreen]);
+            }
         }
 
         IEnumerator SlideTicket()
