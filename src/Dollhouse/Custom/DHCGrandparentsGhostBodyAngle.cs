@@ -19,7 +19,10 @@ namespace Dollhouse.Custom
             this.deltaY = this.lastPosition.y - base.transform.position.y;
             float z = 57.29578f * Mathf.Atan2(this.deltaY, this.deltaX);
             this.lastPosition = base.transform.position;
-            base.transform.localEulerAngles = new Vector3(0f, 0f, z);
+            if (this.deltaX != 0f || this.deltaY != 0f)
+            {
+                base.transform.localEulerAngles = new Vector3(0f, 0f, z);
+            }
         }
 
         private Vector3 lastPosition;
