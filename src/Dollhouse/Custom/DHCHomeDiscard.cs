@@ -51,6 +51,7 @@ namespace Dollhouse.Custom
 			if (socket) {
 				socket.OnReceivedObject -= new DelegateDraggable(Socket_OnReceivedObject);
 				socket.OnRemovedObject -= new DelegateDraggable(Socket_OnRemovedObject);
+				socket.OnDiscardObject -= new DelegateDraggable(Socket_OnRemovedObject);
 			}
 		}
 	}
