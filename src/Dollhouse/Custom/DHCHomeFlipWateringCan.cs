@@ -70,6 +70,7 @@ namespace Dollhouse.Custom {
             }
             me.OnDraggableEnterOverMe -= Me_OnDraggableEnterOverMe;
             me.OnDraggableExitOverMe -= Me_OnDraggableExitOverMe;
+            me.draggableIgnoreInterogations -= Ignores;
         }
     }
 }
