@@ -18,6 +18,7 @@ namespace Dollhouse.Custom {
         public float spriteChangeDuration = 0.1f;
 
         public List<DHDraggableObject> items = new List<DHDraggableObject>();
+        private List<Extensions.DHECharacterController> watchedControllers = new List<Extensions.DHECharacterController>();
 
         IEnumerator Start() {
             if (null != placement) {
@@ -65,7 +66,7 @@ namespace Dollhouse.Custom {
             PlayMySound();
             ChangeMySprite();
             float startTime = Time.time;
-            float endTime = Time.time + 1f;
+            float endTime = Time.time + duration;
             while (Time.time < endTime) {
                 if (null != socket && socket != draggable.CurrentSocketParent || null != placement && placement != draggable.CurrentPlacementParent) {
                     yield break;
@@ -73,6 +74,7 @@ namespace Dollhouse.Custom {
                 if (Vector2.Distance(draggable.transform.position, transform.position) > 3f) {
                     if (null != draggable.GetComponent<Extensions.DHECharacterController>()) {
                         draggable.GetComponent<Extensions.DHECharacterController>().OnBecameVisible += HandleBecameVisible;
+                        watchedControllers.Add(draggable.GetComponent<Extensions.DHECharacterController>());
                     }
                     yield break;
                 }
@@ -84,6 +86,7 @@ namespace Dollhouse.Custom {
         void HandleBecameVisible(object sender) {
             Extensions.DHECharacterController obj = (Extensions.DHECharacterController)sender;
             obj.OnBecameVisible -= HandleBecameVisible;
+            watchedControllers.Remove(obj);
             if (Vector2.Distance(obj.transform.position, transform.position) <= 3f) {
                 obj.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Dynamic;
                 Refresh();
@@ -115,6 +118,17 @@ namespace Dollhouse.Custom {
             }
             if (null != socket) {
                 socket.OnReceivedObject -= HandleReceivedObject;
+            }
+            foreach (Extensions.DHECharacterController controller in watchedControllers) {
+                if (null != controller) {
+                    controller.OnBecameVisible -= HandleBecameVisible;
+                }
+            }
+            watchedControllers.Clear();
+            foreach (DHDraggableObject item in items) {
+                if (null != item) {
+                    item.OnPointerDown -= Draggable_OnPointerDown;
+                }
             }
         }
     }
