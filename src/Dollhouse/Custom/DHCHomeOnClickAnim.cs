@@ -110,7 +110,7 @@ namespace Dollhouse.Custom
         {
             foreach (DHAudioController sound in sounds)
             {
-                if (sound.IsPlaying)
+                if (sound != null && sound.IsPlaying)
                 {
                     sound.Stop();
                 }
