@@ -53,6 +53,7 @@ namespace Dollhouse.Custom {
 					list.RemoveAt (i);
 					particles = list.ToArray ();
 					particlesCount--;
+					i--;
 
 					if (ps.subEmitters.enabled) {
 						if (null != ps.subEmitters.GetSubEmitterSystem (0)) {
