@@ -48,6 +48,7 @@ namespace Dollhouse.Custom
             var main = createdPs.main;
             ParticleSystem.MinMaxGradient f = main.startColor;
             main.startColor = f;
+            StartCoroutine(DestroyCreatedPs(createdPs, main.duration + main.startLifetime.constantMax));
             if (!createdPs.main.playOnAwake)
             {
                 createdPs.Play();
