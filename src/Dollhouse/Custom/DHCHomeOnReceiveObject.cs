@@ -66,8 +66,13 @@ namespace Dollhouse.Custom {
 			var drag = socket.GetComponentInChildren<DHDraggableObject> ();
 			if (null != drag) {
 				foreach (var item in myItems) {
-					foreach (var go in item.GetComponent<DHCHomeOnClickObject> ().gameobjects) {
-						var ps2 = go.GetComponent<DHEInstantiateParticleSystem> ().ParticleSystem;
+					var onClick = item.GetComponent<DHCHomeOnClickObject> ();
+					if (null == onClick) {
+						continue;
+					}
+					foreach (var go in onClick.gameobjects) {
+						var dhIps = go.GetComponent<DHEInstantiateParticleSystem> ();
+						var ps2 = null != dhIps ? dhIps.ParticleSystem : null;
 						if (null != ps2) {
 							ColorPs (drag, ps2, true);
 						}
@@ -126,7 +131,7 @@ namespace Dollhouse.Custom {
 			if (null != onClickObject) {
 				foreach (var go in onClickObject.gameobjects) {
 					var dhIps = go.GetComponent<DHEInstantiateParticleSystem> ();
-					var ps2 = dhIps.ParticleSystem;
+					var ps2 = null != dhIps ? dhIps.ParticleSystem : null;
 					if (null != ps2) {
 						var emission = ps2.emission;
 						emission.enabled = value;
@@ -160,6 +165,9 @@ namespace Dollhouse.Custom {
 		}
 
 		private void OnDestroy () {
+			if (null == socket) {
+				return;
+			}
 			socket.OnReceivedObject -= HandleOnReceivedObject;
 			socket.OnRemovedObject -= HandeRemovedObject;
 			socket.OnDiscardObject -= HandeRemovedObject;
