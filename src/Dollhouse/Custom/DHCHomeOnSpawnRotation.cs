@@ -48,7 +48,7 @@ namespace Dollhouse.Custom
         {
             DHSocket socket = sender as DHSocket;
             DHSocket socket_ = socket;
-            if (null != socket && 0 <= socket_.Count)
+            if (null != socket && 0 >= socket_.Count)
             {
                 SetToDefault();
             }
