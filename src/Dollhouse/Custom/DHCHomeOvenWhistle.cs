@@ -9,6 +9,7 @@ namespace Dollhouse.Custom {
         public DHSocket mySocket;
         public List<Oven> myOvens;
         public float checkTime = 5f;
+        private Dictionary<DHDraggableObject, Coroutine> checks = new Dictionary<DHDraggableObject, Coroutine>();
 
         IEnumerator Start() {
             mySocket.OnReceivedObject += MySocket_OnReceivedObject;
@@ -25,13 +26,18 @@ namespace Dollhouse.Custom {
         private void MySocket_OnReceivedObject(object sender, DHDraggableObject draggable) {
             DHEOnReceiveRotation onReceiveRotation = draggable.GetComponent<DHEOnReceiveRotation>();
             if (null != onReceiveRotation) {
-                StartCoroutine(CheckMyDraggable(draggable, onReceiveRotation, true));
+                checks[draggable] = StartCoroutine(CheckMyDraggable(draggable, onReceiveRotation, true));
             }
         }
         private void MySocket_OnRemovedObject(object sender, DHDraggableObject draggable) {
             DHEOnReceiveRotation onReceiveRotation = draggable.GetComponent<DHEOnReceiveRotation>();
             if (null != onReceiveRotation) {
-                StopAllCoroutines();
+                if (checks.TryGetValue(draggable, out Coroutine check)) {
+                    if (null != check) {
+                        StopCoroutine(check);
+                    }
+                    checks.Remove(draggable);
+                }
                 onReceiveRotation.StopRotate();
             }
         }
@@ -43,21 +49,21 @@ namespace Dollhouse.Custom {
                         ParticleSystem.EmissionModule psEmission = myOven.particleInstantiater.ParticleSystem.emission;
                         if (psEmission.enabled == true) {
                             onReceiveRotation.StartRotate();
-                            StartCoroutine(CheckMyDraggable(draggable, onReceiveRotation, false));
+                            checks[draggable] = StartCoroutine(CheckMyDraggable(draggable, onReceiveRotation, false));
                             yield break;
                         }
                     }else
                     {
                         if (myOven.particleInstantiater.ParticleSystem.emission.enabled == false) {
                             onReceiveRotation.StopRotate();
-                            StartCoroutine(CheckMyDraggable(draggable, onReceiveRotation, true));
+                            checks[draggable] = StartCoroutine(CheckMyDraggable(draggable, onReceiveRotation, true));
                             yield break;
                         }
                     }
                 }
 
             }
-            StartCoroutine(CheckMyDraggable(draggable, onReceiveRotation, true));
+            checks[draggable] = StartCoroutine(CheckMyDraggable(draggable, onReceiveRotation, toPlay));
         }
         void OnDestroy() {
             mySocket.OnReceivedObject -= MySocket_OnReceivedObject;
