@@ -63,13 +63,18 @@ namespace Dollhouse.Custom
 		{
 			yield return new WaitForSeconds(delay);
 
+			if (null == character)
+			{
+				yield break;
+			}
+
 			var hair = character.visualData.hairRenderer;
             var bubbles = hair.GetComponentInChildren<ParticleSystem>();
 
             float endTime = Time.time + removeDuration;
             while (Time.time < endTime)
             {
-                if (character.transform.parent != place.transform)
+                if (null == character || character.transform.parent != place.transform)
                 {
                     yield break;
                 }
