@@ -27,6 +27,7 @@ namespace Dollhouse.Custom
 
         private List<SpriteRenderer[]> pool = new List<SpriteRenderer[]>();
         private List<DHEDataHolder[]> poolDH = new List<DHEDataHolder[]>();
+        private HashSet<SpriteRenderer> undrawing = new HashSet<SpriteRenderer>(); //drawings currently fading out
 
         private void Start()
         {
@@ -138,7 +139,7 @@ namespace Dollhouse.Custom
             if (nextIndex > 4)
                 nextIndex = 0;
 
-            if (pool[chalkIndex][nextIndex].enabled)
+            if (pool[chalkIndex][nextIndex].enabled && undrawing.Add(pool[chalkIndex][nextIndex]))
             {
                 StartCoroutine(UnDraw(pool[chalkIndex][nextIndex]));
             }
@@ -156,6 +157,7 @@ namespace Dollhouse.Custom
             }
 
             sr.enabled = false;
+            undrawing.Remove(sr);
         }
 	}
 }
