@@ -25,7 +25,7 @@ namespace Dollhouse.Custom
             {
                 DHSoundManager.Instance.Play(clickSound, 1f, 0f, false, false, transform, false, false, 1f);
 
-                while (lastRandNum == rand && drawings.Count > 1)
+                while (drawings[rand].enabled)
                 {
                     rand = Random.Range(0, drawings.Count);
                 }
