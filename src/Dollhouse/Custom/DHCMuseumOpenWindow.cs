@@ -96,9 +96,10 @@ namespace Dollhouse.Custom
             }
             while (Time.time < endTime)
             {
-                window.transform.position = Vector3.Slerp(currPosition, endPosition, 1 - (((endTime - Time.time) / 2)));
+                window.transform.position = Vector3.Lerp(currPosition, endPosition, 1 - (((endTime - Time.time) / 2)));
                 yield return null;
             }
+            window.transform.position = endPosition;
             animationIsPlaying = false;
         }
 
