@@ -22,6 +22,20 @@ namespace Dollhouse.Custom
 
         }
 
+        private void OnDestroy()
+        {
+            DHSocket ownSocket = GetComponent<DHSocket>();
+            if (ownSocket != null)
+            {
+                ownSocket.OnReceivedObject -= HandleSocketReceive;
+                ownSocket.OnRemovedObject -= HandleRemovedObject;
+            }
+            if (leftSocket != null)
+                leftSocket.OnReceivedObject -= HandleLeftSocketReceive;
+            if (rightSocket != null)
+                rightSocket.OnReceivedObject -= HandleRightSocketReceive;
+        }
+
         private void HandleLeftSocketReceive(object sender, DHDraggableObject draggable)
         {
             leftSocket.GetComponentInChildren<DHECharacterController>().CloseCharacterEyes(true);
