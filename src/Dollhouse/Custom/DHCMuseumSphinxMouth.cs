@@ -83,8 +83,7 @@ namespace Dollhouse.Custom
             transform.localEulerAngles = endRotationGlobal;
             GetComponentInChildren<PolygonCollider2D>().enabled = true;
 
-            if(isOpened)
-                jewelSocket.gameObject.SetActive(true);
+            jewelSocket.gameObject.SetActive(isOpened);
 
         }
 
