@@ -45,6 +45,7 @@ namespace Dollhouse.Custom
         }        
 
         bool isFading = false;
+        bool collidersOff = false;
 
         void OnDestroy()
         {
@@ -102,7 +103,7 @@ namespace Dollhouse.Custom
         {
             foreach (SpriteRenderer item in draggable.GetComponentsInChildren<SpriteRenderer>(true))
             {
-                item.color = new Color(item.color.r, item.color.g, item.color.b, 255); 
+                item.color = new Color(item.color.r, item.color.g, item.color.b, 1f); 
             }
         }
 
@@ -220,6 +221,14 @@ namespace Dollhouse.Custom
         {
             isFading = false;
             StopAllCoroutines();
+            if (collidersOff && null != draggable)
+            {
+                foreach (Collider2D item in draggable.GetComponentsInChildren<Collider2D>())
+                {
+                    item.enabled = true;
+                }
+            }
+            collidersOff = false;
         }
 
         IEnumerator Fade(float delay = -1f, float duration = -1f, bool disableColliders = false)
@@ -255,6 +264,7 @@ namespace Dollhouse.Custom
 
 
             if (disableColliders){
+                collidersOff = true;
                 foreach (Collider2D item in draggable.GetComponentsInChildren<Collider2D>())
                 {
                     item.enabled = false;
