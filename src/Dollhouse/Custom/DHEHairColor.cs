@@ -24,6 +24,7 @@ namespace Dollhouse.Custom
 
         Extensions.DHECharacterController charController;
         GameObject createdPs;
+        List<GameObject> createdPsList = new List<GameObject>();
 
         private IEnumerator Start()
         {
@@ -56,6 +57,7 @@ namespace Dollhouse.Custom
             {
                 //create
                 createdPs = Instantiate(ps, socket.WorldPosition3, Quaternion.Euler(0f, 0f, 0f), socket.transform);
+                createdPsList.Add(createdPs);
 
                 SetColor();
 
@@ -99,13 +101,17 @@ namespace Dollhouse.Custom
 
         private void OnDestroy()
         {
-            // Destroys the latest effect at once instead of waiting for its timer, whose coroutine
+            // Destroys every remaining effect at once instead of waiting for its timer, whose coroutine
             // is stopped along with this object.
-            if (null != createdPs)
+            StopAllCoroutines();
+            foreach (var p in createdPsList)
             {
-                StopAllCoroutines();
-                Destroy(createdPs);
+                if (null != p)
+                {
+                    Destroy(p);
+                }
             }
+            createdPsList.Clear();
         }
     }
 }
