@@ -143,6 +143,7 @@ namespace Dollhouse.Custom
 			myController.GetComponent<DHClickableObject>().SortingOrder = 32001;
 			myController.gameObject.SetActive(true);
 			// From now on every camera tap goes through HandlePointerDown.
+			ManagerSingleton<DHCameraManager>.Instance.onPointerDown -= HandlePointerDown;
 			ManagerSingleton<DHCameraManager>.Instance.onPointerDown += HandlePointerDown;
 
 		}
@@ -322,7 +323,7 @@ namespace Dollhouse.Custom
 				myController.up.GetTarget<DHClickableObject>().OnPointerDown -= HandleButtonUpClick;
 				myController.down.GetTarget<DHClickableObject>().OnPointerDown -= HandleButtonDownClick;
 				DHSharing.Instance.onBeforeSave -= TurnOff;
-				if(flying)
+				if(flying || myController.gameObject.activeSelf)
 					ManagerSingleton<DHCameraManager>.Instance.onPointerDown -= HandlePointerDown;
 
 			}
