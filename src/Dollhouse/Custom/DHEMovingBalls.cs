@@ -145,7 +145,7 @@ namespace Dollhouse.Custom
                                                      );
                 yield return null;
             }
-            endBallMoving = false;
+            endBallMoving = true;
             endBall.transform.localEulerAngles = new Vector3(
                                                  endBall.transform.localEulerAngles.x,
                                                  endBall.transform.localEulerAngles.y,
