@@ -8,6 +8,7 @@ namespace Dollhouse.Custom.Grandparents {
 		public Sprite stage2;
 
 		public void DHC_OnClick() {
+			CancelInvoke("Randomly");
 			Randomly();
 		}
 
