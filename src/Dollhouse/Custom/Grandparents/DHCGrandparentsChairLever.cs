@@ -41,6 +41,7 @@ namespace Dollhouse.Custom.Grandparents
                 yield return null;
             }
             base.transform.position = ((!this.isBot) ? this.bottomPositionLever : this.upperPositionLever);
+            this.container.transform.position = ((!this.isBot) ? this.bottomPositionSocket : this.upperPositionSocket);
             this.isMoving = false;
             yield break;
         }
