@@ -36,7 +36,7 @@ namespace Dollhouse.Custom.Grandparents
                 yield return new WaitForSeconds(2f);
                 this.isSearching = false;
                 this.buzzingSoundAc.Stop();
-                float alfa = Mathf.Abs(this.rotateThisAntena.localEulerAngles.z) * (1f / this.maximumAngle);
+                float alfa = Mathf.Abs(Mathf.DeltaAngle(0f, this.rotateThisAntena.localEulerAngles.z)) * (1f / this.maximumAngle);
                 this.buzz.GetComponentInChildren<SpriteRenderer>().color = new Color(1f, 1f, 1f, alfa);
                 this.soundsAc[this.currentChannel].Volume = 1f;
                 base.transform.GetChild(this.currentChannel).gameObject.SetActive(true);
@@ -55,7 +55,7 @@ namespace Dollhouse.Custom.Grandparents
                     yield return new WaitForSeconds(2f);
                     this.buzzingSoundAc.Stop();
                     this.isSearching = false;
-                    float alfa = Mathf.Abs(this.rotateThisAntena.localEulerAngles.z) * (1f / this.maximumAngle);
+                    float alfa = Mathf.Abs(Mathf.DeltaAngle(0f, this.rotateThisAntena.localEulerAngles.z)) * (1f / this.maximumAngle);
                     this.buzz.GetComponentInChildren<SpriteRenderer>().color = new Color(1f, 1f, 1f, alfa);
                     base.transform.GetChild(this.currentChannel).gameObject.SetActive(true);
                     print(string.Concat(new object[]
