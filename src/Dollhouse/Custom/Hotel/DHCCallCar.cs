@@ -194,8 +194,6 @@ namespace Dollhouse.Custom.Hotel
                 }
 
                 switchlights = true;
-
-                StartCoroutine(YSwitchLights());
             }
             
             button.SetCollider(false);
