@@ -100,7 +100,7 @@ namespace Dollhouse.Custom.Hotel
             if (!canHit)
                 game.Play(hitPoint);
             yield return null;
-            StartCoroutine(YGoBack());
+            StartCoroutine("YGoBack");
             isHitting = false;
         }
         IEnumerator YPlay(int num) 
@@ -145,6 +145,7 @@ namespace Dollhouse.Custom.Hotel
         {
             if(hammer != null)
             {
+                hammer.OnDestroyEvent -= this.HandleDestroy;
                 hammer.OnOverSocketExit -= this.HandleExit;
                 hammer.OnOverSocketHold -= this.HandleHold;
                 hammer.OnPointerUp -= this.HandleRelease;
@@ -175,13 +176,13 @@ namespace Dollhouse.Custom.Hotel
         {
             StopCoroutine("YHit");
             StopCoroutine("YPlay");
-            StartCoroutine(YGoBack());
+            StartCoroutine("YGoBack");
         }
         void HandleRelease(object sender, Vector2 position)
         {
             StopCoroutine("YHit");
             StopCoroutine("YPlay");
-            StartCoroutine(YGoBack());
+            StartCoroutine("YGoBack");
         }
         void HandleHold(object sender, DHSocket socket)
         {
