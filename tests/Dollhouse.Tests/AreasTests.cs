@@ -46,7 +46,7 @@ namespace Dollhouse.Tests
             GoTo("Hotel");
             Transform cabin = Named("Hotel", "Cabin").transform;
 
-            Tap("Hotel", "Call");
+            Tap("Hotel", "Call", 1.5f);
             for (int trip = 0; trip < 3; trip++)
             {
                 int from = trip % 2 + 1, to = 3 - from;

@@ -140,7 +140,7 @@ namespace Dollhouse.Custom.Hotel
 
                 while (count < 1.0f)
                 {
-                    count += Mathf.Clamp((count + Time.deltaTime * speed), 0, 1.0f);
+                    count = Mathf.Clamp((count + Time.deltaTime * speed), 0, 1.0f);
 
                     x = Mathf.Lerp(startSize, endSize, count);
                     if (button != null)
@@ -155,7 +155,7 @@ namespace Dollhouse.Custom.Hotel
 
                 while (count < 1.0f)
                 {
-                    count += Mathf.Clamp((count + Time.deltaTime * speed), 0, 1.0f);
+                    count = Mathf.Clamp((count + Time.deltaTime * speed), 0, 1.0f);
 
                     x = Mathf.Lerp(startSize, endSize, count);
                     if (button != null)
@@ -188,7 +188,7 @@ namespace Dollhouse.Custom.Hotel
 
                 while (count < 1.0f)
                 {
-                    count += Mathf.Clamp((count + Time.deltaTime * speed), 0, 1.0f);
+                    count = Mathf.Clamp((count + Time.deltaTime * speed), 0, 1.0f);
 
                     x = Mathf.Lerp(startSize, endSize, count);
 
@@ -239,7 +239,7 @@ namespace Dollhouse.Custom.Hotel
 
                 while (count < 1.0f)
                 {
-                    count += Mathf.Clamp((count + Time.deltaTime * speed), 0, 1.0f);
+                    count = Mathf.Clamp((count + Time.deltaTime * speed), 0, 1.0f);
 
                     x = Mathf.Lerp(startSize, endSize, count);
 
@@ -276,7 +276,7 @@ namespace Dollhouse.Custom.Hotel
 
                     while (count < 1.0f)
                     {
-                        count += Mathf.Clamp((count + Time.deltaTime * speed), 0, 1.0f);
+                        count = Mathf.Clamp((count + Time.deltaTime * speed), 0, 1.0f);
 
                         x = Mathf.Lerp(startSize, endSize, count);
                         button.Scale = new Vector2(x, x);
