@@ -11,12 +11,13 @@ namespace Dollhouse.Custom.Hotel
 		{
 			socket = GetComponent<DHSocket>();
 			socket.draggableIgnoreInterogations += IgnoreDraggable;
+			socket.OnReceivedObject += HandleRecieve;
 		}
 		void OnDestroy()
 		{
 			if (socket != null) {
 				socket.draggableIgnoreInterogations -= IgnoreDraggable;
-				socket.OnReceivedObject += HandleRecieve;
+				socket.OnReceivedObject -= HandleRecieve;
 			}
 		}
 		void HandleRecieve(object sender, DHDraggableObject dho)
