@@ -136,7 +136,7 @@ namespace Dollhouse.Custom.Hotel
 				}
 				else {
 					HideSockets();
-					Click.SetCollider(false);
+					Click.SetCollider(true);
 				}
 			}
 		}
