@@ -124,7 +124,8 @@ namespace Dollhouse.Custom.Hotel
 				ShowCloths(1);
 			}
 			else if (clothSocket.Count > 1) {
-				ShowCloths(clothSocket.Count - 1 - curNum);
+				curNum = clothSocket.Count - 1;
+				ShowCloths(0);
 			}
 
 
