@@ -70,6 +70,7 @@ namespace Dollhouse.Custom.Hotel
         {
             CancelInvoke("GoUp");
             CancelInvoke("GoDown");
+            DHSharing.Instance.onBeforeSave -= this.BeforeSave;
             if (hammer != null)
             {
                 hammer.OnPointerUp -= this.HandleUp;
