@@ -124,7 +124,7 @@ namespace Dollhouse.Custom.Hotel
             {
                 pillow1 = null;
             }
-            else if (pillowTarget2 != null && pillowTarget2.DraggablesList.Count == 0)
+            if (pillowTarget2 != null && pillowTarget2.DraggablesList.Count == 0)
             {
                 pillow2 = null;
             }
