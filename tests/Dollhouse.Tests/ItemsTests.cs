@@ -229,7 +229,7 @@ namespace Dollhouse.Tests
             StartInKitchen(true);
             GameObject dust = Find(Kitchen + "Dust");
 
-            TestGame.Run("down " + At(Kitchen + "ShelfHigh/Duster"), "move " + At(dust.transform), "wait 2");
+            TestGame.Run("down " + At(Kitchen + "ShelfHigh/Duster"), "move " + At(dust.transform), "wait 3");
 
             Assert.False(dust.GetComponent<BoxCollider2D>().enabled);
             Assert.Equal(0f, dust.GetComponentInChildren<SpriteRenderer>().color.a, 2);

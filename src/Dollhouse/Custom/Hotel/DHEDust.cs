@@ -21,7 +21,7 @@ namespace Dollhouse.Custom.Hotel
                 ParticleSystem sys = Instantiate(dustParticle);
                 sys.transform.position = WorldPosition3;
             }
-            StartCoroutine(YDust());
+            StartCoroutine("YDust");
         }
         void Start()
         {
@@ -37,7 +37,7 @@ namespace Dollhouse.Custom.Hotel
         {
             StopCoroutine("YRespawn");
             StopCoroutine("YDust");
-            StartCoroutine(YRespawn());
+            StartCoroutine("YRespawn");
         }
 
         IEnumerator YRespawn()
@@ -51,7 +51,7 @@ namespace Dollhouse.Custom.Hotel
            
             while (count < 1)
             {
-                count += Mathf.Clamp(count + Time.deltaTime * speed, 0 , 1);
+                count = Mathf.Clamp(count + Time.deltaTime * speed, 0 , 1);
                 sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, count);
                 sprite.transform.localScale = Vector2.Lerp(startScale, endScale, count);
                 yield return new WaitForSeconds(0.1f);
@@ -71,7 +71,7 @@ namespace Dollhouse.Custom.Hotel
             while (count < 1)
             {
 
-                count += Mathf.Clamp(count + Time.deltaTime * speed, 0f, 1f);
+                count = Mathf.Clamp(count + Time.deltaTime * speed, 0f, 1f);
                 sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, 1 - count);
                 yield return new WaitForSeconds(0.1f);
             }
