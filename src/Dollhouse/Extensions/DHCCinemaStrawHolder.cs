@@ -31,12 +31,11 @@ namespace Dollhouse.Extensions
 
         void HandleDraggableAdded(object sender, DHMonoBehaviour target)
         {
-            if (strawToDisable == -1)
+            if (strawToDisable + 1 < strawSprites.Count)
             {
-                strawToDisable = 0;
+                strawToDisable++;
+                strawSprites[strawToDisable].enabled = true;
             }
-            strawSprites[strawToDisable].enabled = true;
-            strawToDisable++;
         }
 
         void OnDestroy()
