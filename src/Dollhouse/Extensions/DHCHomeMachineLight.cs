@@ -48,6 +48,7 @@ namespace Dollhouse.Extensions {
             public Sprite right;
             public Sprite wrong;
         }
+        [System.Serializable]
         public struct Sounds {
             public AudioClip right;
             public AudioClip wrong;
