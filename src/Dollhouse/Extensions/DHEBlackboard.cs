@@ -68,6 +68,16 @@ namespace Dollhouse.Extensions
 			box = click.GetComponent<BoxCollider2D>();
 		}
 
+		protected override void OnDestroy ()
+		{
+			base.OnDestroy ();
+			if (this.texture != null) {
+				this.texture.Release ();
+				Destroy (this.texture);
+				this.texture = null;
+			}
+		}
+
 		IEnumerator<float> YGoBack(Chalk chalk) {
 			float count = 0;
 			Vector3 startPos = chalk.obj.transform.localPosition;
@@ -134,8 +144,8 @@ namespace Dollhouse.Extensions
 
 			GL.PushMatrix();
 			GL.LoadOrtho ();
-			GL.Begin(GL.QUADS);
 			drawMaterial.SetPass(0);
+			GL.Begin(GL.QUADS);
 			GL.Color(drawcol);
 			Vector2 diffdir = localEnd - localStart;
 			Vector2 dir = new Vector2(diffdir.y, -diffdir.x).normalized * scale;
