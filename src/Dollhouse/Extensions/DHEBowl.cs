@@ -127,8 +127,8 @@ namespace Dollhouse.Extensions
             if (sprites.Count >= capacity)
                 return;
 
-            float r1 = UnityEngine.Random.value;
-            float r2 = UnityEngine.Random.value;
+            float r1 = UnityEngine.Random.value + UnityEngine.Random.value;
+            float r2 = UnityEngine.Random.value + UnityEngine.Random.value;
 
             //http://mathworld.wolfram.com/Circle-LinePicking.html
             if (r1 > 1)
