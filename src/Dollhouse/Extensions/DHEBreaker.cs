@@ -61,6 +61,8 @@ namespace Dollhouse.Extensions
 
         protected override void OnPointerUp(object sender, Vector2 position)
         {
+            if (status == BreakStatus.WillBreak)
+                status = BreakStatus.None;
             DHPlacementCollider c = draggableObject.Physics.PlacementHit(0, false, null);
             if (c != null)
                 if ((WorldPositionY - c.WorldPositionY) >= breakPoint)
@@ -166,7 +168,7 @@ namespace Dollhouse.Extensions
             float f_level = 0f;
             if (liquidItem != null)
             {
-                if (!drawLiquid && liquidItem.scale > 0)
+                if (drawLiquid || liquidItem.scale > 0)
                     drawLiquid = true;
                 else
                     drawLiquid = false;
