@@ -38,9 +38,9 @@ namespace Dollhouse.Extensions
             if (smokeParticle != null)
             {
                 var go = (GameObject) Instantiate(smokeParticle.gameObject);
-                smokeParticle.transform.position = BrushPoint; 
-                smokeParticle.transform.localEulerAngles = new Vector3(leftdir ? 180 : 0, 90, 90);
-                smokeParticle.GetComponent<Renderer>().sortingOrder = dho.SortingOrder;
+                go.transform.position = BrushPoint; 
+                go.transform.localEulerAngles = new Vector3(leftdir ? 180 : 0, 90, 90);
+                go.GetComponent<Renderer>().sortingOrder = dho.SortingOrder;
             }
         }
 
