@@ -38,6 +38,7 @@ namespace Dollhouse.Extensions
                 Vector2.up,
                 0,
                 rayCastFilter);
+            foundSocket = null;
             foreach (var item in hits)
             {
                 if (item.transform != null)
@@ -62,6 +63,11 @@ namespace Dollhouse.Extensions
                     this.CancelInvoke("GetColor");
                     hasBeenCalled = false;
                 }
+            }
+            else
+            {
+                this.CancelInvoke("GetColor");
+                hasBeenCalled = false;
             }
             lastFoundSocket = foundSocket;
             lastMousePos = position;
