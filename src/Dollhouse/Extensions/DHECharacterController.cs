@@ -1710,6 +1710,7 @@ namespace Dollhouse.Extensions
             // The eyes' parent is placed at x = 0 and y = the default plus the offset. Its z is
             // taken from the open-eyes renderer's own local position. For example, a default of
             // 0.4 and an offset of -0.05 give y = 0.35.
+            if (emotions)
             visualData.eyesOpenRenderer.transform.parent.localPosition =
                 PersonalityShifter(
                     visualData.eyesOpenRenderer.transform.localPosition,
