@@ -111,7 +111,7 @@ namespace Dollhouse.Extensions
 
             socketData.shoes.Scale = Vector2.one;
 
-            float sy = isSitting ? -1.95f : 1.94f;
+            float sy = isSitting ? 1.95f : 1.94f;
 
             switch (bodyType)
             {
