@@ -71,10 +71,13 @@ namespace Dollhouse.Extensions
             var hit = Physics2D.RaycastAll(front.position, Vector2.zero, 1, LayerMask.GetMask("L_INTERACTIVE"));
             while (pol2d.OverlapPoint((Vector2)transform.position + new Vector2(1.0f, 0.0f)))
             {
+                hit = Physics2D.RaycastAll(front.position, Vector2.zero, 1, LayerMask.GetMask("L_INTERACTIVE"));
                 foreach (var h in hit)
                 {
                     if (h && h.transform.GetComponentInChildren<DHERepelObject>() != null)
                     {
+                        soundIsOn = false;
+                        ac.Stop();
                         yield break;
                     }
                 }
