@@ -38,6 +38,7 @@ namespace Dollhouse.Extensions
         {
           if (linearSecond)
           {
+            armSec.localEulerAngles = new Vector3(0, 0, -second);
             iTween.RotateBy(armSec.gameObject, iTween.Hash("x", 0, "y", 0, "z", -1, "easetype", "linear", "time", 60, "looptype", "loop"));
           }
           else
@@ -70,10 +71,10 @@ namespace Dollhouse.Extensions
     void SetClock(int minute)
     {
       time = time.AddMinutes(minute);
-      // Uses whole hours only, so the hour arm jumps on the hour. At 15:40, 900 % 720 = 180
-      // minutes, and times 0.5 gives 90 degrees before startRot1.
-      var hhour = (int)((time.Hour * 60 % 720) * 0.5f + startRot1) % 360;
-      var mminute = ((time.Minute * 6) + startRot2) % 360 + minute;
+      // The hour arm moves with the minutes too. At 15:40, 940 % 720 = 220 minutes, and
+      // times 0.5 gives 110 degrees before startRot1.
+      var hhour = (int)(((time.Hour * 60 + time.Minute) % 720) * 0.5f + startRot1) % 360;
+      var mminute = ((time.Minute * 6) + startRot2) % 360;
 
       arm1.localEulerAngles = new Vector3(0, 0, -hhour);
       arm2.localEulerAngles = new Vector3(0, 0, -mminute);
