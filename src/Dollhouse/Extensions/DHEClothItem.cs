@@ -184,8 +184,7 @@ namespace Dollhouse.Extensions
       bool canIPlace = CheckSocket(socket.socketTag.name);
       if (canIPlace)
       {
-        StopCoroutine(YFadeOut());
-        StopCoroutine(YFadeIn());
+        StopAllCoroutines();
         // Brings back the renderers hidden during the preview before the dropped item's color is
         // reset to full itemColor.
         ActivateOriginalRenderers();
