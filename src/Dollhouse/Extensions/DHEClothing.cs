@@ -264,6 +264,11 @@ namespace Dollhouse.Extensions
         {
             base.OnDestroy();
 
+            if( currentCharacter != null )
+            {
+                currentCharacter.OnStateChanged -= CharacterStateChanged;
+            }
+
             this.GetObject<DHDraggableObject>().socketIgnoreInterogations -= OverBadCharacter;
 
 			DraggableObject.socketIgnoreInterogations -= ShouldIgnoreSocket;
