@@ -38,7 +38,7 @@ namespace Dollhouse.Extensions
 					var socketPlayer = hover.GetComponentInParent<DHECharacterController> ();
 
 					SpriteRenderer colorChangedSpriteLips = socketPlayer.GetComponentInChildren<DHEEmotions> ().exterior;
-					if (colorChangedSpriteLips.color == color) {
+					if (component == Component.Lipstick && colorChangedSpriteLips.color == color) {
 						return;
 					}
 					switch (component) {
