@@ -123,6 +123,7 @@ namespace Dollhouse.Tests
             TestGame.Run("wait 2.5");
             Assert.True(sausage.isCooked);
             Assert.Equal("SausageCooked", look.sprite.name);
+            Assert.False(sausage.transform.Find("sound_Frying").GetComponent<AudioSource>().isPlaying);
         }
 
         [Fact]

@@ -40,6 +40,7 @@ namespace Dollhouse.Extensions
 			}
 			else 
 			{
+				fryingSoundAc.Stop();
 				GetComponent<DHEFoodItem> ().isCooked = true;
 			}
 		}
