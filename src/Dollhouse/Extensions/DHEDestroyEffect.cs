@@ -75,6 +75,8 @@ namespace Dollhouse.Extensions
 		    //set sorting order
 			var renderers = newEffect.GetComponentsInChildren<Renderer>(true);
 			var draggableObject = GetComponent<DHDraggableObject>();
+			if (draggableObject)
+			{
 			var sortingOrder = draggableObject.SortingGroup.sortingOrder;
 		    for (var i = 0; i < renderers.Length; i++)
 		    {
@@ -82,6 +84,7 @@ namespace Dollhouse.Extensions
 		        // the effect draws at the item's depth.
 		        renderers[i].sortingOrder = sortingOrder;
 		    }
+			}
 
 			//auto destroy after effect duration
 			Destroy(newEffect, effectDuration);
