@@ -79,7 +79,7 @@ namespace Dollhouse.Extensions
         private bool IsPlaying(Animator anim)
         {
             var state = anim.GetCurrentAnimatorStateInfo(0);
-            return state.length > anim.GetCurrentAnimatorStateInfo(0).normalizedTime;
+            return state.normalizedTime < 1f;
         }
 
         public void Open(bool sound = true)
