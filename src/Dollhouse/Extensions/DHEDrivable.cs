@@ -126,13 +126,14 @@ namespace Dollhouse.Extensions {
         private void Update() {
             moveSpeed = 0;
             if (driving || inertia > 0) Drive();
+            if (!driving && inertia > 0) inertia -= Time.deltaTime;
             if (dragSoundAC != null && dragSound) {
                 if (!dragSoundWhenIdle) {
                     if (moveSpeed > moveSpeedMin) {
                         if (dragSoundDir < 1) dragSoundDir = 1;
                     }
                     else {
-                        if (dragSoundDir > 0) dragSoundDir = -1;
+                        if (dragSoundDir > 0 || dragSoundAC.Volume > 0) dragSoundDir = -1;
                     }
                 }
 
@@ -188,7 +189,7 @@ namespace Dollhouse.Extensions {
 
             if (oldPos.x > newPos.x) {
                 var temp = scale;
-                temp.x = -1;
+                temp.x = -scale.x;
                 transform.localScale = temp;
             }
             else if (oldPos.x < newPos.x) transform.localScale = scale;
