@@ -20,6 +20,8 @@ namespace Dollhouse.Extensions
         public DHSocketTag sock;
         float onUpY;
         float breakingDistance = 3;
+        bool fireIsUp;
+        bool panColliderDisabled;
         
         protected override void OnPointerDown(object sender, Vector2 position)
         {
@@ -97,12 +99,16 @@ namespace Dollhouse.Extensions
         private IEnumerator Burning(float delay)
         {
             fire.FireUp();
+            fireIsUp = true;
             yield return new WaitForSeconds(delay);
             GetComponentInParent<DHEFryingPan>().GetComponent<BoxCollider2D>().enabled = false;
+            panColliderDisabled = true;
             GetComponentInChildren<SpriteRenderer>().enabled = false;
             fire.StopFire(0.01f);
+            fireIsUp = false;
             yield return new WaitForSeconds(3);
             GetComponentInParent<DHEFryingPan>().GetComponent<BoxCollider2D>().enabled = true;
+            panColliderDisabled = false;
             DestroyMe();
         }
 
@@ -129,6 +135,16 @@ namespace Dollhouse.Extensions
         {
             StopAllCoroutines();
             burningEggSoundAc.Stop();
+            if (fireIsUp)
+            {
+                fire.StopFire(0.01f);
+                fireIsUp = false;
+            }
+            if (panColliderDisabled)
+            {
+                GetComponentInParent<DHEFryingPan>().GetComponent<BoxCollider2D>().enabled = true;
+                panColliderDisabled = false;
+            }
             return;
         }
     }
