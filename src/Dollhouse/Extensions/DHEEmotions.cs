@@ -578,6 +578,12 @@ namespace Dollhouse.Extensions
 
             foreach (GameObject o in faceCopy)
             {
+                SpriteRenderer photoRenderer = o.GetComponentInChildren<SpriteRenderer>(true);
+                if (photoRenderer != null && photoRenderer.sprite != null)
+                {
+                    Destroy(photoRenderer.sprite.texture);
+                    Destroy(photoRenderer.sprite);
+                }
                 Destroy(o);
             }
 
@@ -609,6 +615,8 @@ namespace Dollhouse.Extensions
             {
                 character = GetComponentInParent<DHECharacterController>();
             }
+            int last = lastEmotion;
+            UpdateFace(index);
             var cosmetics = new Transform[] { character.socketData.wig.transform
                                                 ,character.socketData.hat.transform
                                                 ,character.socketData.glasses.transform
@@ -628,12 +636,16 @@ namespace Dollhouse.Extensions
                 cosmetics[i].SetParent(cosmeticsParent[i]);
             }
 
+            UpdateFace(last);
+
             return emotionMask;
         }
 
         protected override void OnDestroy()
         {
             base.OnDestroy();
+
+            ManagerSingleton<DHCameraManager>.Instance.onPointerStay -= HandleOnPointerStay;
 
            emotions.Remove(this);
         }
