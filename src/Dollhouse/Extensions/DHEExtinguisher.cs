@@ -82,7 +82,7 @@ namespace Dollhouse.Extensions
                 {
                     StopCoroutine("YRotate");
                     if (!rotating)
-                        StartCoroutine(YRotate());
+                        rotateRoutine = StartCoroutine(YRotate());
                     // extinguish
                     fire.Extinguish();                    
                 }
@@ -91,7 +91,7 @@ namespace Dollhouse.Extensions
                     // rotate back  
                     StopCoroutine("YRotate");
                     if (!rotating)
-                        StartCoroutine(YRotate(true));
+                        rotateRoutine = StartCoroutine(YRotate(true));
                 }
             }
             else
@@ -99,7 +99,7 @@ namespace Dollhouse.Extensions
                 // rotate back  
                 StopCoroutine("YRotate");
                 if (!rotating)
-                    StartCoroutine(YRotate(true));
+                    rotateRoutine = StartCoroutine(YRotate(true));
             }
         }
         /// <summary>
@@ -109,10 +109,15 @@ namespace Dollhouse.Extensions
         /// <param name="position"></param>
         protected override void OnPointerUp(object sender, Vector2 position)
         {
-            StopCoroutine("YRotate");
+            if (rotateRoutine != null)
+            {
+                StopCoroutine(rotateRoutine);
+                rotateRoutine = null;
+                rotating = false;
+            }
             foamParticle.Stop();
             if (!rotating)
-                StartCoroutine(YRotate(true));
+                rotateRoutine = StartCoroutine(YRotate(true));
         }
 
         /// <summary>
@@ -164,6 +169,8 @@ namespace Dollhouse.Extensions
 
 
         private DHDraggableObject dho;
+
+        private Coroutine rotateRoutine;
 
         private void OnDrawGizmosSelected()
         {
