@@ -40,8 +40,8 @@ namespace Dollhouse.Extensions
 				Vector3 targetDirection = new Vector3(head.x, dhcc.socketData.mouth.transform.position.y, 0) -
 				                          new Vector3(parentSocket.transform.position.x, parentSocket.transform.position.y, 0);
 				// Atan2 takes x before y, so the angle is measured from the up axis: a mouth
-				// directly to the right of the socket gives 90 degrees.
-				float angle = Mathf.Atan2(targetDirection.x, targetDirection.y) * Mathf.Rad2Deg;
+				// directly to the right of the socket gives -90 degrees once negated for z rotation.
+				float angle = -Mathf.Atan2(targetDirection.x, targetDirection.y) * Mathf.Rad2Deg;
 				transform.localEulerAngles = new Vector3(0, 0, angle);
 				yield return null;
 			}
