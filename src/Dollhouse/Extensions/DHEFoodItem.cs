@@ -288,6 +288,8 @@ namespace Dollhouse.Extensions
 			
             draggableObject.Sprites.TintColors (cookedColor, null);
 
+            isCooking = false;
+
             if (OnCooked != null)
             {
                 OnCooked (this);
