@@ -46,7 +46,7 @@ namespace Dollhouse.Extensions
 		
         void OnDestroy()
         {
-            if (!draggable)
+            if (!draggable || !food)
             {
                 return;
             }
