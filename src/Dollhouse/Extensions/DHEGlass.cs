@@ -100,6 +100,7 @@ namespace Dollhouse.Extensions
                 {
                     // Moving right eases toward a negative shake, lowering the right side of the
                     // surface; moving left does the opposite.
+                    StopCoroutine("YShakeGlass");
                     if ((WorldPositionX - lastpos) > 0f)
                     {
                         StartCoroutine("YShakeGlass", -0.08f);
