@@ -70,9 +70,9 @@ namespace Dollhouse.Extensions
 
             public void NormalSetup()
             {
-                if (!twoHanded) return;
-
                 isDragged = false;
+
+                if (!twoHanded) return;
             }
 
             public void SleepSetup()
@@ -220,7 +220,7 @@ namespace Dollhouse.Extensions
                 bool isLeftHand = socket.socketTag.IsEqual(DHTagsDefinitions.DefaultSocketTags.CharGloveLeft),
                     isRightHand = socket.socketTag.IsEqual(DHTagsDefinitions.DefaultSocketTags.CharGloveRight);
 
-                if (twoHanded)
+                if (twoHanded && currentCharacter)
                 {
                     if (isLeftHand)
                     {
