@@ -49,5 +49,12 @@ namespace Dollhouse.Extensions
                 canBeBlown = leavesBlowing.canBeBlown;
             }
         }
+        void OnDestroy()
+        {
+            if (leavesBlowing != null)
+            {
+                leavesBlowing.OnRefresh -= HandleRefresh;
+            }
+        }
     }
 }
