@@ -120,6 +120,10 @@ namespace Dollhouse.Extensions
         // iterates through all particle systems
         void SetParticle(bool isPlaying = false)
         {
+            if (ps == null)
+            {
+                return;
+            }
             foreach (var ps in ps.GetComponentsInChildren<ParticleSystem>())
             {
                 if (isPlaying)
