@@ -155,7 +155,10 @@ namespace Dollhouse.Extensions
 			// Leaving a socket reverts the hover preview to the sprite for the current drag state.
 			ChangeState();
 
-			ShowHideHeadStuff(socket,true);
+			if (socket.socketTag.name == charSocket)
+			{
+				ShowHideHeadStuff(socket,true);
+			}
 			base.OnOverSocketExit(sender, socket);
 		}
 
@@ -218,7 +221,7 @@ namespace Dollhouse.Extensions
 			else
 			if(DraggableObject.HaveASocketParent())
 			{
-				if((DraggableObject.CurrentSocketParent).name == charSocket || (DraggableObject.CurrentSocketParent).name == charSocket2)
+				if((DraggableObject.CurrentSocketParent).socketTag.name == charSocket || (DraggableObject.CurrentSocketParent).socketTag.name == charSocket2)
 				{
 					DraggableObject.Sprites.MainSprite.gameObject.SetActive(true);
 					DraggableObject.Physics.UpdateDragCollider(false, true);
