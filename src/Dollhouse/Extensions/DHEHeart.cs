@@ -72,7 +72,7 @@ namespace Dollhouse.Extensions
 		{
 			StopAllCoroutines();
 			transform.localPosition = startPosition;
-			transform.localScale = Vector3.one;
+			transform.localScale = Vector3.zero;
 			if (gameObject.activeInHierarchy)
 			{
 				StartCoroutine(YSetScale(Vector3.one));
