@@ -94,7 +94,7 @@ namespace Dollhouse.Extensions{
 
 		protected override void OnRemovedFromSocket (object sender, DHSocket socket)
 		{
-			base.OnOverSocketExit (sender, socket);
+			base.OnRemovedFromSocket (sender, socket);
 			if(socket.GetComponentInParent <DHECharacterController>() != null){
 				// This must run before HandleStop, because HandleHands does nothing once tempChar
 				// is null.
