@@ -201,6 +201,7 @@ namespace Dollhouse.Tests
 
             Assert.True(cup.growThis.localScale.x > level + 0.2f, cup.growThis.localScale.x + " after " + level);
             TestGame.Run("up 640 600");
+            Assert.Equal(0f, kettle.transform.GetChild(0).localEulerAngles.z); // let go, it stands upright again
         }
 
         // Let go off-centre over the other, a block falls beside it with one drop sound; let go over it, it stacks.

@@ -25,6 +25,7 @@ namespace Dollhouse.Extensions
         {
             base.transform.localEulerAngles = Vector3.zero;
             base.transform.GetChild(0).localPosition = Vector3.zero;
+            base.transform.GetChild(0).localEulerAngles = Vector3.zero;
             if (sock != null)
             {
                 sock.GetComponentInParent<DHECoffeeCup>().StopGrowingCoffee();
