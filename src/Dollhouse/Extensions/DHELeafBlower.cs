@@ -33,6 +33,7 @@ namespace Dollhouse.Extensions
         {
             leafParticle.Stop();
             alreadyCalled2 = false;
+            alreadyCalled = false;
             lastSocket = null;
             isOver = false;
             leafBlowerSoundsAc.Stop();
@@ -49,6 +50,8 @@ namespace Dollhouse.Extensions
             {
                 "L_SOCKET"
             }));
+            isOver = false;
+            leafGroup = null;
             foreach (RaycastHit2D raycastHit2D in array)
             {
                 if (raycastHit2D.collider != null && raycastHit2D.collider.GetComponent<DHSocket>() != null)
