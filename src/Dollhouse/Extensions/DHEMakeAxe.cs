@@ -31,7 +31,9 @@ namespace Dollhouse.Extensions
             {
                 StopAllCoroutines();
                 CancelInvoke();
+                hasBeenCalled = false;
                 transform.localEulerAngles = Vector3.zero;
+                transform.GetChild(0).localEulerAngles = Vector3.zero;
             }
         }
 
@@ -73,6 +75,7 @@ namespace Dollhouse.Extensions
                             StopAllCoroutines();
                             hasBeenCalled = false;
                             transform.localEulerAngles = Vector3.zero;
+                            transform.GetChild(0).localEulerAngles = Vector3.zero;
                         }
 
                     }
@@ -82,6 +85,7 @@ namespace Dollhouse.Extensions
                         CancelInvoke();
                         StopAllCoroutines();
                         transform.localEulerAngles = Vector3.zero;
+                        transform.GetChild(0).localEulerAngles = Vector3.zero;
                     }
                 }
                 else
@@ -90,6 +94,7 @@ namespace Dollhouse.Extensions
                     CancelInvoke();
                     StopAllCoroutines();
                     transform.localEulerAngles = Vector3.zero;
+                    transform.GetChild(0).localEulerAngles = Vector3.zero;
                 }
             }
         }
@@ -109,7 +114,7 @@ namespace Dollhouse.Extensions
                     yield return null;
                 }
                 endTime = Time.time + 0.2f;
-                currRotation = transform.GetChild(0).localEulerAngles.z;
+                currRotation = Mathf.DeltaAngle(0f, transform.GetChild(0).localEulerAngles.z);
                 endRotation = 0f;
 
 
