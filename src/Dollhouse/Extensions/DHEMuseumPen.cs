@@ -19,7 +19,7 @@ namespace Dollhouse.Extensions
         void Start()
         {
             ac = ManagerSingleton<DHSoundManager>.Instance.AllocForCustomUse(scriblingSound, is3D: true, target: transform); 
-            if (ac == null) { Debug.Log("Ac is null, please contact me.");  }
+            if (ac == null) { Debug.Log("Ac is null, please contact me."); return; }
                 ac.LockZToCamera = true;
             ac.Loop = true;
             ac.Stop();
