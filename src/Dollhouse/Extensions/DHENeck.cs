@@ -154,7 +154,7 @@ namespace Dollhouse.Extensions
             }
             else if (DraggableObject.HaveASocketParent())
             {
-                if (DraggableObject.CurrentSocketParent.name == charSocket || DraggableObject.CurrentSocketParent.name == charSocket2)
+                if (DraggableObject.CurrentSocketParent.socketTag.name == charSocket || DraggableObject.CurrentSocketParent.socketTag.name == charSocket2)
                 {
                     DraggableObject.Sprites.MainSprite.gameObject.SetActive(true);
                     DraggableObject.Physics.UpdateDragCollider(false, true);
