@@ -150,6 +150,7 @@ namespace Dollhouse.Extensions
         void OnDestroy()
         {
             DHSharing.Instance.onBeforeSave -= HandleBeforeSave;
+            DHSharing.Instance.onBeforeLoad -= HandleBeforeSave;
         }
     }
 }
