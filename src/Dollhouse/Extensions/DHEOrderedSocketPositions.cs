@@ -36,16 +36,24 @@ namespace Dollhouse.Extensions
             draggable.transform.localRotation = position.localRotation;
             draggable.Scale = position.localScale;
 
+            draggable.OnDestroyEvent -= HandleDestroyEvent;
             draggable.OnDestroyEvent += HandleDestroyEvent;
         }
 
         private void HandleDestroyEvent(object sender)
         {
-            for (int i = 1; i < socket.DraggablesList.Count; i++)
+            int slot = 0;
+            for (int i = 0; i < socket.DraggablesList.Count; i++)
             {
-                PlaceObject(socket.DraggablesList[i], positions[i - 1]);
+                if (ReferenceEquals(socket.DraggablesList[i], sender))
+                {
+                    continue;
+                }
 
-                if (i >= positions.Length)
+                PlaceObject(socket.DraggablesList[i], positions[slot]);
+                slot++;
+
+                if (slot >= positions.Length)
                 {
                     return;
                 }
