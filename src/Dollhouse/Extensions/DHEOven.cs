@@ -42,6 +42,15 @@ namespace Dollhouse.Extensions
             transform.GetComponent<BoxCollider2D>().enabled = false;
         }
 
+        void OnDestroy()
+        {
+            if (door != null)
+            {
+                door.onClosing -= HandleOnClosing;
+                door.onOpening -= HandleOnOpening;
+            }
+        }
+
         private void HandleOnClosing(object sender)
         {
             transform.GetComponent<BoxCollider2D>().enabled = false;
