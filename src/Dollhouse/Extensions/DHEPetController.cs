@@ -872,6 +872,8 @@ namespace Dollhouse.Extensions
         }
         private void OnDisable()
         {
+            CancelInvoke("OpenEyes");
+            CancelInvoke("CloseEyes");
         }
 
 
