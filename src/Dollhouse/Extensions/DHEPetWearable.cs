@@ -101,7 +101,7 @@ namespace Dollhouse.Extensions {
 
             for (int i = 0; i < worn.Length; i++) {
                 if (worn[i] == null) {
-                    Debug.LogError($"Missing Wearable object : {worn[i].petType} {CharState.Standing}");
+                    Debug.LogError($"Missing Wearable object : {i} {CharState.Standing}");
                     continue;
                 }
 
