@@ -111,8 +111,14 @@ namespace Dollhouse.Extensions {
             output.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
 
             output.Apply();
-            renderTexture = null;
             RenderTexture.active = null;
+            renderTexture.Release();
+            if (Application.isPlaying) {
+                GameObject.Destroy(renderTexture);
+            } else {
+                GameObject.DestroyImmediate(renderTexture);
+            }
+            renderTexture = null;
 
             if (!Application.isPlaying) {
                 GameObject.DestroyImmediate(photoCamera.gameObject);
