@@ -19,6 +19,7 @@ namespace Dollhouse.Extensions
             if (ac == null)
             {
                 print("contact me.");
+                return;
             }
 
             ac.Loop = true;
@@ -38,7 +39,7 @@ namespace Dollhouse.Extensions
         {
             base.OnPointerDown(sender, position);
 
-            if (!isPlaying)
+            if (!isPlaying && ac != null)
             {
 
                 ac.Play();
