@@ -35,17 +35,17 @@ namespace Dollhouse.Extensions
 
         private void HandleConsumed(object sender)
         {
-            if(characterToHide.socketData.leftHand.Count > 0)
+            if(characterToHide != null && characterToHide.socketData.leftHand.Count > 0)
             {
                 characterToHide.socketData.leftHand.DiscardAll();
             }
 
-            if (characterToHide.socketData.rightHand.Count > 0)
+            if (characterToHide != null && characterToHide.socketData.rightHand.Count > 0)
             {
                 characterToHide.socketData.rightHand.DiscardAll();
             }
 
-            if (characterToHide.GetComponentInParent<DHSocket>() != null)
+            if (characterToHide != null && characterToHide.GetComponentInParent<DHSocket>() != null)
             {
                 characterToHide.GetComponentInParent<DHSocket>().Discard(characterToHide.GetComponent<DHDraggableObject>());
             }
@@ -53,8 +53,11 @@ namespace Dollhouse.Extensions
             objectToSpawn.transform.parent = null;
             objectToSpawn.gameObject.SetActive(true);
             objectToSpawn.BeginDrop();                                  
-            boomParticle.transform.position = characterToHide.transform.position;                   
-            boomParticle.Play();
+            if (boomParticle != null && characterToHide != null)
+            {
+                boomParticle.transform.position = characterToHide.transform.position;                   
+                boomParticle.Play();
+            }
 
 
             if ((bool)(sender as DHEFoodItem))
@@ -92,7 +95,7 @@ namespace Dollhouse.Extensions
             if (h == null)
             {
                 Physics2D.queriesHitTriggers = false;
-                RaycastHit2D hit = Physics2D.Raycast(new Vector2(WorldPositionX, dho.Physics.SupportCollider.bounds.min.y), Vector2.up, Mathf.Infinity, 1 << PhysicsLayer.L_FLOOR());
+                RaycastHit2D hit = Physics2D.Raycast(new Vector2(dho.WorldPositionX, dho.Physics.SupportCollider.bounds.min.y), Vector2.up, Mathf.Infinity, 1 << PhysicsLayer.L_FLOOR());
                 Physics2D.queriesHitTriggers = true;
                 print(hit.collider);
 
@@ -108,7 +111,7 @@ namespace Dollhouse.Extensions
             {
                 if (DHSharing.Instance.BeforeSave == true)
                 {
-                    transform.SetParent(h);
+                    characterToHide.transform.SetParent(h);
                     h.UpdateOrdering();
                 }
 
