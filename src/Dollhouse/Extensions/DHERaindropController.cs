@@ -76,6 +76,9 @@ namespace Dollhouse.Extensions
 
         void HandleBeforeSave()
         {
+            if (rainDrops == null)
+                return;
+
             foreach (DHERainDrop dhInteractive in rainDrops)
             {
                 dhInteractive.transform.SetParent(transform);
