@@ -71,7 +71,7 @@ namespace Dollhouse.Extensions
 			if (collider.transform.root != DHGameManager.Instance.gameCamera.transform)
 			{
 				DHDraggableObject dho = collider.GetComponent<DHDraggableObject>();
-				if (dho != null)
+				if (dho != null && affectDraggables)
 				{
 					if (dho.CurrentSocketParent != null)
 					{
