@@ -50,5 +50,13 @@ namespace Dollhouse.Extensions
 		{
 			DisableIfBad(Info);
 		}
+
+		private void OnDestroy()
+		{
+			if (ManagerSingleton<DHCameraManager>.Instance != null)
+			{
+				ManagerSingleton<DHCameraManager>.Instance.onRoomChanged -= HandleRoomChanged;
+			}
+		}
 	}
 }
