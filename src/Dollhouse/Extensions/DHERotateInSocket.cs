@@ -36,7 +36,7 @@ namespace Dollhouse.Extensions
 
 		private bool IgnoreDraggable(DHDraggableObject dho, Vector2 pos)
 		{
-			if(rotateList.Any(i => dho.name.Contains(i.containName)))
+			if(rotateList.Any(i => dho.name.ToLower().Contains(i.containName.ToLower())))
 			{
 				return false;
 			}
