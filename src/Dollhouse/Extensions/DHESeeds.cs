@@ -309,6 +309,7 @@ namespace Dollhouse.Extensions
         {
             base.OnDestroy();
 
+            DHSharing.Instance.onBeforeSave -= HandleBeforeSave;
             initiateDic = hasBeenInitiatedFlowerDic = hasBeenInitiatedBushDic = false;
         }
 
