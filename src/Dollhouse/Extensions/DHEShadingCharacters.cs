@@ -61,7 +61,7 @@ namespace Dollhouse.Extensions
             {
                 foreach (DHDraggableObject item in socket.GetComponentsInChildren<DHDraggableObject>())
                 {
-                    item.GetComponent<BoxCollider2D>().enabled = false;
+                    item.GetComponent<BoxCollider2D>().enabled = true;
                 }
             }
             characterInSocket.OnBecameInvisible -= HandleBecameInvisible;
