@@ -68,7 +68,6 @@ namespace Dollhouse.Extensions
             }
             else if ((item = socket.GetComponent<DHEIFoodItem>()) != null && isEmpty)
             {//Recieved foood sprite or food prefab
-                eatingSound = item.GetFoodSound();
                 if (item.CheckType(this.type))
                 {
                     if (item as DHEFoodItem != null)
@@ -76,6 +75,7 @@ namespace Dollhouse.Extensions
                     var sprite = item.GetItem(true);
                     if (sprite != null)
                     {
+                        eatingSound = item.GetFoodSound();
                         foodSprite.sprite = sprite;
                     }
                     else
@@ -85,6 +85,7 @@ namespace Dollhouse.Extensions
                 {
                     if (item.SpawnFood())
                     {
+                        eatingSound = item.GetFoodSound();
                         foodObj = item.GetPrefab();
                         foodObj.transform.parent = foodSprite.transform;
                         foodObj.transform.localPosition = Vector3.zero;
