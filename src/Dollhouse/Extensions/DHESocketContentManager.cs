@@ -31,6 +31,11 @@ namespace Dollhouse.Extensions
                 return;
             socket.OnReceivedObject -= OnSocketReceive;
             socket.OnRemovedObject -= OnSocketRemove;
+            if (character != null)
+            {
+                character.OnBecameInvisible -= OnCharacterMenuEnter;
+                character.OnBecameVisible -= OnCharacterMenuExit;
+            }
         }
 
         private void OnSocketReceive(object sender, DHDraggableObject draggable)
@@ -48,7 +53,7 @@ namespace Dollhouse.Extensions
 
         private void OnSocketRemove(object sender, DHDraggableObject draggable)
         {
-            if(character == null)
+            if(character == null || draggable.GetComponent<DHECharacterController>() != character)
             {
                 return;
             }
