@@ -53,6 +53,7 @@ namespace Dollhouse.Extensions
             if (socket != null)
             {
                 socket.OnBeforeReceivedObject -= HandleRecieve;
+                socket.draggableIgnoreInterogations -= IgnoreObject;
             }
         }
 
