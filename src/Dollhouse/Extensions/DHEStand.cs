@@ -44,6 +44,9 @@ namespace Dollhouse.Extensions
                 //is it switched on?
                 if (dho.GetComponent<DHEBurner>().isOn && overSocket.NumOfChilds > 0)
                 {
+                    //track the burner and watch its switch
+                    burner = dho.GetComponent<DHEBurner>();
+                    dho.GetComponent<DHEBurner>().burnerSwitch.OnPointerDown += HandleSwitchDown;
                     //set the color of the particles
                     flask = overSocket.GetComponentInChildren<DHEFlask>();
                     ParticleSystem.MainModule main = smoke.main;
@@ -89,6 +92,7 @@ namespace Dollhouse.Extensions
                 removedBurner.burnerSwitch.OnPointerDown -= HandleSwitchDown;
             }
             CancelInvoke("Explode");
+            CancelInvoke("DestroyThis");
             CancelInvoke("StartSmoke");
             flask = null;
             burner = null;
@@ -98,6 +102,7 @@ namespace Dollhouse.Extensions
         {
             //cease countdown
             CancelInvoke("Explode");
+            CancelInvoke("DestroyThis");
             CancelInvoke("StartSmoke");
             flask = null;
             burner = null;
