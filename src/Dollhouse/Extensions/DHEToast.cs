@@ -35,7 +35,7 @@ namespace Dollhouse.Extensions
                     GetComponentInParent<DHEToaster>().StartAnimation();
                 }
 
-            }else
+            }else if (toastSocket.socketTag.name == socket.socketTag.name)
             {
                 socket.Discard(GetComponent<DHDraggableObject>());
             }
