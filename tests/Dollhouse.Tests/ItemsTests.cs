@@ -94,6 +94,11 @@ namespace Dollhouse.Tests
             Assert.Same(rug.transform, car.transform.parent);
             Assert.Equal(rug.bounds.max.x - 0.3f, car.transform.position.x, 2);
 
+            Drag(At(car), At(car, 0.2f, 0.25f)); // let go past its end, it drives back to it
+            TestGame.Run("wait 1");
+            Assert.Equal(rug.bounds.max.x - 0.3f, car.transform.position.x, 2);
+            Assert.False(sound.isPlaying);
+
             Drag(At(car), TestGame.At(Find(Kitchen + "ShelfLow").transform.position + new Vector3(0f, 0.3f)));
             float x = car.transform.position.x;
             TestGame.Run("wait 1");

@@ -156,7 +156,7 @@ namespace Dollhouse.Extensions
 
             float startX = dho.WorldPositionX;
 
-            float len = x - startX;
+            float len = Mathf.Abs(x - startX);
             if (len == 0f)
             {
                 len = 0.1f;
