@@ -11,6 +11,7 @@ namespace Dollhouse.Extensions
 
         DHSocket socket;
         public AudioClip throwSound;
+        List<Coroutine> scaleRoutines = new List<Coroutine>();
         #endregion
 
         void Awake()
@@ -22,7 +23,7 @@ namespace Dollhouse.Extensions
 
         void HandleOnBeforeReceivedObject(object sender, DHDraggableObject draggable)
         {
-            StartCoroutine(ScaleDown(draggable.transform));
+            scaleRoutines.Add(StartCoroutine(ScaleDown(draggable.transform)));
         }
 
         void HandleOnReceivedObject(object sender, DHDraggableObject draggable)
@@ -35,7 +36,9 @@ namespace Dollhouse.Extensions
                     ManagerSingleton<DHSoundManager>.Instance.Play(throwSound);
             }
 
-            StopAllCoroutines();
+            foreach (var routine in scaleRoutines)
+                if (routine != null) StopCoroutine(routine);
+            scaleRoutines.Clear();
 
             StartCoroutine(DisableObject(draggable));
         }
