@@ -318,7 +318,7 @@ namespace Dollhouse.Extensions
 				loadingTexture = new Texture2D(1,1);
 				loadingTexture.SetPixel(0,0, Color.black);
 				loadingTexture.Apply();
-				texBlack.name = "loadingTexture";
+				loadingTexture.name = "loadingTexture";
 			}
 			
 
@@ -421,6 +421,8 @@ namespace Dollhouse.Extensions
 
 		void OnDestroy()
 		{
+			if(mediaPlayer == null)
+				return;
 			mediaPlayer.OnEnd -= OnEnd;
 			mediaPlayer.OnVideoError -= OnError;
 			mediaPlayer.OnReady -= OnReady;
@@ -440,7 +442,7 @@ namespace Dollhouse.Extensions
 					// the setter's wrap inside Next. OneOnce does nothing after Stop.
 					if(playlistMode == enumPlaylistMode.AllOnce)
 					{
-						if(CurrentVideo >= videos.Count - 1)
+						if(CurrentVideo >= ((allowedLength >= videos.Count || allowedLength <= 0) ? videos.Count : allowedLength) - 1)
 							return;
 					}
 					Next();
@@ -523,11 +525,11 @@ namespace Dollhouse.Extensions
 		{
 			Stop();
 
-			// From index 0 this jumps to the last entry of the whole list.
+			// From index 0 this jumps to the last allowed entry of the list.
 			if(currentVideo > 0)
 				CurrentVideo -=1;
 			else
-				currentVideo = videos.Count - 1;
+				currentVideo = ((allowedLength >= videos.Count || allowedLength <= 0) ? videos.Count : allowedLength) - 1;
 
 			if(play)
 				Play();
