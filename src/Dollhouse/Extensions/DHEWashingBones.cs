@@ -55,7 +55,10 @@ namespace Dollhouse.Extensions {
 
 		private   void HandleSocketRemove (object sender, DHDraggableObject draggable)
 		{
-			draggable.GetComponent<DHEDinoBones> ().StopAllCoroutines ();
+			DHEDinoBones bones = draggable.GetComponent<DHEDinoBones> ();
+			if (bones != null) {
+				bones.StopAllCoroutines ();
+			}
 		}	
 		#endregion
 	}
