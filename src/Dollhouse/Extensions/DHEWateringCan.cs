@@ -72,7 +72,7 @@ namespace Dollhouse.Extensions {
 
 		void StartParticles () {
 			if (null == waterParticle) {
-				if (null == (waterParticle = psInstatiate.ParticleSystem)) {
+				if (null == psInstatiate || null == (waterParticle = psInstatiate.ParticleSystem)) {
 					return;
 				}
 			}
@@ -126,6 +126,7 @@ namespace Dollhouse.Extensions {
 								isPlayingFillSound = true;
 								fillSoundController.Play(fillSoundDelay);
 							}
+							pouring = true;
 							Timing.RunCoroutine(YPour(pourSpeed), Segment.Update, "wateringcanpour" + GetHashCode());
 						}
 
