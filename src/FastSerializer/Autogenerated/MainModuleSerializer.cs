@@ -47,7 +47,7 @@ public class MainModuleSerializer : ISerializationHandler {
     }
 
     public override object Deserialize(object obj, SerializationReader reader) {
-        ParticleSystem.MainModule r = new ParticleSystem.MainModule();
+        ParticleSystem.MainModule r = obj != null ? (ParticleSystem.MainModule)obj : new ParticleSystem.MainModule();
         while(true) {
             string str = reader.reader.ReadString();
             if (str == "duration") {
