@@ -7,7 +7,7 @@ namespace FastSerializer
         public override void Serialize(object obj, SerializationWriter writer)
         {
             Dollhouse.Core.DHIdentifier unboxed = (Dollhouse.Core.DHIdentifier)obj;
-            if (obj == null) UnityEngine.Debug.Log("obj is null");
+            if (obj == null) { UnityEngine.Debug.Log("obj is null"); return; }
             if (unboxed == null) UnityEngine.Debug.Log("unboxed is null");
             writer.SetValue("ID", unboxed.ID);
             
