@@ -83,7 +83,7 @@ namespace FastSerializer {
                 if (!type.IsVisible) continue;
 
                 if (type.IsEnum) continue;
-                string typeName = type.Name;
+                string typeName = type.FullName;
                 if (typeName.Contains("Linq")) continue;
                 if (typeName.Contains("Parse")) continue;
                 if (typeName.Contains("Threading")) continue;
