@@ -154,7 +154,7 @@ namespace FastSerializer
 
             writer.Write(name);
             writer.Write(len);
-            writer.Write(value);
+            writer.Write(value, 0, len);
             writer.Write(endValue);
         }
 
