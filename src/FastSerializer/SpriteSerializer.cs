@@ -162,7 +162,7 @@ namespace FastSerializer
 				{
 					if (!sprite.texture.name.StartsWith("SpriteAtlas"))
 					{
-						if (sprite.texture.width >= 1024 || sprite.texture.height >= 1024)
+						if (sprite.texture.width > AtlassManager.Atlass.atlassSize - AtlassManager.Atlass.padding * 2 || sprite.texture.height > AtlassManager.Atlass.atlassSize - AtlassManager.Atlass.padding * 2)
 						{
 							ExportSprite(sprite, hash);
 						}
@@ -188,7 +188,7 @@ namespace FastSerializer
 				{
 					if (!sprite.texture.name.StartsWith("SpriteA"))
 					{
-						if (sprite.texture.width >= 1024 || sprite.texture.height >= 1024)
+						if (sprite.texture.width > AtlassManager.Atlass.atlassSize - AtlassManager.Atlass.padding * 2 || sprite.texture.height > AtlassManager.Atlass.atlassSize - AtlassManager.Atlass.padding * 2)
 						{
 							ExportSprite(sprite, hash);
 						}
@@ -557,7 +557,7 @@ namespace FastSerializer
 							newEntrys[i].atlasID = newEntrys[0].textureHash;
 						}
 						newEntrys[i].textureIndexInAtlass = existingCount + i;
-						Graphics.CopyTexture(sprite.texture, 0, 0, 0, 0, sprite.texture.width, sprite.texture.height, atlasTexture, 0, 0, (int)newEntrys[i].rect.x + padding, (int)newEntrys[i].rect.y + padding);
+						atlasTexture.SetPixels((int)newEntrys[i].rect.x + padding, (int)newEntrys[i].rect.y + padding, sprite.texture.width, sprite.texture.height, sprite.texture.GetPixels());
 					}
 					atlasTexture.Apply();
 
