@@ -60,20 +60,23 @@ public class FrameworkAndroidPluginInterface : MonoBehaviour
 			callbackObject = go.AddComponent<FrameworkAndroidPluginInterface> ();
 		}
 		callbackObject.SetCallback (result);
-		var pluginInterface = new AndroidJavaClass (PackageClassName);
-		pluginInterface.CallStatic ("requestPermission", new object[]{"android.permission." + permission});
+		using (var pluginInterface = new AndroidJavaClass (PackageClassName)) {
+			pluginInterface.CallStatic ("requestPermission", new object[]{"android.permission." + permission});
+		}
 	}
 
 	public static bool IsBlocked(AndroidPermission permission)
 	{
-		var pluginInterface = new AndroidJavaClass (PackageClassName);
-		return pluginInterface.CallStatic<bool>("isBlocked", new object[]{"android.permission." + permission});
+		using (var pluginInterface = new AndroidJavaClass (PackageClassName)) {
+			return pluginInterface.CallStatic<bool>("isBlocked", new object[]{"android.permission." + permission});
+		}
 	}
 
 	public static bool IsPermitted(AndroidPermission permission)
 	{
-		var pluginInterface = new AndroidJavaClass (PackageClassName);
-		return pluginInterface.CallStatic<bool>("hasPermission", new object[]{"android.permission." + permission});
+		using (var pluginInterface = new AndroidJavaClass (PackageClassName)) {
+			return pluginInterface.CallStatic<bool>("hasPermission", new object[]{"android.permission." + permission});
+		}
 	}
 		
 

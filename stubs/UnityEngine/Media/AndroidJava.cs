@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         internal readonly string javaClass;
         internal readonly object payload;   // the package of an Intent/PackageInfo, the items of a List
@@ -42,6 +42,8 @@ namespace UnityEngine
         {
             return As<FieldType>(StandIn.AndroidDevice.Get(this, fieldName));
         }
+
+        public void Dispose() { }   // the stand-in holds no Java reference
 
         public FieldType GetStatic<FieldType>(string fieldName)
         {
