@@ -47,6 +47,7 @@ namespace HutongGames.PlayMaker.Actions
 				
 			if(ManagerSingleton<DHSoundManager>.Instance == null){
 				LogWarning("DHSoundManager not initialised!");
+				return;
 			}
 
 			bool _lock = (lockController == null) ? false : lockController.Value;
