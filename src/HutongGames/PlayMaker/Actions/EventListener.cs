@@ -7,6 +7,7 @@
  */
 using System;
 using System.Reflection;
+using LinqExpr = System.Linq.Expressions;
 using Dollhouse.Core;
 using HutongGames.PlayMaker;
 using UnityEngine.Scripting;
@@ -80,7 +81,7 @@ namespace HutongGames.PlayMaker.Actions
 
                     int paramsLenght = parameters.Length;
 
-                    if(paramsLenght > 3)
+                    if(paramsLenght > 4)
                     {
                         LogError("Event have too manny params");
                         return;
@@ -118,7 +119,10 @@ namespace HutongGames.PlayMaker.Actions
                     // Binds the chosen method to this action as the event's own delegate type. The
                     // DelegateN methods take object parameters, so one method can serve events
                     // whose arguments have different types.
-                    handler = System.Delegate.CreateDelegate(evnt.EventHandlerType, this, finalMethod);
+                    if(Array.Exists(delegateParams, t => t.IsValueType))
+                        handler = BuildBoxingHandler(finalMethod, delegateParams);
+                    else
+                        handler = System.Delegate.CreateDelegate(evnt.EventHandlerType, this, finalMethod);
                 }
             }
         }
@@ -126,6 +130,19 @@ namespace HutongGames.PlayMaker.Actions
         public override void Awake()
         {
             GetData();
+        }
+
+        private Delegate BuildBoxingHandler(MethodInfo method, Type[] paramTypes)
+        {
+            LinqExpr.ParameterExpression[] args = new LinqExpr.ParameterExpression[paramTypes.Length];
+            LinqExpr.Expression[] boxed = new LinqExpr.Expression[paramTypes.Length];
+            for(int i = 0; i < paramTypes.Length; i++)
+            {
+                args[i] = LinqExpr.Expression.Parameter(paramTypes[i]);
+                boxed[i] = LinqExpr.Expression.Convert(args[i], typeof(object));
+            }
+            LinqExpr.Expression call = LinqExpr.Expression.Call(LinqExpr.Expression.Constant(this), method, boxed);
+            return LinqExpr.Expression.Lambda(evnt.EventHandlerType, call, args).Compile();
         }
 
         public override void OnEnter()
