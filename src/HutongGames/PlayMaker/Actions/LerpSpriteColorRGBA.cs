@@ -58,7 +58,7 @@ namespace HutongGames.PlayMaker.Actions
 
 			Color newColor = sRenderer.color;
 			if(!color.IsNone){
-				newColor = Color32.Lerp(newColor, color.Value, speed * Time.deltaTime);
+				newColor = Color.Lerp(newColor, color.Value, speed * Time.deltaTime);
 			}
 			if(!red.IsNone){
 				newColor.r = Mathf.Lerp(newColor.r, red.Value, speed * Time.deltaTime);
