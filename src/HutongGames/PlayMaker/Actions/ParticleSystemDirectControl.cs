@@ -69,11 +69,11 @@ namespace HutongGames.PlayMaker.Actions
 			switch(doPlay.Value)
 			{
 				case true:
-					ps.Play();
+					ps.Play(false);
 					break;
 
 				case false:
-					ps.Stop();
+					ps.Stop(false);
 					break;
 
 
