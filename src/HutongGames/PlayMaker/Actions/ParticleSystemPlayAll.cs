@@ -33,7 +33,7 @@ namespace HutongGames.PlayMaker.Actions
 				var ps = go.GetComponents<ParticleSystem>();
 				foreach(var s in ps)
 				{
-					s.Play();
+					s.Play(false);
 				}
 				
 				if (includeChilden.Value)
