@@ -52,6 +52,7 @@ namespace HutongGames.PlayMaker.Actions
 				
 			if(ManagerSingleton<DHSoundManager>.Instance == null){
 				LogWarning("DHSoundManager not initialised!");
+				return;
 			}
 
 			if(resultID.IsNone || !ManagerSingleton<DHSoundManager>.Instance.IsControllerWithIDPlaying(ac, resultID.Value)){
@@ -64,10 +65,10 @@ namespace HutongGames.PlayMaker.Actions
 
 				DHAudioController _controller = ManagerSingleton<DHSoundManager>.Instance.Play(ac, volume.Value, delay.Value, _loop, _3D, go.transform);
 
-				if(controller != null && !controller.IsNone){
-					if(!resultID.IsNone)
-						resultID.Value = _controller.PlayID;
+				if(!resultID.IsNone)
+					resultID.Value = _controller.PlayID;
 
+				if(controller != null && !controller.IsNone){
 					controller.Value = _controller;
 				}
 			}
