@@ -86,7 +86,7 @@ namespace Dollhouse.Start
             v.Add(new FsmVector2("here")).Value = box.transform.position;
             v.Add(new FsmVector2("there")).Value = (Vector2)box.transform.position + new Vector2(1.8f, 3.5f);
             v.Add(new FsmVector3("spot"));
-            v.Add(new FsmColor("color"));
+            v.Add(new FsmColor("color")).Value = Color.white;
             v.Add(new FsmColor("rest")).Value = Color.white;
             v.Add(new FsmObject("camera") { ObjectType = typeof(DHCameraManager) });
             v.Add(new FsmObject("windup") { ObjectType = typeof(DHAudioController) });

@@ -47,6 +47,7 @@ namespace HutongGames.PlayMaker.Actions
 
 			if(!h.IsNone && !s.IsNone && !v.IsNone){
 				newColor = Color.HSVToRGB(h.Value, s.Value, v.Value);
+				newColor.a = colorVariable.Value.a;
 			}
 
 			colorVariable.Value = newColor;
