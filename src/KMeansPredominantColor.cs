@@ -160,6 +160,9 @@ public class KMeansPredominantColor {
                 sum2 += (result[index1][col] - mean) * (result[index1][col] - mean);
             }
             double sd = System.Math.Sqrt(sum2 / result.Length);
+            if (sd == 0.0) {
+                sd = 1.0; // constant column: values become 0 instead of NaN
+            }
             for (int i = 0; i < result.Length; ++i) {
                 result[i][col] = (result[i][col] - mean) / sd;
             }
