@@ -24,6 +24,15 @@ namespace Dollhouse.Custom.Hotel
             }
         }
 
+        void OnDestroy()
+        {
+            if (door != null)
+            {
+                door.onOpening -= HandleDoorOpen;
+                door.onClosing -= HandleDoorClose;
+            }
+        }
+
         IEnumerator<float> YRunwheel()
         {
             while (isRunning && wheels != null && wheels.Length>0)
