@@ -1596,6 +1596,11 @@ namespace Dollhouse.Extensions
             ChangeState(CharState.Standing, false);
             OpenEyes();
         }
+        private void OnDisable()
+        {
+            CancelInvoke("OpenEyes");
+            CancelInvoke("CloseEyes");
+        }
 
         /// <summary>
         /// A value of 0 means the offset has not been computed yet.
