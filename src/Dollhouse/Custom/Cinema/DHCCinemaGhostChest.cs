@@ -67,6 +67,12 @@ namespace Dollhouse.Custom.Cinema
             DHSharing.Instance.onBeforeSave += HandleBeforeSave;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            DHSharing.Instance.onBeforeSave -= HandleBeforeSave;
+        }
+
         protected override void Awake()
         {
             base.Awake();
