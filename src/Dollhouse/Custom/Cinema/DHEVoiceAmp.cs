@@ -140,6 +140,12 @@ namespace Dollhouse.Custom.Cinema
 			InvokeRepeating("HandleMenu", 1f, 1f);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			DHSharing.Instance.onBeforeSave -= HandleBeforeSave;
+		}
+
 		void HandleBeforeSave()
 		{
 			if(null != ps)
