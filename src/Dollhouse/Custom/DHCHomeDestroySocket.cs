@@ -30,7 +30,8 @@ namespace Dollhouse.Custom
 
         void OnDestroy()
         {
-            mySocket.OnReceivedObject -= MySocket_OnReceivedObject;
+            if (mySocket != null)
+                mySocket.OnReceivedObject -= MySocket_OnReceivedObject;
         }
     }
 }
