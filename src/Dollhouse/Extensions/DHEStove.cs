@@ -48,7 +48,7 @@ namespace Dollhouse.Extensions
                 {
                     if (stoveCont.GetComponentInChildren<DHEEgg>() != null)
                     {
-                        stoveCont.GetComponentInChildren<DHEEgg>().StopAllCoroutines();
+                        stoveCont.GetComponentInChildren<DHEEgg>().StopAllCooking();
                     }
                     if (stoveCont.GetComponentInChildren<DHECookingFoodItem>() != null)
                     {
@@ -84,7 +84,7 @@ namespace Dollhouse.Extensions
         {
             if (dho.GetComponentInChildren<DHEEgg>() != null)
             {
-                dho.GetComponentInChildren<DHEEgg>().StopAllCoroutines();
+                dho.GetComponentInChildren<DHEEgg>().StopAllCooking();
             }
             if (dho.GetComponentInChildren<DHECookingFoodItem>() != null)
             {
