@@ -382,7 +382,7 @@ namespace Dollhouse.Extensions
                 return customConsumeSound;
             }
             DHSoundManager.SoundData data = ManagerSingleton<DHSoundManager>.Instance.GetFoodSoundData (ManagerSingleton<DHSoundManager>.Instance.consumingSounds, generalConsumeSound.ToString());
-            return data.audio;
+            return data != null ? data.audio : null;
         }
 
         public bool CheckType (DHESilverware.CulteryType type)
