@@ -49,7 +49,7 @@ namespace Dollhouse.Extensions
         public AudioClip GetFoodSound()
         {
             DHSoundManager.SoundData dat = DHSoundManager.Instance.GetFoodSoundData(DHSoundManager.Instance.consumingSounds, generalConsumeSound.ToString());
-            return dat.audio;
+            return dat != null ? dat.audio : null;
         }
 
         #endregion
