@@ -104,12 +104,13 @@ public class Logger: MonoBehaviour
 						str.Append("\n");
 						str.Append(stackTrace);
 
-						Email.Body = message + "\n" + stackTrace;
+						Email.Body = str.ToString();
 
 						SmtpClient smtpServer = new SmtpClient("mail.example");
 						smtpServer.Port = 26;
 						smtpServer.Credentials = new NetworkCredential("support@mail.example", "SMTP_PASSWORD");
 						smtpServer.EnableSsl = true;
+						smtpServer.SendCompleted += (s, e) => { Email.Dispose(); smtpServer.Dispose(); };
 						smtpServer.SendAsync(Email,null);
 
 						errors.Add(hash);
