@@ -31,6 +31,7 @@ public class MapNavigator : DHMonoBehaviour
     private Vector3 lastClickPoint = Vector3.zero;
     private Vector3 mouseDownPosition;
     private bool mouseDown;
+    private bool anchorValid;
     private Transform lastTargetBuilding;
 
     private void Awake()
@@ -71,6 +72,7 @@ public class MapNavigator : DHMonoBehaviour
 
         RaycastHit hit = GetHitFromPort (cam.ScreenToViewportPoint(Input.mousePosition), true);
         startPos = new Vector3(hit.point.x, 0f, hit.point.z);
+        anchorValid = hit.collider != null;
 
         if (EventSystem.current.IsPointerOverGameObject() || EventSystem.current.IsPointerOverGameObject(0))
             return;
@@ -111,10 +113,13 @@ public class MapNavigator : DHMonoBehaviour
             if (!mouseDown)
                 return;
 
-            Vector3 offset = new Vector3(hit.point.x - startPos.x, 0f, hit.point.z - startPos.z);
-            camNewPos -= offset;
+            if (anchorValid && hit.collider != null)
+            {
+                Vector3 offset = new Vector3(hit.point.x - startPos.x, 0f, hit.point.z - startPos.z);
+                camNewPos -= offset;
 
-            SetFarCameraPos(camNewPos);
+                SetFarCameraPos(camNewPos);
+            }
 
             hit = GetHitFromPort(cam.ScreenToViewportPoint(Input.mousePosition), true);            
         }
@@ -124,6 +129,7 @@ public class MapNavigator : DHMonoBehaviour
         }
 
         startPos = new Vector3(hit.point.x, 0f, hit.point.z);
+        anchorValid = hit.collider != null;
     }
 
     void GetPathFromMouseUp()

@@ -115,6 +115,15 @@ namespace Dollhouse.Tests
             TestGame.Run("wait 2");
             Assert.False(car.followPath);
             Assert.InRange(Vector3.Distance(new Vector3(3f, 0.2f, -3.5f), car.transform.position), 0f, 0.3f);
+
+            // A drag begun beyond the ground's far edge pans from where it reaches the ground, at
+            // least as far as its part on the ground alone, with no jump back to the world origin.
+            StartScene("CarMap");
+            TestGame.Run("drag 640 500 640 300 1", "wait 1");
+            float groundOnly = Camera.main.transform.position.z;
+            StartScene("CarMap");
+            TestGame.Run("drag 640 700 640 300 1", "wait 1");
+            Assert.True(Camera.main.transform.position.z >= groundOnly, "camera at " + Camera.main.transform.position);
         }
 
         [Fact]
