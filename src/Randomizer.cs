@@ -125,9 +125,9 @@ public class Randomizer
     public int getSemi()
     {
         int i = randomNr(min, max);
-        if (_lastNumber != -999999)
+        if (_lastNumber != -999999 && min != max)
         {
-            // Requires min and max to differ, since otherwise no other value exists to draw.
+            // Only done when min and max differ, since otherwise no other value exists to draw.
             while (i == _lastNumber) { i = randomNr(min, max); }
         }
         _lastNumber = i;
@@ -159,13 +159,9 @@ public class Randomizer
 
     protected int randomNr(int Lowerbound, int Upperbound)
     {
-        // Scales Random.value across the span and rounds. For 1..8, draws below 1.5 give 1, while
-        // 2 covers about 1.5 to 2.5, so each end value comes up about half as often as an inner
-        // one.
-        float fl, bound = Upperbound - Lowerbound;
-        fl = (bound * Random.value) + Lowerbound;
-        fl = Mathf.Round(fl);
-        return (int)fl;
+        // Draws an integer from the inclusive range, with every value equally likely.
+        int lo = Mathf.Min(Lowerbound, Upperbound), hi = Mathf.Max(Lowerbound, Upperbound);
+        return Random.Range(lo, hi + 1);
     }
 
     //converts decimal numbers to normal int, removes comma
@@ -176,7 +172,7 @@ public class Randomizer
         // Splits the float's text at the decimal point, pads or cuts the fraction to the given
         // number of digits and joins the parts. For example, 3.14 with decimals 3 gives "3"+"140"
         // = 3140, and with decimals 1 it gives 31.
-        string[] sts = initialValue.ToString().Split(char.Parse("."));
+        string[] sts = initialValue.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(char.Parse("."));
         int i;
         try
         {
