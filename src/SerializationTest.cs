@@ -58,6 +58,12 @@ public class SerializationTest : MonoBehaviour
     {
         GC.Collect();
 
+        if (serialized == null)
+        {
+            Debug.Log("nothing serialized yet");
+            return;
+        }
+
         serialized.Seek(0, SeekOrigin.Begin);
 
         TimeSpan deserTime = MesureTime(delegate ()

@@ -87,7 +87,7 @@ namespace Dollhouse.Tests
             HashSet<uint> mailed = (HashSet<uint>)typeof(Logger).GetField("errors", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             mailed.Clear();
 
-            TestGame.Run("key D", "wait 1");
+            try { throw new NullReferenceException(); } catch (Exception e) { Debug.LogException(e); }
             Debug.LogError("services: a logged error");
 
             Assert.Contains(DHUtilities.Hash("NullReferenceException: Object reference not set to an instance of an object."), mailed);
