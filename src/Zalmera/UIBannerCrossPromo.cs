@@ -15,6 +15,7 @@ namespace Zalmera
 		private CrossPromoGameItem _dataRef;
 		private string downloadURL;
         private bool localRequest = false;
+		private Coroutine requestRoutine;
 		
 		private CrossPromoGameItem DataRef
 		{
@@ -105,17 +106,27 @@ namespace Zalmera
 		{
 			imgBanner.sprite = null;
 			imgBanner.color = new Color(1f, 1f, 1f, 0f);
-			StopCoroutine(YRequest());
+			if (requestRoutine != null)
+			{
+				StopCoroutine(requestRoutine);
+				requestRoutine = null;
+				loader.Hide();
+			}
 			if (requestedSprite != null)
 			{
+				Destroy(requestedSprite.texture);
 				Destroy(requestedSprite);
+				requestedSprite = null;
 			}
 		}
 
 		private void Request()
 		{
-			StopCoroutine(YRequest());
-			StartCoroutine(YRequest());
+			if (requestRoutine != null)
+			{
+				StopCoroutine(requestRoutine);
+			}
+			requestRoutine = StartCoroutine(YRequest());
 		}
 
 		private IEnumerator YRequest()
@@ -144,10 +155,18 @@ namespace Zalmera
             if (downloadURL != null && downloadURL.Length > 0)
 			{
 				WWW www = new WWW(downloadURL);                
+                try
+                {
                 yield return www;
                 if (www.error == null)
                 {
-                    requestedSprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0), 1f);
+                    Texture2D tex = www.texture;
+                    if (requestedSprite != null)
+                    {
+                        Destroy(requestedSprite.texture);
+                        Destroy(requestedSprite);
+                    }
+                    requestedSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0), 1f);
                     requestedSprite.name = DataRef.crossMarketingData.gameID + uniqueID;
                     imgBanner.sprite = requestedSprite;
                     imgBanner.color = new Color(1f, 1f, 1f, 1f);
@@ -161,6 +180,11 @@ namespace Zalmera
                         System.IO.File.WriteAllBytes(DataRef.crossMarketingData.localSmallBannerURL, imgBanner.sprite.texture.EncodeToPNG());
                     }
                     Visibility = true;
+                }
+                }
+                finally
+                {
+                    www.Dispose();
                 }
 			}
 			
