@@ -37,6 +37,8 @@ namespace Zalmera
 
         public UIIconCrossPromo crossPromoIconPrefab;
 
+        Coroutine instantiateIconsRoutine;
+
         /// <summary>
         /// Set to true by the in-game button when it is first shown. Buttons whose Start runs later
         /// read it and start active.
@@ -302,8 +304,11 @@ namespace Zalmera
                 OnShowInGameBtn();
             }
 
-            StopCoroutine(YInstantiateCrossPromoIcons());
-            StartCoroutine(YInstantiateCrossPromoIcons());
+            if (instantiateIconsRoutine != null)
+            {
+                StopCoroutine(instantiateIconsRoutine);
+            }
+            instantiateIconsRoutine = StartCoroutine(YInstantiateCrossPromoIcons());
         }
     }
 }
