@@ -29,6 +29,8 @@ namespace Zalmera
 
         private bool localRequest = false;
 
+        private Coroutine requestRoutine;
+
         private CrossPromoGameItem DataRef
         {
             get{
@@ -55,6 +57,7 @@ namespace Zalmera
 
         public void Show(CrossPromoGameItem cm = null)
         {	
+            if (cm == null) return;
             downloadURL = string.Empty;
             imgCheckMark.gameObject.SetActive(cm.gamesIDData.isInstalled);
 			Active = true;
@@ -85,11 +88,18 @@ namespace Zalmera
         {
             imgIcon.sprite = defaultImg;
 
-            StopCoroutine(YRequest());
+            if (requestRoutine != null)
+            {
+                StopCoroutine(requestRoutine);
+                requestRoutine = null;
+                loader.Hide();
+            }
 
             if (requestedSprite != null)
             {
+                Destroy(requestedSprite.texture);
                 Destroy(requestedSprite);
+                requestedSprite = null;
             }
         }
 		public void HandleClick (){
@@ -117,8 +127,8 @@ namespace Zalmera
 		}
 		void Request ()
 		{
-			StopCoroutine (YRequest ());
-			StartCoroutine (YRequest ());
+			if (requestRoutine != null) StopCoroutine (requestRoutine);
+			requestRoutine = StartCoroutine (YRequest ());
 		}
 		IEnumerator YRequest (){
             if(showLoader){
@@ -134,15 +144,18 @@ namespace Zalmera
 
 			if (downloadURL != null && downloadURL.Length > 0) {
 				
-				var www = new WWW (downloadURL);
+				using (var www = new WWW (downloadURL)) {
 				yield return www;
 				if (www.error == null) {
-					requestedSprite = Sprite.Create (www.texture, new Rect (0, 0, www.texture.width, www.texture.height), new Vector2 (0, 0), 1f);
+					if (requestedSprite != null) { Destroy (requestedSprite.texture); Destroy (requestedSprite); }
+					var tex = www.texture;
+					requestedSprite = Sprite.Create (tex, new Rect (0, 0, tex.width, tex.height), new Vector2 (0, 0), 1f);
                     requestedSprite.name = DataRef.crossMarketingData.gameID + uniqueID;
                     imgIcon.sprite = requestedSprite;
 					imgIcon.color = Color.white;
                     System.IO.File.WriteAllBytes (DataRef.crossMarketingData.localIconURL, imgIcon.sprite.texture.EncodeToPNG());
                     Visibility = true;
+				}
 				}
 			}
             loader.Hide();
@@ -181,6 +194,7 @@ namespace Zalmera
             {
                 AndroidJavaObject appInfo = appList.Call<AndroidJavaObject>("get", i);
                 string packageNew = appInfo.Get<string>("packageName");
+                appInfo.Dispose();
                 if (packageNew.Contains(package))
                 {
                     devicePackageId = packageNew;
