@@ -87,8 +87,7 @@ public class GenerateMap : MonoBehaviour {
 
     /// <summary>
     /// vMapGrid walks a road every skip + 1 nodes, the node row or column of weight 0 being the
-    /// lane, and NodeFromWorldPoint takes the grid as centred on x 0, z -1; the lines are laid on
-    /// those lanes.
+    /// lane; the grid is centred on x 0, z -1, and the lines are laid on those lanes.
     /// </summary>
     public void Generate() {
         vMapGrid grid = pathfinding.GetComponent<vMapGrid>();

@@ -127,15 +127,15 @@ public class vMapGrid : MonoBehaviour {
 	public vMapNode NodeFromWorldPoint(Vector3 worldPosition)
 	{
 		//get the total gridsize
-		float mapSizePercentx = (worldPosition.x + gridWorldSize.x / 2) / gridWorldSize.x;
-		float mapSizePercenty = ((worldPosition.z + 1) + gridWorldSize.y / 2) / gridWorldSize.y;
+		float mapSizePercentx = (worldPosition.x - origin.x) / (nodeDiameter * gridSizeX);
+		float mapSizePercenty = (worldPosition.z - origin.z) / (nodeDiameter * gridSizeY);
 		//generate a value from 0 to 1 (percent) for x and y
 		mapSizePercentx = Mathf.Clamp01 (mapSizePercentx);
 		mapSizePercenty = Mathf.Clamp01 (mapSizePercenty);
 
 		//calculate the index of x and y
-		int x = Mathf.RoundToInt ((gridSizeX - 1) * mapSizePercentx);
-		int y = Mathf.RoundToInt ((gridSizeY - 1) * mapSizePercenty);
+		int x = Mathf.Min (Mathf.FloorToInt (gridSizeX * mapSizePercentx), gridSizeX - 1);
+		int y = Mathf.Min (Mathf.FloorToInt (gridSizeY * mapSizePercenty), gridSizeY - 1);
 		//return the node at the current index
 		return grid[x, y];
 	}
