@@ -122,7 +122,7 @@ namespace Dollhouse.Core
                 transform.localScale = Vector3.zero;
                 spawnedObjects.Clear();
                 isVisible = false;
-                ManagerSingleton<DHSaveManager>.Instance.commonData.Hearts -= 7;
+                ManagerSingleton<DHSaveManager>.Instance.commonData.Hearts -= DHHeartsUI.heartsRequiredForGift;
                 ManagerSingleton<DHSaveManager>.Instance.Save();
                 foreach (DHUserInterface userInterface in DHUserInterface.interfaces)
                 {

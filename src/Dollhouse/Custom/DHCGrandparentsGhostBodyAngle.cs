@@ -17,7 +17,7 @@ namespace Dollhouse.Custom
         {
             this.deltaX = this.lastPosition.x - base.transform.position.x;
             this.deltaY = this.lastPosition.y - base.transform.position.y;
-            float z = 57.29578f * Mathf.Atan2(this.deltaY, this.deltaX);
+            float z = Mathf.Rad2Deg * Mathf.Atan2(this.deltaY, this.deltaX);
             this.lastPosition = base.transform.position;
             if (this.deltaX != 0f || this.deltaY != 0f)
             {

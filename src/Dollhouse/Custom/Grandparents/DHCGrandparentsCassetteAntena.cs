@@ -18,7 +18,7 @@ namespace Dollhouse.Custom.Grandparents
         protected override void OnPointerDrag(object sender, Vector2 position)
         {
             Vector2 vector = ((DHClickableObject)sender).PointerPosition - (Vector2)this.rotateThis.position;
-            float num = -57.29578f * Mathf.Atan2(vector.x, vector.y);
+            float num = -Mathf.Rad2Deg * Mathf.Atan2(vector.x, vector.y);
             if (num < this.minimumAngle)
             {
                 num = this.minimumAngle;
