@@ -110,15 +110,15 @@ namespace Dollhouse.Core
                     }
                     spawnedObjects[i].Key.transform.SetParent(spawnedObjects[i].Value.Value);
                     spawnedObjects[i].Key.SetActive(false);
-                    DHConstantSpawner component = spawnedObjects[i].Key.GetComponent<DHConstantSpawner>();
-                    if (component != null)
+                    DHConstantSpawner spawner = spawnedObjects[i].Key.GetComponent<DHConstantSpawner>();
+                    if (spawner != null)
                     {
-                        component.layer = SpriteLayer.S_INTERACTIVE;
+                        spawner.layer = SpriteLayer.S_INTERACTIVE;
                     }
                     seed = UnityEngine.Random.Range(1, 9999);
                 }
-                DHGiftItem component2 = spawnedObjects[buttonIndex].Key.GetComponent<DHGiftItem>();
-                component2.AllocateGift(button.PointerId, spawnedObjects[buttonIndex].Value.Value);
+                DHGiftItem giftItem = spawnedObjects[buttonIndex].Key.GetComponent<DHGiftItem>();
+                giftItem.AllocateGift(button.PointerId, spawnedObjects[buttonIndex].Value.Value);
                 transform.localScale = Vector3.zero;
                 spawnedObjects.Clear();
                 isVisible = false;
@@ -136,12 +136,12 @@ namespace Dollhouse.Core
                 {
                     ManagerSingleton<DHSoundManager>.Instance.PlayGiftSound("SelectPrize");
                 });
-                foreach (DHUserInterface userInterface2 in DHUserInterface.interfaces)
+                foreach (DHUserInterface userInterface in DHUserInterface.interfaces)
                 {
-                    Canvas component3 = userInterface2.GetComponent<Canvas>();
-                    if (component3 == null || component3.renderMode != RenderMode.ScreenSpaceCamera)
+                    Canvas canvas = userInterface.GetComponent<Canvas>();
+                    if (canvas == null || canvas.renderMode != RenderMode.ScreenSpaceCamera)
                     {
-                        userInterface2.gameObject.SetActive(true);
+                        userInterface.gameObject.SetActive(true);
                     }
                 }
                 return;
@@ -152,19 +152,19 @@ namespace Dollhouse.Core
                 key.SetActive(true);
                 DHUtilities.FreeTransform(key.transform);
                 key.transform.position = button.GetComponent<RectTransform>().position;
-                DHDraggableObject component4 = key.GetComponent<DHDraggableObject>();
-                if (component4 != null)
+                DHDraggableObject draggable = key.GetComponent<DHDraggableObject>();
+                if (draggable != null)
                 {
-                    component4.Physics.Kinematic = true;
+                    draggable.Physics.Kinematic = true;
                 }
-                DHConstantSpawner component5 = key.GetComponent<DHConstantSpawner>();
-                if (component5 != null)
+                DHConstantSpawner spawner = key.GetComponent<DHConstantSpawner>();
+                if (spawner != null)
                 {
-                    component5.layer = SpriteLayer.S_DRAGGABLE;
+                    spawner.layer = SpriteLayer.S_DRAGGABLE;
                 }
-                foreach (SpriteRenderer spriteRenderer2 in key.GetComponentsInChildren<SpriteRenderer>(true))
+                foreach (SpriteRenderer spriteRenderer in key.GetComponentsInChildren<SpriteRenderer>(true))
                 {
-                    spriteRenderer2.sortingLayerName = SpriteLayer.S_DRAGGABLE.ToString();
+                    spriteRenderer.sortingLayerName = SpriteLayer.S_DRAGGABLE.ToString();
                 }
                 UnityEngine.Rendering.SortingGroup group = key.GetComponent<UnityEngine.Rendering.SortingGroup>();
                 if (group)
@@ -218,9 +218,8 @@ namespace Dollhouse.Core
                 GameObject go = GameObject.Instantiate(UIGiftPrefab);
                 go.transform.SetParent(this.transform);
                 elements[v] = go.GetComponent<LayoutElement>();
-                float num = 0;
-                elements[v].preferredWidth = num;
-                elements[v].preferredHeight = num;
+                elements[v].preferredWidth = 0;
+                elements[v].preferredHeight = 0;
                 go.transform.localScale = Vector3.one;
                 go.transform.localPosition = Vector3.zero;
                 this.AddButonListener(go.GetComponent<DHInterfaceButton>(), v);
@@ -231,10 +230,9 @@ namespace Dollhouse.Core
                 progress += scaleSpeed * Time.deltaTime;
                 for (int i = 0; i < spawnedObjects.Count; i++)
                 {
-                    var layer = elements[i];
-                    float num = Mathf.Lerp(0f, (float)sizeUI, progress);
-                    elements[i].preferredWidth = num;
-                    layer.preferredHeight = num;
+                    float size = Mathf.Lerp(0f, sizeUI, progress);
+                    elements[i].preferredWidth = size;
+                    elements[i].preferredHeight = size;
                 }
                 yield return null;
             }

@@ -14,10 +14,10 @@ namespace Dollhouse.Custom
         private void SetClock()
         {
             this.time = DateTime.Now;
-            int num = (int)((float)((this.time.Hour * 60 + this.time.Minute) % 720) * 0.5f + (float)this.startRot1) % 360;
-            int num2 = (this.time.Minute * 6 + this.startRot2) % 360;
-            this.hourArm.transform.localEulerAngles = new Vector3(0f, 0f, (float)(-(float)num));
-            this.minArm.transform.localEulerAngles = new Vector3(0f, 0f, (float)(-(float)num2));
+            int hourAngle = (int)(((this.time.Hour * 60 + this.time.Minute) % 720) * 0.5f + this.startRot1) % 360;
+            int minuteAngle = (this.time.Minute * 6 + this.startRot2) % 360;
+            this.hourArm.transform.localEulerAngles = new Vector3(0f, 0f, -hourAngle);
+            this.minArm.transform.localEulerAngles = new Vector3(0f, 0f, -minuteAngle);
             base.Invoke("SetClock", 60f);
         }
 

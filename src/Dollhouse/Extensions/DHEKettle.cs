@@ -38,12 +38,12 @@ namespace Dollhouse.Extensions
 
         protected override void OnPointerHold(object sender, Vector2 position)
         {
-            RaycastHit2D[] array = Physics2D.RaycastAll(this.targetPoint.position, Vector2.down, 0f, LayerMask.GetMask(new string[]
+            RaycastHit2D[] hits = Physics2D.RaycastAll(this.targetPoint.position, Vector2.down, 0f, LayerMask.GetMask(new string[]
             {
                 "L_SOCKET"
             }));
             this.isOver = false;
-            foreach (RaycastHit2D raycastHit2D in array)
+            foreach (RaycastHit2D raycastHit2D in hits)
             {
                 if (raycastHit2D.collider != null && raycastHit2D.collider.GetComponent<DHHovering>() != null)
                 {

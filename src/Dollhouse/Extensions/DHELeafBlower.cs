@@ -46,13 +46,13 @@ namespace Dollhouse.Extensions
 
         protected override void OnPointerHold(object sender, Vector2 position)
         {
-            RaycastHit2D[] array = Physics2D.RaycastAll(this.targetPoint.position, Vector2.zero, 0f, LayerMask.GetMask(new string[]
+            RaycastHit2D[] hits = Physics2D.RaycastAll(this.targetPoint.position, Vector2.zero, 0f, LayerMask.GetMask(new string[]
             {
                 "L_SOCKET"
             }));
             isOver = false;
             leafGroup = null;
-            foreach (RaycastHit2D raycastHit2D in array)
+            foreach (RaycastHit2D raycastHit2D in hits)
             {
                 if (raycastHit2D.collider != null && raycastHit2D.collider.GetComponent<DHSocket>() != null)
                 {

@@ -17,17 +17,17 @@ namespace Dollhouse.Custom.Grandparents
 
         protected override void OnPointerDrag(object sender, Vector2 position)
         {
-            Vector2 vector = ((DHClickableObject)sender).PointerPosition - (Vector2)this.rotateThis.position;
-            float num = -Mathf.Rad2Deg * Mathf.Atan2(vector.x, vector.y);
-            if (num < this.minimumAngle)
+            Vector2 toPointer = ((DHClickableObject)sender).PointerPosition - (Vector2)this.rotateThis.position;
+            float angle = -Mathf.Rad2Deg * Mathf.Atan2(toPointer.x, toPointer.y);
+            if (angle < this.minimumAngle)
             {
-                num = this.minimumAngle;
+                angle = this.minimumAngle;
             }
-            else if (num > this.maximumAngle)
+            else if (angle > this.maximumAngle)
             {
-                num = this.maximumAngle;
+                angle = this.maximumAngle;
             }
-            this.rotateThis.localEulerAngles = new Vector3(0f, 0f, num);
+            this.rotateThis.localEulerAngles = new Vector3(0f, 0f, angle);
         }
 
         private void Start()
