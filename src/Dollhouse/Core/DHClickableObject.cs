@@ -191,10 +191,8 @@ public class DHClickableObject : IRequireOrderAndLayerUpdate, IInput
 		}
 		if (this.aud != null)
 		{
-			Vector2 vector = this.pointerPosition - pos;
-			float magnitude = vector.magnitude;
-			float num = 0.001f;
-			if (magnitude > num)
+			float magnitude = (this.pointerPosition - pos).magnitude;
+			if (magnitude > 0.001f)
 			{
 				this.aud.Volume = this.pointerHoldSoundvolume * Mathf.Clamp(magnitude * 10f, 0f, 1f);
 			}

@@ -6,10 +6,9 @@ namespace Dollhouse.Custom.Grandparents
     {
         private void Start()
         {
-            GameObject[] array = this.prefabs;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < this.prefabs.Length; i++)
             {
-                foreach (SpriteRenderer spriteRenderer in array[i].GetComponentsInChildren<SpriteRenderer>())
+                foreach (SpriteRenderer spriteRenderer in this.prefabs[i].GetComponentsInChildren<SpriteRenderer>())
                 {
                     spriteRenderer.material = this.spriteMat;
                 }

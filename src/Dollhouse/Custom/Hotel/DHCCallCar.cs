@@ -47,10 +47,9 @@ namespace Dollhouse.Custom.Hotel
 
             if(car.frontSeat!=null)
             {
-                DHSocket[] array = car.frontSeat;
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < car.frontSeat.Length; i++)
                 {
-                    DHSocket d = array[i];
+                    DHSocket d = car.frontSeat[i];
                     d.OnReceivedObject += HandleRecieveCharacter;
                     d.OnRemovedObject += HandleRemoveCharacter;
                 }
@@ -58,10 +57,9 @@ namespace Dollhouse.Custom.Hotel
 
             if(car.backSeat!=null)
             {
-                DHSocket[] array = car.backSeat;
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < car.backSeat.Length; i++)
                 {
-                    DHSocket d = array[i];
+                    DHSocket d = car.backSeat[i];
                     d.OnReceivedObject += HandleRecieveCharacter;
                     d.OnRemovedObject += HandleRemoveCharacter;
                 }

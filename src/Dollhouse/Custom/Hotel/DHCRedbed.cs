@@ -45,7 +45,6 @@ namespace Dollhouse.Custom.Hotel
 		bool Checksockets()
 		{
 			//1.sleep sockets 2.sit sockets 3.pillow socket
-			bool flag = true;
 			if (target1 != null && target1.DraggablesList.Count > 0 || (target2 != null && target2.DraggablesList.Count > 0))
 				return false;
 			foreach (var item in sitSockets) {
@@ -55,7 +54,7 @@ namespace Dollhouse.Custom.Hotel
 
 			if ((pillowTarget1 != null && pillowTarget1.DraggablesList.Count > 0) || (pillowTarget2 != null && pillowTarget2.DraggablesList.Count > 0))
 				return false;
-			return flag;
+			return true;
 		}
 
 		void ChangeBedState(bool open)

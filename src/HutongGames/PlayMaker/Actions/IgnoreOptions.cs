@@ -51,10 +51,9 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				return false;
 			}
-			IgnoreOption[] array = this.ignoreOptions;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < this.ignoreOptions.Length; i++)
 			{
-				IgnoreOption ignoreOption = array[i];
+				IgnoreOption ignoreOption = this.ignoreOptions[i];
 				if (ignoreOption.ShouldIgnore(target))
 				{
 					return true;
