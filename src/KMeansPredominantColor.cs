@@ -293,7 +293,7 @@ public class KMeansPredominantColor {
     private static double Distance(double[] tuple, double[] mean) {
         double sumSquaredDiffs = 0.0;
         for (int j = 0; j < tuple.Length; ++j) {
-            sumSquaredDiffs += System.Math.Pow((double) tuple[j] - (double) mean[j], 2);
+            sumSquaredDiffs += System.Math.Pow(tuple[j] - mean[j], 2);
         }
         double result = System.Math.Sqrt(sumSquaredDiffs);
 

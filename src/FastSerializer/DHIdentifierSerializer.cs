@@ -25,7 +25,7 @@ namespace FastSerializer
                 {
                     unboxed.ID = reader.GetInt();
                 }
-                else if (name == (string)SerializationWriter.endObject)
+                else if (name == SerializationWriter.endObject)
                 {
                     break;
                 }

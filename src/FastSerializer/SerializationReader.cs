@@ -400,7 +400,7 @@ namespace FastSerializer
                         {
                             for (int i = 0; i < length; i++)
                             {
-                                arrayObj.SetValue((int)reader.ReadInt32(), i);
+                                arrayObj.SetValue(reader.ReadInt32(), i);
                             }
                         }
 

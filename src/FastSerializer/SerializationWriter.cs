@@ -406,7 +406,7 @@ namespace FastSerializer
 
                     else for (int i = 0; i < length; i += 1)
                         {
-                            object value = (object)arrayObj.GetValue(i);
+                            object value = arrayObj.GetValue(i);
                             writer.Write((int)value);
                         }
                 }

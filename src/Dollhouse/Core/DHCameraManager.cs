@@ -65,7 +65,7 @@ namespace Dollhouse.Core
         {
             get
             {
-                var res = Physics2D.Raycast(DHUtilities.PointerWorldPosition, Vector2.zero, float.PositiveInfinity, (int)interactiveLayer);
+                var res = Physics2D.Raycast(DHUtilities.PointerWorldPosition, Vector2.zero, float.PositiveInfinity, interactiveLayer);
 
                 if (res.collider != null)
                 {
@@ -632,7 +632,7 @@ namespace Dollhouse.Core
 
         private IInput GetObjectAtPosition(Vector2 position)
         {
-            var hit = new List<RaycastHit2D>(Physics2D.RaycastAll(position, Vector2.zero, DHGameManager.Instance.gameCamera.farClipPlane, (int)interactiveLayer));
+            var hit = new List<RaycastHit2D>(Physics2D.RaycastAll(position, Vector2.zero, DHGameManager.Instance.gameCamera.farClipPlane, interactiveLayer));
 
             var resList = new List<IRequireOrderAndLayerUpdate>();
             var dictionary = new Dictionary<IRequireOrderAndLayerUpdate, Collider2D>();

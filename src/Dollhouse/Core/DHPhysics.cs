@@ -128,7 +128,7 @@ namespace Dollhouse.Core
 		{
 			get
 			{
-				return this.SupportCollider.IsTouchingLayers((int)this.placementLayers);
+				return this.SupportCollider.IsTouchingLayers(this.placementLayers);
 			}
 		}
 
@@ -445,7 +445,7 @@ namespace Dollhouse.Core
 				RaycastHit2D hitOverlap =
 					Physics2D.Linecast(new Vector2(x, this.SupportCollider.bounds.max.y)
 						, new Vector2(x, this.SupportCollider.bounds.min.y)
-						, (int)this.placementLayers);
+						, this.placementLayers);
 				Physics2D.queriesStartInColliders = start;
 				Physics2D.queriesHitTriggers = hit;
 
@@ -463,8 +463,8 @@ namespace Dollhouse.Core
 			Vector2 point1 = new Vector2(this.SupportCollider.bounds.min.x, y);
 			Vector2 point2 = new Vector2(this.SupportCollider.bounds.max.x, y);
 
-			RaycastHit2D hit1 = Physics2D.Raycast(point1, Vector2.down, Mathf.Infinity, (int)placementLayers);
-			RaycastHit2D hit2 = Physics2D.Raycast(point2, Vector2.down, Mathf.Infinity, (int)placementLayers);
+			RaycastHit2D hit1 = Physics2D.Raycast(point1, Vector2.down, Mathf.Infinity, placementLayers);
+			RaycastHit2D hit2 = Physics2D.Raycast(point2, Vector2.down, Mathf.Infinity, placementLayers);
 
 			Collider2D coll = null;
 			Vector2 pickPoint = Vector2.zero;

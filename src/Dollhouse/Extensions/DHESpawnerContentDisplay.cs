@@ -78,10 +78,10 @@ namespace Dollhouse.Extensions
                 return;
 
             int total = stateObjectsParent.childCount;                                                              //Total number of children bundle states
-            float k = Mathf.InverseLerp(0, (int)spawner.prefabsToSpawn.Length, spawner.AvailItemsCount);            //We calculate a normalized value here to indicate how many items are still available to be taken out
+            float k = Mathf.InverseLerp(0, spawner.prefabsToSpawn.Length, spawner.AvailItemsCount);                 //We calculate a normalized value here to indicate how many items are still available to be taken out
             var lerp = k == 1f ? total : (k == 0f ? 0 : Mathf.CeilToInt(Mathf.Lerp(0, total, k)));  //This value now will ensure that if k == 1 (100%) then lerp will be total, if k == 0 (0%) then lerp will be 0
 
-            Refresh((int)lerp - 1);                                                                                 //This will now refresh bundle state to be active at correct index.
+            Refresh(lerp - 1);                                                                                      //This will now refresh bundle state to be active at correct index.
         }
 
         private void Refresh(int index)

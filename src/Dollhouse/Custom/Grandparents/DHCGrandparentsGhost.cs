@@ -18,7 +18,7 @@ namespace Dollhouse.Custom.Grandparents
                 base.CancelInvoke("EnableAnimator");
                 base.GetComponent<Animator>().Play("Default");
                 this.cooldown = true;
-                base.Invoke("EnableAnimator", (float)this.cooldownSec);
+                base.Invoke("EnableAnimator", this.cooldownSec);
                 this.ghostAnim.SetActive(true);
                 this.ghostAnim.GetComponent<Animator>().Play(this.animName);
                 this.ghostLaughAc.Play();

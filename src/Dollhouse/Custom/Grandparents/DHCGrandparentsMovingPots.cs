@@ -12,7 +12,7 @@ namespace Dollhouse.Custom.Grandparents
 		}
 
 		protected override void OnPointerDown(object sender, Vector2 postition)		{
-			Vector3 mousePosition = (Vector3)((DHClickableObject)sender).PointerPosition;
+			Vector3 mousePosition = ((DHClickableObject)sender).PointerPosition;
 			if (mousePosition.x < transform.position.x) {
 				transform.GetComponent<Rigidbody2D> ().AddForce (new Vector2 (Random.Range (0.1f, 2f), 0), ForceMode2D.Impulse);
 				return;
