@@ -172,6 +172,15 @@ namespace Dollhouse.Tests
 
             TestGame.Run("wait 7");
             Assert.False(wood.activeSelf);
+
+            int ends = 0; // put out as a burnt egg puts it out, it ends once
+            fire.OnFireEnd += sender => ends++;
+            fire.StopFire(0.01f);
+            TestGame.Run("wait 22");
+            Assert.Equal(0f, fire.fireHealth);
+            Assert.False(fire.GetComponentInChildren<ParticleSystem>().isPlaying);
+            TestGame.Run("wait 1");
+            Assert.Equal(1, ends);
         }
 
         [Fact]

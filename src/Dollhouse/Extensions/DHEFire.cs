@@ -201,6 +201,7 @@ namespace Dollhouse.Extensions
                     }
                     else
                     {
+                        fireHealth = 0;
                         item.startSize = 0;
                         item.Stop();
                         isExtinguishing = false;
