@@ -79,6 +79,17 @@ namespace Dollhouse.Tests
             Assert.True(TestGame.Find("LivingRoom/BlindsRight/Blinds2").activeSelf);
             Tap("LivingRoom/BlindsLeft");
             Assert.True(TestGame.Find("LivingRoom/BlindsRight/Blinds0").activeSelf);
+
+            // Saved by a version with one saver fewer: the ones it has come back.
+            TestGame.Run("pause");
+            string statics = Path.Combine(DHGameManager.Instance.SharedFolder, DHGameManager.Instance.GameName, DHSharing.STATICS_FILENAME);
+            byte[] saved = File.ReadAllBytes(statics);
+            int last = 0;
+            for (int at = 0; at < saved.Length; at += 8 + BitConverter.ToInt32(saved, at + 4))
+                last = at;
+            File.WriteAllBytes(statics, saved[..last]);
+            Restart(data);
+            Assert.Equal(1.5f, TestGame.Find("LivingRoom/Plant/Leaves").transform.localScale.x, 2);
         }
 
         // The names of the clips that play now among the given ones.

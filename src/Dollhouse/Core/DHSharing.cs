@@ -1052,8 +1052,7 @@ namespace Dollhouse.Core
 			{
 				MemoryStream memory = new MemoryStream (data);
 				BinaryReader binary = new BinaryReader (memory);
-				int count = listeners.Count;
-				for (int i = 0; i < count; i++) {
+				while (memory.Position < memory.Length) {
 					int id = binary.ReadInt32 ();
 					int size = binary.ReadInt32 ();
 					byte[] d = binary.ReadBytes (size);
