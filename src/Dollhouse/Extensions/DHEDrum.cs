@@ -13,15 +13,15 @@ namespace Dollhouse.Extensions
         protected override void Awake ()
 		{
 			base.Awake ();
-		}
-        private void Start()
-        {
             ac = DHSoundManager.Instance.AllocForCustomUse(loopSound, is3D: true, target: this.transform);
             ac.Loop = true;
             ac.LockZToCamera = true;
             ac.Volume = 0f;
             ac.Play();
-            if (GetComponentInParent<DHECharacterController>() != null)
+		}
+        private void Start()
+        {
+            if (tempChar == null && GetComponentInParent<DHECharacterController>() != null)
             {
                 tempChar = GetComponentInParent<DHECharacterController>();
                 tempChar.OnBecameVisible += HandleVisible;
@@ -70,6 +70,7 @@ namespace Dollhouse.Extensions
 
         public void PlayMusic()
         {
+            StopMusic();
             GetComponentInChildren<ParticleSystem>().Play();
             ac.Volume = 1f;
             isPlaying = true;
