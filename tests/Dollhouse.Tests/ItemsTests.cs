@@ -349,6 +349,18 @@ namespace Dollhouse.Tests
             Assert.True(drum.isPlaying);
             Assert.Equal(1f, drum.ac.Volume);
             Assert.True(drum.GetComponentInChildren<ParticleSystem>().isPlaying);
+
+            // A hand that lets its last thing go for the next, even while that one still moves in.
+            DHSocket hand = girl.socketData.leftHand;
+            DHDraggableObject sticks = Object.FindObjectOfType<DHEDrumSticks>().GetComponent<DHDraggableObject>();
+            hand.DiscardLastItem = hand.MoveAnimation = true;
+            Drag(At(sticks), At(hand));
+            Assert.NotSame(hand.transform, drum.transform.parent);
+            TestGame.Run("drag " + At(drum) + " " + At(hand) + " 0.3", "wait 1.5");
+            Assert.Same(hand.transform, drum.transform.parent);
+            Assert.NotSame(hand.transform, sticks.transform.parent);
+            Assert.Null(sticks.CurrentSocketParent);
+            Assert.True(sticks.Physics.DraggableCollider.enabled);
         }
 
         [Fact]

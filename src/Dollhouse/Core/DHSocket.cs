@@ -227,7 +227,7 @@ namespace Dollhouse.Core {
                 return false;
             }
 
-            if (!AcceptMultipleObjects && Count >= maxAcceptedItems)
+            if (!AcceptMultipleObjects && Count >= maxAcceptedItems && !DiscardLastItem)
                 return false;
 
             RemoveNulls();
@@ -475,6 +475,10 @@ namespace Dollhouse.Core {
                 dho.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
 
                 if (socketEnterAnimations.ContainsKey(dho)) {
+                    if (socketEnterAnimations[dho] != null) {
+                        StopCoroutine(socketEnterAnimations[dho]);
+                        dho.Physics.DraggableCollider.enabled = true;
+                    }
                     socketEnterAnimations.Remove(dho);
                 }
 
