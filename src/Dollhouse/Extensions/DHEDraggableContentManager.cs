@@ -94,8 +94,8 @@ namespace Dollhouse.Extensions
 			{
 				this.character.OnBecameInvisible -= OnCharacterMenuEnter;
 				this.character.OnBecameVisible -= OnCharacterMenuExit;
-				this.character = null;
 				ShowHideObjects(true);
+				this.character = null;
 			}
 		}
 
