@@ -62,10 +62,6 @@ namespace Dollhouse.Custom {
 				yield break;
 			}
 
-			if (0 != mySocket.Count) {
-				MySocket_OnReceivedObject (this, mySocket.DraggablesList [0]);
-			}
-
 			if (null != sound) {
 				soundController = ManagerSingleton<DHSoundManager>.Instance.AllocForCustomUse (sound, true);
 				DHUtilities.SetParent (soundController, this);
@@ -73,6 +69,10 @@ namespace Dollhouse.Custom {
 				ManagerSingleton<DHSoundManager>.Instance.lockZToCamera.Add (soundController);
 				soundController.Loop = true;
 				soundController.is3D = true;
+			}
+
+			if (0 != mySocket.Count) {
+				MySocket_OnReceivedObject (this, mySocket.DraggablesList [0]);
 			}
 
 			mySocket.OnReceivedObject += MySocket_OnReceivedObject;
