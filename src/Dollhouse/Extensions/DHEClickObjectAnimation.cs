@@ -107,16 +107,17 @@ namespace Dollhouse.Extensions
       // Shows the frame at index first, which may come from a saved state rather than zero.
       ActivateAt(index);
 
-      if (playFromStart || isPlaying) //check if the animation comes from a saved state (isPlaying = true) or starts from start
-      {
-        print("Start \nplayFromStart = " + playFromStart + "\nisPlaying = " + isPlaying);
-        PlayAnimation(true);
-      }
       if (beginSound != null)
         beginSoundController = DHSoundManager.Instance.AllocForCustomUse(beginSound, true, true, transform);
 
       if (endSound != null)
         endSoundController = DHSoundManager.Instance.AllocForCustomUse(endSound, true, true, transform);
+
+      if (playFromStart || isPlaying) //check if the animation comes from a saved state (isPlaying = true) or starts from start
+      {
+        print("Start \nplayFromStart = " + playFromStart + "\nisPlaying = " + isPlaying);
+        PlayAnimation(true);
+      }
     }
 
 
