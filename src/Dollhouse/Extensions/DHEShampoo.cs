@@ -62,10 +62,10 @@ namespace Dollhouse.Extensions
 			if (socket.socketTag.name == "Default\\CharHat" && socket.Count == 0)
 			{
 				ManagerSingleton<DHSoundManager>.Instance.Play(bubbleSound, 1f, 0f,false, true, gameObject.transform);
-				_bubble = Instantiate(bubbles);
-				_bubble.hideFlags = HideFlags.DontSave;
 				DHECharacterController controller = socket.transform.parent.parent.GetComponent<DHECharacterController>();
 				if (controller.visualData.hairRenderer.transform.childCount == 0) {
+					_bubble = Instantiate(bubbles);
+					_bubble.hideFlags = HideFlags.DontSave;
 					_bubble.transform.parent = controller.visualData.hairRenderer.transform;
 					_bubble.transform.localPosition = new Vector3(0, 0, -13);
 					int socketMinLayer = controller.DraggableObject.SortingOrder;
