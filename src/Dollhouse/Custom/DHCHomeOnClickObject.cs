@@ -28,10 +28,10 @@ namespace Dollhouse.Custom {
         }
 
         protected override void OnPointerDown(object sender, Vector2 position) {
+            if (null != soundController) {
+                soundController.HandleSound(!soundController.isPlaying);
+            }
             foreach(GameObject child in gameobjects) {
-                if (null != soundController) {
-                    soundController.HandleSound(!soundController.isPlaying);
-                }
                 if (!SetPs(child.GetComponent<Extensions.DHEInstantiateParticleSystem>())) {
                     child.SetActive(!child.activeSelf);
                 }
