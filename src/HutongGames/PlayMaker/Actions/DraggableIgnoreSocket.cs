@@ -1,8 +1,8 @@
 /*
  * While its state is active, this action answers a draggable object's question of whether to skip
  * a given socket. OnEnter adds ShouldIgnoreSocket to the draggable's interrogation delegate and
- * OnExit removes it, so answers only come between those calls. Each query fires the event, stores
- * the socket and returns the IgnoreOptions verdict.
+ * OnExit removes it, so answers only come between those calls. Each query stores the socket, fires
+ * the event and returns the IgnoreOptions verdict.
  */
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -44,12 +44,12 @@ namespace HutongGames.PlayMaker.Actions
 
 		private bool ShouldIgnoreSocket(Dollhouse.Core.DHSocket sock)
 		{
+			if (!this.socket.IsNone)
+				this.socket.Value = sock;
+
 			// Fires on every query, whether or not the socket ends up ignored.
 			if (this.onIgnoredObject != null)
 				this.Fsm.Event(this.onIgnoredObject);
-
-			if (!this.socket.IsNone)
-				this.socket.Value = sock;
 
 			return this.ignore.ShouldIgnore(sock);
 		}

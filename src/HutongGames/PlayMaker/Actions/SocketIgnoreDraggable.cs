@@ -1,7 +1,7 @@
 /*
  * Lets a socket ask a state machine whether to refuse a dragged object. OnEnter attaches
  * ShouldIgnoreSocket to the socket's interrogation delegate and finishes at once, but the handler
- * stays attached until OnExit detaches it. Each query fires the event, stores the dragged object
+ * stays attached until OnExit detaches it. Each query stores the dragged object, fires the event
  * and returns the IgnoreOptions verdict.
  */
 using HutongGames.PlayMaker;
@@ -43,13 +43,13 @@ namespace HutongGames.PlayMaker.Actions
 
 		private bool ShouldIgnoreSocket(Dollhouse.Core.DHDraggableObject dragg, Vector2 position)
 		{
+            if(!this.draggable.IsNone)
+                this.draggable.Value = dragg;
+			
 			// Sent on every query, including those that end up not ignored.
 			if (this.onIgnoredObject != null)
                 Fsm.Event(onIgnoredObject);
             
-            if(!this.draggable.IsNone)
-                this.draggable.Value = dragg;
-			
 			return this.ignore.ShouldIgnore(dragg);
 		}
 	}
