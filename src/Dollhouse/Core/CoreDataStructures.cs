@@ -12,16 +12,22 @@ namespace Dollhouse.Core
 
         public uint typeID;
 
-        static List<RComponent> referencedComponents = new List<RComponent>();
+        static List<WeakReference> referencedComponents = new List<WeakReference>();
 
         public RComponent()
         {
-            referencedComponents.Add(this);
+            lock (referencedComponents)
+            {
+                referencedComponents.Add(new WeakReference(this));
+            }
         }
 
         ~RComponent()
         {
-            referencedComponents.Remove(this);
+            lock (referencedComponents)
+            {
+                referencedComponents.RemoveAll(r => !r.IsAlive);
+            }
         }
 
         public T GetTarget<T>() where T : Component
@@ -68,17 +74,28 @@ namespace Dollhouse.Core
                 }
             }
 
-            int count = referencedComponents.Count;
+            WeakReference[] references;
+            lock (referencedComponents)
+            {
+                references = referencedComponents.ToArray();
+            }
+            int count = references.Length;
             for (int i = 0; i < count; ++i)
             {
-                Type type = FastSerializer.SerializationTypes.GetType(referencedComponents[i].typeID);
+                RComponent reference = references[i].Target as RComponent;
+                if (reference == null)
+                {
+                    continue;
+                }
+
+                Type type = FastSerializer.SerializationTypes.GetType(reference.typeID);
 
                 if (type != null)
                 {
                     DHIdentifier id = null;
-                    if (KeyList.TryGetValue(referencedComponents[i].ID, out id))
+                    if (KeyList.TryGetValue(reference.ID, out id))
                     {
-                        referencedComponents[i].target = id.GetComponent(type);
+                        reference.target = id.GetComponent(type);
                     }
                 }
             }
@@ -113,16 +130,22 @@ namespace Dollhouse.Core
         [SerializeField]
         GameObject target;
 
-        static List<RGameObject> referencedGameObjects = new List<RGameObject>();
+        static List<WeakReference> referencedGameObjects = new List<WeakReference>();
 
         public RGameObject()
         {
-            referencedGameObjects.Add(this);
+            lock (referencedGameObjects)
+            {
+                referencedGameObjects.Add(new WeakReference(this));
+            }
         }
 
         ~RGameObject()
         {
-            referencedGameObjects.Remove(this);
+            lock (referencedGameObjects)
+            {
+                referencedGameObjects.RemoveAll(r => !r.IsAlive);
+            }
         }
 
         public bool IsAssigned()
@@ -143,13 +166,24 @@ namespace Dollhouse.Core
                 }
             }
 
-            int count = referencedGameObjects.Count;
+            WeakReference[] references;
+            lock (referencedGameObjects)
+            {
+                references = referencedGameObjects.ToArray();
+            }
+            int count = references.Length;
             for (int i = 0; i < count; ++i)
             {
-                DHIdentifier id = null;
-                if (KeyList.TryGetValue(referencedGameObjects[i].ID, out id))
+                RGameObject reference = references[i].Target as RGameObject;
+                if (reference == null)
                 {
-                    referencedGameObjects[i].target = id.gameObject;
+                    continue;
+                }
+
+                DHIdentifier id = null;
+                if (KeyList.TryGetValue(reference.ID, out id))
+                {
+                    reference.target = id.gameObject;
                 }
             }
         }
