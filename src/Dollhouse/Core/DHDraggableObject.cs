@@ -1606,7 +1606,11 @@ namespace Dollhouse.Core
 					{
 						Physics2D.queriesHitTriggers = false;
 					}
-					Physics.PlacementHit(difYHeight, out expectedHeight, collidersListOverDragables).UpdateOrdering();
+					DHPlacementCollider choosed = Physics.PlacementHit(difYHeight, out expectedHeight, collidersListOverDragables);
+					if (choosed != null)
+					{
+						choosed.UpdateOrdering();
+					}
 					if (placementPoly == null)
 					{
 						Physics2D.queriesHitTriggers = true;
