@@ -162,6 +162,8 @@ namespace Dollhouse.Tests
 
             Restart(data);
             Assert.Equal(new Vector3(5.5f, 2.3f, 0f), TestGame.Find(Living + "Floor/Bear").transform.position);
+            // with sharing off, a load takes the game's own characters alone
+            Assert.DoesNotContain(DHSharing.Instance.LoadSharableObjects(false), c => c.GetComponent<DHShareItem>().shareInformations.originGame == "town");
         }
 
         [Fact]

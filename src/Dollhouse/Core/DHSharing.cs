@@ -547,7 +547,7 @@ namespace Dollhouse.Core
 			if (includeAll) {
 				metaFiles = GetObjectMetas (sharedContentPath, true);
 			} else {
-				metaFiles = new List<string> (Directory.GetFiles (sharedContentPath, "*.objects.meta"));
+				metaFiles = new List<string> (Directory.GetFiles (sharedContentPath, DHGameManager.Instance.GameName + ".objects.meta"));
 			}
 
 			for (int i = 0; i < metaFiles.Count; ++i) {
