@@ -173,6 +173,15 @@ namespace Dollhouse.Tests
             TestGame.Run("wait 7");
             Assert.False(wood.activeSelf);
 
+            int starts = 0; // sprayed a little, as an extinguisher held on it sprays, it grows back to full once
+            fire.OnFireStart += sender => starts++;
+            fire.resetFire = true;
+            for (int i = 0; i < 5; i++)
+                fire.Extinguish();
+            TestGame.Run("wait 1");
+            Assert.Equal(1f, fire.fireHealth);
+            Assert.Equal(1, starts);
+
             int ends = 0; // put out as a burnt egg puts it out, it ends once
             fire.OnFireEnd += sender => ends++;
             fire.StopFire(0.01f);

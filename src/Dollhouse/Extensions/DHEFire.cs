@@ -234,13 +234,14 @@ namespace Dollhouse.Extensions
                 {
                     foreach (ParticleSystem item in particles)
                     {
-                        if (fireHealth + 0.01f < 1)
+                        if (fireHealth + 0.1f < 1)
                         {
                             fireHealth += 0.1f;
                             item.startSize = fireHealth;
                         }
                         else
                         {
+                            fireHealth = 1;
                             item.startSize = 1;
                             if (OnFireStart != null)
                             {
